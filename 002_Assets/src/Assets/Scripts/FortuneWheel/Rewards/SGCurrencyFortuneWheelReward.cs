@@ -1,0 +1,39 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using TORDATRA.TelbetorStarterKit;
+
+
+[CreateAssetMenu(fileName = "SGCurrencyFortuneWheelReward", menuName = "SG/Fortune Wheel/Currency Reward")]
+public class SGCurrencyFortuneWheelReward : CurrencyFortuneWheelReward
+{
+    [SerializeField] private RectTransform prefabToSpawn;
+    [SerializeField] private AnimationSpotsEnum initialPosition;
+    [SerializeField] private AnimationSpotsEnum destination;
+
+    public override void Claim()
+    {
+        MainProcess.instance.StartCoroutine(DelayedClaimed(0.6f));
+
+        UIAnimationsManager.AnimationParameters parameters = new UIAnimationsManager.AnimationParameters(
+            _amount,
+            initialPosition,
+            destination,
+            prefabToSpawn);
+
+        SingletonMB<UIAnimationsManager>.instance.SpawnAndMove(parameters, false);
+    }
+
+    IEnumerator<int> DelayedClaimed(float duration)
+    {
+        float t = 0f;
+
+        while(t < duration)
+        {
+            t += Time.deltaTime;
+            yield return 0;
+        }
+
+        base.Claim();
+    }
+}

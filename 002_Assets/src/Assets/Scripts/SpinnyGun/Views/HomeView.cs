@@ -1,0 +1,43 @@
+using TORDATRA.TelbetorStarterKit;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace SpinnyGun
+{
+    public class SGHomeView : View
+    {
+        public Button shopBtn;
+        public Button switchGunBtn;
+        public Text bestScore;
+        public Text bestStage;
+
+        private SpinnyGunMode _mode;
+        private MainProcess _process;
+        
+        protected override void OnInitialize()
+        {
+        }
+
+        private void MainProcess_onStateChanged(Mode newState, Mode previousState)
+        {
+            if (newState.id == (int) SpinnyGunMode.ID.HOME) // If we are in menu mode
+            {
+                Open();
+            }
+            else
+            {
+                Close();
+            }
+        }
+
+        protected override void OnOpen()
+        {
+            if ((_mode.bestStage) > 0)
+            {
+                bestScore.transform.parent.gameObject.SetActive(true);
+            }
+            bestScore.text = string.Format("Best: {0}", StatsManager.instance.bestScore);
+            bestStage.text = string.Format("Stage {0}", (_mode.bestStage + 1));
+        }
+    }
+}

@@ -1,0 +1,152 @@
+using System.Collections;
+using System.Diagnostics;
+using UnityEngine;
+
+public sealed class SGHomePage : TORDATRA.TelbetorStarterKit.Page
+{
+    [SerializeField]
+    SGDailyGiftButton _dailyGiftButton = null;
+    [SerializeField]
+    SGUnlimitedFortuneWheelButton _fortuneWheelButton;
+    [SerializeField]
+    GameObject _premiumBtn;
+
+    private Gun _player = null;
+
+    private bool _isFocused = true;
+
+    public void OnPremiumButtonClicked()
+    {
+        TORDATRA.TelbetorStarterKit.PopupView.ShowPopup<SGPremiumPopup>();
+    }
+
+    protected override void OnFocused()
+    {
+        base.OnFocused();
+        CheckSubscriptionPopup();
+        _isFocused = true;
+        StartCoroutine(DailyGiftButtonUpdateCoroutine());
+        _fortuneWheelButton.OnFocus();
+
+        if (TORDATRA.TelbetorStarterKit.SingletonMB<TORDATRA.TelbetorStarterKit.ViralityManager>.instance.ShouldDisplayRating())
+        {
+            // We RAZ the ForceRate data (for the improved success rate of HowManyGamesPlayed)
+            TORDATRA.TelbetorStarterKit.SingletonMB<TORDATRA.TelbetorStarterKit.ViralityManager>.instance.SetDataFromPlayerPref(TORDATRA.TelbetorStarterKit.ViralityManager.DatasPlayerPrefs.ForceRate, 0);
+
+            // We RAZ the number of level played (to avoid multiple rate apparition)
+            TORDATRA.TelbetorStarterKit.SingletonMB<TORDATRA.TelbetorStarterKit.ViralityManager>.instance.SetDataFromPlayerPref(TORDATRA.TelbetorStarterKit.ViralityManager.DatasPlayerPrefs.GameTurn, 0);
+
+            // We increment HowManyGamesPlayed
+            TORDATRA.TelbetorStarterKit.SingletonMB<TORDATRA.TelbetorStarterKit.ViralityManager>.instance.InscreaseData(TORDATRA.TelbetorStarterKit.ViralityManager.DatasPlayerPrefs.HowManyGamesPlayed);
+
+            TORDATRA.TelbetorStarterKit.SingletonMB<TORDATRA.TelbetorStarterKit.ViralityManager>.instance.RequestNativeReviewPopup();
+
+        }
+    }
+
+    private IEnumerator DailyGiftButtonUpdateCoroutine()
+    {
+        if (!_isFocused)
+            yield break;
+
+        _dailyGiftButton.UpdateText();
+        yield return new WaitForSeconds(1);
+        StartCoroutine(DailyGiftButtonUpdateCoroutine());
+    }
+
+    protected override void OnHide()
+    {
+        base.OnHide();
+        _isFocused = false;
+        _fortuneWheelButton.OnHide();
+    }
+
+    void Awake()
+    {
+        GetGun();
+    }
+
+    void OnEnable()
+    {
+        CheckSubscriptionPopup();
+        StartCoroutine(DailyGiftButtonUpdateCoroutine());
+        TORDATRA.TelbetorStarterKit.MainProcess.onModeChanged += MainProcess_onModeChanged;
+    }
+
+    void GetGun()
+    {
+        if (_player == null)
+        {
+            _player = GameObject.FindGameObjectWithTag("Player").GetComponent<Gun>();
+            if (_player == null)
+            {
+                UnityEngine.Debug.LogError("No gun even tough FindObjectOfType !");
+            }
+        }
+    }
+
+    public void OnPointerDownGun()
+    {
+        if (_player != null)
+        {
+            _player.OverrideGunShot();
+        }
+        else
+        {
+            UnityEngine.Debug.LogError("no gun !");
+            GetGun();
+        }
+    }
+
+    public void OnPointerUpGun()
+    {
+        if (_player != null)
+        {
+            _player.StopFiring();
+        }
+        else
+        {
+            UnityEngine.Debug.LogError("no gun !");
+            GetGun();
+        }
+    }
+
+    void MainProcess_onModeChanged(TORDATRA.TelbetorStarterKit.Mode newMode, TORDATRA.TelbetorStarterKit.Mode previousMode)
+    {
+        if (previousMode.id == 0)
+        {
+            _fortuneWheelButton.OnHide();
+        }
+
+        if (previousMode.id == 0)
+        {
+            if(_player)
+            {
+                if (_player != null)
+                {
+                    _player.StopFiring();
+                }
+                else
+                {
+                    UnityEngine.Debug.LogError("no gun !");
+                    GetGun();
+                }
+            }
+        }
+    }
+
+    [Conditional("SOFT_LAUNCH")]
+    private void DisablePremiumButton()
+    {
+        _premiumBtn.SetActive(false);
+    }
+
+    private void CheckSubscriptionPopup()
+    {
+        SGVipItem.CheckSubscriptionReward();
+        if (SGVipItem.isSubscribed && SGVipItem.shouldReceiveSubscriptionReward)
+        {
+            TORDATRA.TelbetorStarterKit.PopupView.ShowPopup<SGSubscriptionGiftPopup>();
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TORDATRA.TelbetorStarterKit;
+
+public class SGSkinShareButton : ShareButton
+{
+    protected SGSkinData _currentSkinData;
+
+    protected override string GetText()
+    {
+        var rankString = string.Empty;
+        var skin = _currentSkinData;
+        if (skin != null)
+        {
+            switch (skin.Rarity)
+            {
+                case SkinRarity.Common:
+                    rankString = SingletonMB<LocalizationManager>.instance.GetLocalizedString(1016);
+                    break;
+                case SkinRarity.Rare:
+                    rankString = SingletonMB<LocalizationManager>.instance.GetLocalizedString(1017);
+                    break;
+                case SkinRarity.Legendary:
+                    rankString = SingletonMB<LocalizationManager>.instance.GetLocalizedString(1018);
+                    break;
+                default:
+                    rankString = SingletonMB<LocalizationManager>.instance.GetLocalizedString(1015);
+                    break;
+            }
+        }
+        
+        var vm = SingletonMB<ViralityManager>.instance;
+        var msg = string.Format(SingletonMB<LocalizationManager>.instance.GetLocalizedString(_shareLocalizationKey),
+            rankString,
+            SingletonMB<LocalizationManager>.instance.GetLocalizedString(skin.displayNameKey),
+            vm.nonWsTitle, vm.storeUrl);
+
+        return msg;
+    }
+
+    public void SetParameters(SGSkinData skinData)
+    {
+        _currentSkinData = skinData;
+    }
+}
