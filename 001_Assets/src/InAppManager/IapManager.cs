@@ -52,7 +52,7 @@ namespace TORDATRA.TelbetorStarterKit.InApp
         private HashSet<string> _savedGpPurchases;
         private StringBuilder _gpPurchasesSerializer;
 
-        public static SimulationMode simulationMode = SimulationMode.Success;
+        public static SimulationMode simulationMode = SimulationMode.AlwaysSucced;
 
         private string _purchasingProductName;
         private SubPurchaseCheckState _checkSubPurchaseState;
@@ -310,7 +310,7 @@ namespace TORDATRA.TelbetorStarterKit.InApp
 
             if (_isShowingPopup)
             {
-                _popup.UpdatePopup(result ? IapPopupType.Restore : IapPopupType.RestoreFail);
+                _popup.UpdatePopup(result ? IapPopupType.Restore : IapPopupType.RestoreFailed);
                 _isShowingPopup = false;
             }
         }

@@ -1,5 +1,4 @@
 using System;
-using Lean.Pool;
 using UnityEngine;
 using UnityEngine.Serialization;
 using Random = UnityEngine.Random;

@@ -185,7 +185,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>
             {
                 if (_currentBoss != null)
                 {
-                    BossManager.instance.SetBossAsFought(_currentBoss, validate: true);
+                    BossManager.instance.SetBossAsFought(_currentBoss, beaten: true);
                     CheckFortuneWheel();
                 }
                 else
@@ -196,7 +196,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>
                 SGAchievements.Increment(SGAchievements.AchievementType.ReachScore, _bossRewardScore);
             }
 
-            _player.StopSpin(resetSpeed: false);
+            _player.StopSpin(stopVelocity: false);
             SetNextStage();
         }
 
@@ -273,7 +273,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>
             ResolveStageEnd(StageEndResolution.WrongTarget);
             return;
         }
-        else if (hitType == Bullet.HitType.Wall)
+        else if (hitType == Bullet.HitType.Missed)
         {
             if (_player.equippedGun.rpm == -1.0f || !_streakshotInvulnerability)
             {
@@ -346,7 +346,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>
 
             if (_streakCount > 1 && _isBossStage == false)
             {
-                StatsManager.instance.AddCurrency(1, allowUpdateEvent: true);
+                StatsManager.instance.AddCurrency(1, shouldPreventUpdateDisplay: false);
 
                 SGAchievements.Increment(SGAchievements.AchievementType.Coins, 1);
             }
@@ -355,7 +355,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>
                 SGAchievements.Increment(SGAchievements.AchievementType.EnemyTargets, 1);
             else if (target.hp == 0)
             {
-                StatsManager.instance.AddCurrency(_bossReward, allowUpdateEvent: true);
+                StatsManager.instance.AddCurrency(_bossReward, shouldPreventUpdateDisplay: false);
                 SGAchievements.Increment(SGAchievements.AchievementType.Coins, _bossReward);
                 SGAchievements.Increment(SGAchievements.AchievementType.Bosses, 1);
             }
@@ -405,7 +405,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>
         if (_musicFlag==false)
         {
             _musicFlag = true;
-            SoundManager.instance.PlayMusic(_music);
+            SoundManager.instance.PlayMusic(_music, null);
         }
 
         isFortuneWheelAvailable = false;
@@ -700,7 +700,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>
     protected override void OnGameOver(bool isNewBestScore)
     {
         Time.timeScale = 1;
-        _player.StopSpin(resetSpeed: true);
+        _player.StopSpin(stopVelocity: true);
 
         for (int i = 0; i < spawnedTargets.Count; ++i)
             if (spawnedTargets[i] != null)

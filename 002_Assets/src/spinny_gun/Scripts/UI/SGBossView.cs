@@ -376,7 +376,7 @@ public class SGBossView : View
         {
             _fortuneWheelItemAnimator.SetTrigger("Switch");
             yield return new WaitForSeconds(0.8f);
-            SoundManager.instance.PlaySfx(_unlockingFortuneWheelAudioClip, isUnscaled: true);
+            SoundManager.instance.PlaySfx(_unlockingFortuneWheelAudioClip);
             _fortuneWheelItemAnimator.SetTrigger("Bump");
             yield return new WaitForSeconds(0.3f);
         }

@@ -435,10 +435,10 @@ public class Target : MonoBehaviour {
     }
 
     private void OnCollisionBullet(Bullet.HitType hitType, HitTargetInfo target) {
-        if (hitType == Bullet.HitType.None) {            
+        if (hitType == Bullet.HitType.Missed) {            
             if (_firstShoot) {
                 TriggerEmote(BossEmoteState.FIRST_SHOOT_MISS);
-            }else if (_lastBulletHitType == Bullet.HitType.None) {
+            }else if (_lastBulletHitType == Bullet.HitType.Missed) {
                 TriggerEmote(BossEmoteState.SECOND_MISS_IN_A_ROW);
             }else {
                 TriggerEmote(BossEmoteState.MISS);

@@ -164,7 +164,7 @@ namespace TORDATRA.TelbetorStarterKit
                 {
                     StageStaging._bossScript.DeactivateEmote();
                 }
-                StageStaging._bossScript.SetBoss(boss);
+                StageStaging._bossScript.SetBoss(boss, null);
             }
             if(_itemSelection != null)
             {
