@@ -203,10 +203,51 @@ namespace UnityEngine
             Physics2D.Reset();
             PlayerPrefs.Clear();
             Social.Reset();
+            ReloadScripts();
             Time.time = Time.unscaledTime = Time.deltaTime = Time.unscaledDeltaTime = 0f;
             Time.timeScale = 1f;
             Time.frameCount = 0;
             _fixedTime = 0f;
+        }
+
+        static Dictionary<System.Reflection.FieldInfo, object> _initialStatics;
+
+        /// <summary>
+        /// As Unity's domain reload before a new play: the scripts' static events and object references are emptied,
+        /// their other static values set back to what they were at the first reset.
+        /// </summary>
+        static void ReloadScripts()
+        {
+            bool first = _initialStatics == null;
+            if (first)
+                _initialStatics = new Dictionary<System.Reflection.FieldInfo, object>();
+            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (assembly == typeof(Object).Assembly || !Array.Exists(assembly.GetReferencedAssemblies(), a => a.Name == "UnityEngine"))
+                    continue;
+                var types = new HashSet<Type>();
+                foreach (var type in assembly.GetTypes())
+                    for (var t = type; t != null && !t.ContainsGenericParameters && t.Assembly == assembly; t = t.BaseType)
+                        types.Add(t);
+                foreach (var type in types)
+                {
+                    foreach (var f in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public
+                        | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                    {
+                        if (f.IsLiteral || f.IsInitOnly)
+                            continue;
+                        if (typeof(Delegate).IsAssignableFrom(f.FieldType) || typeof(Object).IsAssignableFrom(f.FieldType))
+                            f.SetValue(null, null);
+                        else if (f.FieldType.IsValueType || f.FieldType == typeof(string))
+                        {
+                            if (first)
+                                _initialStatics[f] = f.GetValue(null);
+                            else if (_initialStatics.TryGetValue(f, out var value))
+                                f.SetValue(null, value);
+                        }
+                    }
+                }
+            }
         }
 
         internal static void ScheduleDestroy(Object obj, float delay) => _destroyQueue.Add((obj, Time.time + delay));

@@ -15,7 +15,10 @@ namespace TORDATRA.TelbetorStarterKit
     {
         Consumable,
         NonConsumable,
-        Subscription
+        Subscription,
+        RewardedVideo,
+        Currency,
+        NoAds
     }
 
     [Serializable]

@@ -16,7 +16,7 @@ namespace TORDATRA.TelbetorStarterKit
 	public enum SkinRarity
 	{
 		Common, Rare, Epic, Secret,
-        Social, Level, Legendary, Premium
+        Social, Level, Legendary, Premium, Mythical
 	}
 
 	/// <summary>
@@ -43,6 +43,8 @@ namespace TORDATRA.TelbetorStarterKit
         None,
         RewardedVideo,
         Interstitial,
-        CrossPromo
+        CrossPromo,
+        ONLY_REWARDED,
+        ONLY_CROSS_PROMO
     }
 }

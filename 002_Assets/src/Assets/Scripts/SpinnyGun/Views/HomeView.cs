@@ -16,6 +16,8 @@ namespace SpinnyGun
         
         protected override void OnInitialize()
         {
+            MainProcess.onModeChanged += MainProcess_onStateChanged;
+            _mode = MainProcess.instance.GetMode<SpinnyGunMode>();
         }
 
         private void MainProcess_onStateChanged(Mode newState, Mode previousState)

@@ -1,0 +1,16 @@
+using UnityEngine;
+using TORDATRA.TelbetorStarterKit;
+
+namespace SpinnyGun
+{
+    /// <summary>
+    /// The menu's footer: its buttons lead to the menu's pages.
+    /// </summary>
+    public class FooterButtonManager : MonoBehaviour
+    {
+        public void OnButtonClicked(int index)
+        {
+            MainProcess.instance.SetMode(GameModeIndex.NONE);
+        }
+    }
+}

@@ -1,0 +1,77 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace TORDATRA.TelbetorStarterKit
+{
+    /// <summary>
+    /// A popup shown by the PopupView over the other views, with the shared title, content and buttons.
+    /// </summary>
+    public class Popup : MonoBehaviour
+    {
+        [SerializeField] protected Text _titleTextUI;
+        [SerializeField] protected Text _contentTextUI;
+        [SerializeField] protected Text _mainBtnText;
+        [SerializeField] protected Button _mainButton;
+        [SerializeField] private Button _closeButton;
+
+        protected PopupView popupView;
+
+        internal void Initialize(PopupView view)
+        {
+            popupView = view;
+            gameObject.SetActive(false);
+            OnInitialize();
+        }
+
+        internal void Show()
+        {
+            gameObject.SetActive(true);
+            _mainButton?.onClick.AddListener(OnMainButtonPressed);
+            _closeButton?.onClick.AddListener(popupView.ClosePopup);
+            OnShow();
+        }
+
+        internal void Hide()
+        {
+            _mainButton?.onClick.RemoveListener(OnMainButtonPressed);
+            _closeButton?.onClick.RemoveListener(popupView.ClosePopup);
+            gameObject.SetActive(false);
+        }
+
+        /// <summary>
+        /// Shows or hides the shared elements: title, content, main button and close button.
+        /// </summary>
+        protected void SetUIElementsActive(bool title, bool content, bool mainButton, bool closeButton)
+        {
+            SetActive(_titleTextUI, title);
+            SetActive(_contentTextUI, content);
+            SetActive(_mainButton, mainButton);
+            SetActive(_closeButton, closeButton);
+        }
+
+        private static void SetActive(Component element, bool active)
+        {
+            if (element != null)
+            {
+                element.gameObject.SetActive(active);
+            }
+        }
+
+        protected virtual void OnInitialize()
+        {
+        }
+
+        protected virtual void OnShow()
+        {
+        }
+
+        public virtual void OnClose()
+        {
+        }
+
+        public virtual void OnMainButtonPressed()
+        {
+            popupView.ClosePopup();
+        }
+    }
+}
