@@ -37,6 +37,8 @@ public static class NotificationManager
 
     public static void CancelAllNotifications()
     {
+        if (_scheduled.Count > 0)
+            Debug.Log($"[Notification] {_scheduled.Count} cancelled");
         _scheduled.Clear();
     }
 }

@@ -16,9 +16,21 @@ namespace UnityEngine.Events
     {
         [SerializeField] Object _target;
         [SerializeField] string _methodName;
+        [SerializeField] bool _hasArgument;
+        [SerializeField] object _argument;
 
         public PersistentCall() { }
         public PersistentCall(Object target, string methodName) { _target = target; _methodName = methodName; }
+
+        /// <summary>A call with a fixed argument (an int, float, string, bool or Object set in the inspector).</summary>
+        public PersistentCall(Object target, string methodName, object argument) : this(target, methodName)
+        {
+            _hasArgument = true;
+            _argument = argument;
+        }
+
+        internal object[] Arguments(MethodInfo m, object[] eventArgs)
+            => m.GetParameters().Length == 0 ? null : _hasArgument ? new[] { _argument } : eventArgs;
 
         public Object target => _target;
         public string methodName => _methodName;
@@ -34,7 +46,12 @@ namespace UnityEngine.Events
                 if (m.Name != _methodName || m.IsGenericMethodDefinition)
                     continue;
                 var ps = m.GetParameters();
-                if (ps.Length == 0)
+                if (_hasArgument)
+                {
+                    if (ps.Length == 1 && (_argument == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(_argument)))
+                        return m;
+                }
+                else if (ps.Length == 0)
                     none = none ?? m;
                 else if (ps.Length == argTypes.Length && argTypes.Length > 0)
                 {
@@ -61,11 +78,15 @@ namespace UnityEngine.Events
         public IReadOnlyList<PersistentCall> persistentCalls => Persistent;
 
         /// <summary>What the editor does when a call is wired in the inspector: the target must have a public method of that name.</summary>
-        public void AddPersistentListener(Object target, string methodName)
+        public void AddPersistentListener(Object target, string methodName) => AddPersistentCall(new PersistentCall(target, methodName));
+
+        public void AddPersistentListener(Object target, string methodName, object argument)
+            => AddPersistentCall(new PersistentCall(target, methodName, argument));
+
+        void AddPersistentCall(PersistentCall call)
         {
-            var call = new PersistentCall(target, methodName);
             if (call.Find(ArgumentTypes) == null)
-                throw new ArgumentException("No public method " + methodName + " usable by this event on " + target);
+                throw new ArgumentException("No public method " + call.methodName + " usable by this event on " + call.target);
             Persistent.Add(call);
         }
 
@@ -90,7 +111,7 @@ namespace UnityEngine.Events
                     continue;
                 try
                 {
-                    m.Invoke(call.target, m.GetParameters().Length == 0 ? null : args);
+                    m.Invoke(call.target, call.Arguments(m, args));
                 }
                 catch (TargetInvocationException e)
                 {

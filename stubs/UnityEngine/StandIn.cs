@@ -41,7 +41,7 @@ namespace UnityEngine
             Messages.Send(so, "OnEnable");
         }
 
-        internal static void ReportException(Exception e)
+        public static void ReportException(Exception e)
         {
             exceptions.Add(e);
             Console.WriteLine("Exception: " + e);
@@ -226,9 +226,16 @@ namespace UnityEngine
                 if (assembly == typeof(Object).Assembly || !Array.Exists(assembly.GetReferencedAssemblies(), a => a.Name == "UnityEngine"))
                     continue;
                 var types = new HashSet<Type>();
-                foreach (var type in assembly.GetTypes())
+                var all = assembly.GetTypes();
+                foreach (var type in all)
+                {
+                    if (type.IsGenericTypeDefinition && type.GetGenericArguments().Length == 1)
+                        foreach (var argument in all)
+                            if (!argument.ContainsGenericParameters)
+                                try { types.Add(type.MakeGenericType(argument)); } catch (ArgumentException) { }
                     for (var t = type; t != null && !t.ContainsGenericParameters && t.Assembly == assembly; t = t.BaseType)
                         types.Add(t);
+                }
                 foreach (var type in types)
                 {
                     foreach (var f in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public
@@ -236,6 +243,11 @@ namespace UnityEngine
                     {
                         if (f.IsLiteral || f.IsInitOnly)
                             continue;
+                        if (!f.FieldType.IsValueType && f.FieldType.IsGenericType && type.IsGenericType && f.FieldType == type)
+                        {
+                            f.SetValue(null, null);
+                            continue;
+                        }
                         if (typeof(Delegate).IsAssignableFrom(f.FieldType) || typeof(Object).IsAssignableFrom(f.FieldType))
                             f.SetValue(null, null);
                         else if (f.FieldType.IsValueType || f.FieldType == typeof(string))

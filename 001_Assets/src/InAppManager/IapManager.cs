@@ -549,6 +549,11 @@ namespace TORDATRA.TelbetorStarterKit.InApp
             }
         }
 
+        public void RestorePurchases()
+        {
+            RestorePurchases(null);
+        }
+
         public bool IsSubscriptionValid(string id)
         {
             if(Application.platform == RuntimePlatform.Android)

@@ -322,7 +322,10 @@ namespace TORDATRA.TelbetorStarterKit
         {
             GameOver,
             NumberOfTimesDisplayed,
-            Days
+            Days,
+            GameTurn = GameOver,
+            HowManyGamesPlayed = NumberOfTimesDisplayed,
+            ForceRate = Days
         }
     }
 }

@@ -28,6 +28,7 @@ public class MissionPage : Page
     protected override void OnInitialize()
     {
         base.OnInitialize();
+        MainProcess.onModeChanged += OnModeChanged;
         _missionItems = new MissionItem[SingletonMB<ProgressionManager>.instance.MissionsPerDay];
         for (int i = 0; i < _missionItems.Length; i++)
         {

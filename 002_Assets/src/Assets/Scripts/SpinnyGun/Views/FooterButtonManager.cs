@@ -8,8 +8,11 @@ namespace SpinnyGun
     /// </summary>
     public class FooterButtonManager : MonoBehaviour
     {
+        [SerializeField] private PageView _pageView;
+
         public void OnButtonClicked(int index)
         {
+            _pageView.OnButtonFooterClicked(index);
             MainProcess.instance.SetMode(GameModeIndex.NONE);
         }
     }

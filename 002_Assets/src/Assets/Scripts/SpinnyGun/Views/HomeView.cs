@@ -39,7 +39,7 @@ namespace SpinnyGun
                 bestScore.transform.parent.gameObject.SetActive(true);
             }
             bestScore.text = string.Format("Best: {0}", StatsManager.instance.bestScore);
-            bestStage.text = string.Format("Stage {0}", (_mode.bestStage + 1));
+            bestStage.text = string.Format("Stage {0}", (_mode.bestStage));
         }
     }
 }

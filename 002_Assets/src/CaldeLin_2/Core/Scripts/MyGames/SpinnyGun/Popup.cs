@@ -26,16 +26,28 @@ namespace TORDATRA.TelbetorStarterKit
         internal void Show()
         {
             gameObject.SetActive(true);
-            _mainButton?.onClick.AddListener(OnMainButtonPressed);
-            _closeButton?.onClick.AddListener(popupView.ClosePopup);
+            Listen(true);
             OnShow();
         }
 
         internal void Hide()
         {
-            _mainButton?.onClick.RemoveListener(OnMainButtonPressed);
-            _closeButton?.onClick.RemoveListener(popupView.ClosePopup);
+            Listen(false);
             gameObject.SetActive(false);
+        }
+
+        /// <summary>
+        /// The shared buttons answer the popup on top only.
+        /// </summary>
+        internal void Listen(bool listen)
+        {
+            _mainButton?.onClick.RemoveListener(MainButtonPressed);
+            _closeButton?.onClick.RemoveListener(popupView.ClosePopup);
+            if (listen)
+            {
+                _mainButton?.onClick.AddListener(MainButtonPressed);
+                _closeButton?.onClick.AddListener(popupView.ClosePopup);
+            }
         }
 
         /// <summary>
@@ -69,9 +81,17 @@ namespace TORDATRA.TelbetorStarterKit
         {
         }
 
+        private void MainButtonPressed()
+        {
+            OnMainButtonPressed();
+            if (popupView.current == this)
+            {
+                popupView.ClosePopup();
+            }
+        }
+
         public virtual void OnMainButtonPressed()
         {
-            popupView.ClosePopup();
         }
     }
 }

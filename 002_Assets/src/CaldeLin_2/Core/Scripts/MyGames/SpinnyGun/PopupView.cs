@@ -5,7 +5,7 @@ using UnityEngine;
 namespace TORDATRA.TelbetorStarterKit
 {
     /// <summary>
-    /// The view that shows the popups, one at a time: the others wait in a queue.
+    /// The view that shows the popups: a popup shown over another covers it until it closes; queued ones wait their turn.
     /// </summary>
     public class PopupView : View
     {
@@ -18,7 +18,10 @@ namespace TORDATRA.TelbetorStarterKit
 
         private Popup[] _popups;
         private Popup _current;
+
+        internal Popup current => _current;
         private readonly Queue<Popup> _queue = new Queue<Popup>();
+        private readonly Stack<Popup> _covered = new Stack<Popup>();
 
         protected override void OnInitialize()
         {
@@ -83,7 +86,12 @@ namespace TORDATRA.TelbetorStarterKit
                 return;
             }
 
-            if (_queue.Count > 0)
+            if (_covered.Count > 0)
+            {
+                _current = _covered.Pop();
+                _current.Listen(true);
+            }
+            else if (_queue.Count > 0)
             {
                 Show(_queue.Dequeue());
             }
@@ -95,12 +103,10 @@ namespace TORDATRA.TelbetorStarterKit
 
         private void Show(Popup popup)
         {
-            if (_current != null)
+            if (_current != null && _current != popup)
             {
-                Popup replaced = _current;
-                _current = null;
-                replaced.Hide();
-                replaced.OnClose();
+                _current.Listen(false);
+                _covered.Push(_current);
             }
 
             if (!isOpen)

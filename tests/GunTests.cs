@@ -1,0 +1,39 @@
+using System.Linq;
+using TORDATRA.TelbetorStarterKit;
+using UnityEngine;
+using Xunit;
+
+namespace SpinnyGun.Tests
+{
+    public class GunTests
+    {
+        [Fact]
+        public void EachGunFiresAsItsClassSays()
+        {
+            string[] pools = { "Default", "Secret", "Premium" };
+            int count;
+            using (new Player())
+                count = pools.Sum(pool => SkinManager.instance.GetSkins(pool).Count);
+            for (int i = 0; i < count; i++)
+            {
+                using var player = new Player();
+                var skin = pools.SelectMany(pool => SkinManager.instance.GetSkins(pool)).ElementAt(i);
+                SkinManager.instance.UnlockSkin(skin, true);
+                SkinManager.instance.SetSelectedSkin(skin);
+                player.Play();
+                var gun = player.gun.equippedGun;
+                Assert.Same(((SGSkinData)skin).gunData.GetType(), gun.GetType());
+                int fired = 0, ammo = player.gun.ammo;
+                Gun.onFire += () => fired++;
+                if (gun.rpm > 0)
+                    player.Do("hold", "wait 0.5", "release");
+                else
+                    player.Do("tap");
+                Assert.True(gun.rpm > 0 ? fired > 1 : fired == 1, $"{skin.id} fired {fired} times");
+                Assert.Equal(gun.capacity == 0 ? ammo : ammo - fired, player.gun.ammo);
+                Assert.True(Object.FindObjectsOfType<Bullet>().Length >= System.Math.Max(1, gun.pellets), skin.id);
+                Assert.Empty(StandIn.exceptions);
+            }
+        }
+    }
+}

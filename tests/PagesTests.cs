@@ -1,0 +1,105 @@
+using System.Linq;
+using TORDATRA.TelbetorStarterKit;
+using UnityEngine;
+using Xunit;
+
+namespace SpinnyGun.Tests
+{
+    public class PagesTests
+    {
+        static void PlayARunAndGoHome(Player player)
+        {
+            player.Play();
+            player.Hit();
+            player.EmptyTheGun();
+            player.Do("wait 6", "click SGGameOverView.OnBackButton");
+        }
+
+        [Fact]
+        public void TheHomePageOpensAtStartAndItsGunFiresOnATap()
+        {
+            using var player = new Player();
+            Assert.Contains("[PageView]", player.Do("show"));
+            player.Do("tap");
+            Assert.NotEmpty(Object.FindObjectsOfType<Bullet>());
+        }
+
+        [Fact]
+        public void TheFooterMovesBetweenThePages()
+        {
+            using var player = new Player();
+            Assert.Contains("Daily missions", player.Do("press FooterMissions", "show"));
+            Assert.Contains("BossesBeaten", player.Do("press FooterBosses", "show"));
+            Assert.DoesNotContain("Daily missions", player.Do("show"));
+        }
+
+        [Fact]
+        public void MissionsProgressFromPlayAndAreClaimedSkippedAndRenewed()
+        {
+            using var player = new Player();
+            PlayARunAndGoHome(player);
+            var missions = player.Do("press FooterMissions", "show");
+            Assert.Contains("Play 3 games", missions);
+            Assert.Contains("Progress: 1/3", missions);
+            int coins = StatsManager.instance.currency, xp = PlayerPrefs.GetInt("Level_XP_");
+            player.Do("press SkipButton", "wait 1", "press ClaimButton", "wait 2");
+            Assert.True(StatsManager.instance.currency > coins);
+            Assert.True(PlayerPrefs.GetInt("Level_XP_") > xp);
+            player.Do("press SkipButton", "wait 1", "press ClaimButton", "wait 2", "press SkipButton", "wait 1", "press ClaimButton", "wait 2");
+            coins = StatsManager.instance.currency;
+            Assert.Contains("Claimed", player.Do("press ClaimButton", "wait 2", "press MainButton", "show"));
+            Assert.True(StatsManager.instance.currency > coins);
+            var renewed = player.Do("press NewMissionsButton", "wait 1", "show");
+            Assert.Contains("[Ads] rewarded video watched", renewed);
+            Assert.DoesNotContain("Play 3 games", renewed);
+        }
+
+        [Fact]
+        public void AchievementsProgressFromPlayShowTheirToastAndClaimAllPays()
+        {
+            using var player = new Player();
+            player.Play();
+            string shown = "";
+            while (player.mode.streakCount < 5)
+            {
+                player.Hit();
+                shown += player.Do("show");
+            }
+            Assert.Contains("Trophy complete!", shown);
+            player.EmptyTheGun();
+            player.Do("wait 6", "click SGGameOverView.OnBackButton");
+            Assert.Contains("Shoot 50 bullets", player.Do("press FooterTrophies", "show"));
+            int coins = StatsManager.instance.currency;
+            player.Do("press ClaimAllButton", "wait 1");
+            Assert.True(StatsManager.instance.currency > coins);
+        }
+
+        [Fact]
+        public void XpFromClaimsLevelsUpAndTheRecapListsTheGunsToCome()
+        {
+            using var player = new Player();
+            int level = ProgressionManager.instance.GetLevel();
+            player.Do("press FooterMissions");
+            for (int i = 0; i < 3; i++)
+                player.Do("press SkipButton", "wait 1", "press ClaimButton", "wait 2");
+            var show = player.Do("press ClaimButton", "wait 2", "show");
+            Assert.True(ProgressionManager.instance.GetLevel() > level);
+            Assert.Contains("(SGLevelPopup)", show);
+            Assert.Contains("Level up!", show);
+            Assert.Contains("(SGLevelRecapPopup)", player.Do("press MainButton", "press MainButton", "press XpButton", "show"));
+        }
+
+        [Fact]
+        public void TheBossPageShowsTheBeatenBossAndTheScoreReachesTheLeaderboard()
+        {
+            using var player = new Player();
+            player.Play();
+            player.ReachStage(5);
+            player.ClearStage();
+            player.EmptyTheGun();
+            var output = player.Do("wait 8", "click SGGameOverView.OnBackButton", "press FooterBosses", "show");
+            Assert.Contains("ReportScore:", player.output);
+            Assert.Contains("BossesBeaten: 1/", output);
+        }
+    }
+}

@@ -1,0 +1,116 @@
+using System.IO;
+using TORDATRA.TelbetorStarterKit;
+using UnityEngine;
+using Xunit;
+
+namespace SpinnyGun.Tests
+{
+    public class RewardsTests
+    {
+        [Fact]
+        public void TheBossWheelAfterTheFourthBossPaysMultipliedCoinsAndAVideoGivesTheBonusSpin()
+        {
+            var prefs = Kit.NewPrefsFile();
+            File.WriteAllText(prefs, "{\"ints\":{\"fortuneWheelBossCount\":3}}");
+            using var player = new Player(prefs);
+            player.Play();
+            player.ReachStage(5);
+            player.ClearStage();
+            player.Do("wait 7");
+            Assert.Contains("[SGFortuneWheelView]", player.Do("show"));
+            int coins = StatsManager.instance.currency;
+            player.Do("press WheelSpinButton", "wait 10");
+            Assert.Contains("[Ads] rewarded video watched", player.Do("press WheelVideoButton", "wait 10"));
+            player.Do("press WheelClaimButton", "wait 2");
+            Assert.True(StatsManager.instance.currency > coins);
+        }
+
+        [Fact]
+        public void TheLuckyWheelSpinsFreeThenWithAVideoShrinksAndWaitsForItsTimer()
+        {
+            var prefs = Kit.NewPrefsFile();
+            using (var player = new Player(prefs))
+            {
+                int coins = StatsManager.instance.currency, xp = PlayerPrefs.GetInt("Level_XP_");
+                player.Do("press LuckyWheelButton", "press LuckySpinButton", "wait 14");
+                Assert.True(StatsManager.instance.currency > coins || PlayerPrefs.GetInt("Level_XP_") > xp);
+                Assert.Contains("[Ads] rewarded video watched", player.Do("press LuckySpinButton", "wait 14"));
+                player.Do("quit");
+            }
+            using (var player = new Player(prefs))
+                Assert.Matches(@"LuckyWheelText: 0\d:\d\d:\d\d", player.Do("show"));
+        }
+
+        [Fact]
+        public void TheDailyGiftGivesTheSecretGunFirstAndCoinsTheNextDay()
+        {
+            var prefs = Kit.NewPrefsFile();
+            using (var player = new Player(prefs))
+            {
+                var calendar = player.Do("press DailyGiftButton", "show");
+                Assert.Contains("Day 1", calendar);
+                Assert.Contains("Day 7", calendar);
+                player.Do("press MainButton", "wait 1", "quit");
+                Assert.Equal(1, PlayerPrefs.GetInt("SKIN_nerfgun"));
+            }
+            var json = File.ReadAllText(prefs);
+            var next = System.Text.RegularExpressions.Regex.Match(json, "\"dailyGiftNextReward\":\\s*\"(\\d+)\"").Groups[1].Value;
+            File.WriteAllText(prefs, json.Replace(next, (long.Parse(next) - System.TimeSpan.TicksPerDay).ToString()));
+            using (var player = new Player(prefs))
+            {
+                int coins = StatsManager.instance.currency;
+                player.Do("press MainButton", "wait 1");
+                Assert.Equal(coins + 75, StatsManager.instance.currency);
+            }
+        }
+
+        [Fact]
+        public void TheCoinsVideoPays()
+        {
+            using var player = new Player();
+            player.Play();
+            player.EmptyTheGun();
+            player.Do("wait 6");
+            int coins = StatsManager.instance.currency;
+            player.Do("press GetCoins", "wait 2");
+            Assert.Equal(coins + AdsManager.instance.rewardedVideoCurrency, StatsManager.instance.currency);
+        }
+
+        [Fact]
+        public void SharingTheScorePrintsItAndPaysTheFirstShareBonusOnce()
+        {
+            var prefs = Kit.NewPrefsFile();
+            for (int start = 0; start < 2; start++)
+                using (var player = new Player(prefs))
+                    player.Do("quit");
+            using (var player = new Player(prefs))
+            {
+                int coins = StatsManager.instance.currency;
+                Assert.Contains("[Share]", player.Do("press ScoreShareButton", "wait 4"));
+                Assert.Equal(coins + 100, StatsManager.instance.currency);
+                player.Do("press ScoreShareButton", "wait 4");
+                Assert.Equal(coins + 100, StatsManager.instance.currency);
+            }
+        }
+
+        [Fact]
+        public void LeavingTheAppSchedulesNotificationsAndComingBackCancelsThem()
+        {
+            using var player = new Player();
+            player.Do("pause");
+            Assert.NotEmpty(NotificationManager.Scheduled);
+            player.Do("resume");
+            Assert.Empty(NotificationManager.Scheduled);
+        }
+
+        [Fact]
+        public void TheSettingsLinkAndADebugOptionRun()
+        {
+            using var player = new Player();
+            Assert.Contains("OpenURL: ", player.Do("press SettingsButton", "click PrivateTermsButton.OpenLink"));
+            int coins = StatsManager.instance.currency;
+            player.Do("click SROptions.UnlimitedCurrency");
+            Assert.True(StatsManager.instance.currency > coins);
+        }
+    }
+}
