@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using TORDATRA.TelbetorStarterKit;
 using UnityEngine;
@@ -100,6 +101,25 @@ namespace SpinnyGun.Tests
             var output = player.Do("wait 8", "click SGGameOverView.OnBackButton", "press FooterBosses", "show");
             Assert.Contains("ReportScore:", player.output);
             Assert.Contains("BossesBeaten: 1/", output);
+        }
+    
+        [Fact]
+        public void TheBossGunIsClaimedOnceEnoughBossesAreBeaten()
+        {
+            var prefs = Kit.NewPrefsFile();
+            File.WriteAllText(prefs, "{\"ints\":{\"BOSS_FOUGHT_CoolDuck\":1}}");
+            using (var player = new Player(prefs))
+            {
+                Assert.Contains("BossesBeaten: 1/2", player.Do("press FooterBosses", "show"));
+                Assert.Contains("No button for SGBossPage.OnClickClaim", player.Do("click SGBossPage.OnClickClaim"));
+            }
+            File.WriteAllText(prefs, "{\"ints\":{\"BOSS_FOUGHT_CoolDuck\":1,\"BOSS_FOUGHT_MingyCat\":1}}");
+            using (var player = new Player(prefs))
+            {
+                Assert.Contains("BossesBeaten: 2/2", player.Do("press FooterBosses", "show"));
+                player.Do("click SGBossPage.OnClickClaim", "wait 1");
+                Assert.True(SkinManager.IsSkinUnlockedInSave(SkinManager.instance.GetSkin<SGSkinData>("grappler")));
+            }
         }
     }
 }

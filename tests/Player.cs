@@ -57,7 +57,7 @@ namespace SpinnyGun.Tests
                 }
                 StandIn.Step();
             }
-            Assert.Fail("The gun never aimed at " + what);
+            Assert.Fail($"The gun never aimed at {what} (stage {mode.currentStage}, ammo {gun.ammo}, playing {mode.isPlaying})");
         }
 
         public void Hit(bool ally = false) => TapWhen(t => t != null && !t._isDestroyed && t.isAlly == ally, ally ? "an ally" : "a target");

@@ -41,8 +41,7 @@ namespace SpinnyGun.Tests
                 Assert.Matches(@"LuckyWheelText: 0\d:\d\d:\d\d", player.Do("show"));
         }
 
-        [Fact]
-        public void TheDailyGiftGivesTheSecretGunFirstAndCoinsTheNextDay()
+        static string FirstGiftClaimed()
         {
             var prefs = Kit.NewPrefsFile();
             using (var player = new Player(prefs))
@@ -53,15 +52,37 @@ namespace SpinnyGun.Tests
                 player.Do("press MainButton", "wait 1", "quit");
                 Assert.Equal(1, PlayerPrefs.GetInt("SKIN_nerfgun"));
             }
+            return prefs;
+        }
+
+        static void MoveTheLastClaimBack(string prefs, int days)
+        {
             var json = File.ReadAllText(prefs);
             var next = System.Text.RegularExpressions.Regex.Match(json, "\"dailyGiftNextReward\":\\s*\"(\\d+)\"").Groups[1].Value;
-            File.WriteAllText(prefs, json.Replace(next, (long.Parse(next) - System.TimeSpan.TicksPerDay).ToString()));
-            using (var player = new Player(prefs))
-            {
-                int coins = StatsManager.instance.currency;
-                player.Do("press MainButton", "wait 1");
-                Assert.Equal(coins + 75, StatsManager.instance.currency);
-            }
+            File.WriteAllText(prefs, json.Replace(next, (long.Parse(next) - days * System.TimeSpan.TicksPerDay).ToString()));
+        }
+
+        [Fact]
+        public void TheDailyGiftGivesTheSecretGunFirstAndCoinsTheNextDay()
+        {
+            var prefs = FirstGiftClaimed();
+            MoveTheLastClaimBack(prefs, 1);
+            using var player = new Player(prefs);
+            int coins = StatsManager.instance.currency;
+            player.Do("press MainButton", "wait 1");
+            Assert.Equal(coins + 75, StatsManager.instance.currency);
+        }
+
+        [Fact]
+        public void AMissedDayStartsTheCalendarAgain()
+        {
+            var prefs = FirstGiftClaimed();
+            MoveTheLastClaimBack(prefs, 2);
+            using var player = new Player(prefs);
+            int coins = StatsManager.instance.currency;
+            player.Do("press MainButton", "wait 1");
+            Assert.Equal(coins + 50, StatsManager.instance.currency);
+            Assert.Equal(0, PlayerPrefs.GetInt("dailyGiftStep"));
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System.IO;
 using TORDATRA.TelbetorStarterKit;
 using UnityEngine;
 using Xunit;
@@ -85,6 +86,40 @@ namespace SpinnyGun.Tests
                 player.Hit();
             }
             Assert.True(player.mode.isInFeverMode);
+            player.Miss();
+            Assert.False(player.mode.isInFeverMode);
+            Assert.Equal(0, player.mode.streakCount);
+        }
+
+        [Fact]
+        public void StagesStepUpThroughThePoolsByTheirMinimumStage()
+        {
+            using var player = new Player();
+            player.Play();
+            for (int stage = 1; stage <= 6; stage++)
+            {
+                if (stage != 5)
+                {
+                    var targets = player.mode.spawnedTargets.FindAll(t => !t._isDestroyed);
+                    if (stage < 3)
+                        Assert.DoesNotContain(targets, t => t.isAlly);
+                    if (stage >= 6)
+                        Assert.True(targets.Count >= 4, $"stage {stage} has {targets.Count} targets");
+                }
+                if (stage < 6)
+                    player.ReachStage(stage + 1);
+            }
+        }
+
+        [Fact]
+        public void ASecretBossIsMetOnceItsUnlockConditionIsMet()
+        {
+            var prefs = Kit.NewPrefsFile();
+            File.WriteAllText(prefs, "{\"ints\":{\"Level_XP_\":100}}");
+            using var player = new Player(prefs, seed: 2);
+            player.Play();
+            player.ReachStage(5);
+            Assert.Contains(player.mode.GetSecretBossPools(), boss => boss.id == player.mode.GetCurrentBossId());
         }
 
         [Fact]
