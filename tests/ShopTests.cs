@@ -39,6 +39,8 @@ namespace SpinnyGun.Tests
             var tried = player.Do("press FooterGuns", "press minigun", "wait 0.5", "show");
             Assert.Contains("(SGPremiumSkinTestPopup)", tried);
             Assert.Contains("0/3", tried);
+            player.Do("tap");
+            Assert.Contains(Object.FindObjectsOfType<Bullet>(), b => b.name.StartsWith("Bullet"));
             Assert.Contains("The purchase could not be completed.", player.Do("press BuyGunButton", "show"));
             player.Do("press MainButton");
             var skin = SkinManager.instance.GetSkin<SGSkinData>("minigun");
