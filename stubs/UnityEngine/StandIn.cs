@@ -210,56 +210,48 @@ namespace UnityEngine
             _fixedTime = 0f;
         }
 
-        static Dictionary<System.Reflection.FieldInfo, object> _initialStatics;
+        static readonly HashSet<System.Reflection.Assembly> _scannedAssemblies = new HashSet<System.Reflection.Assembly>();
+        static readonly Dictionary<System.Reflection.FieldInfo, object> _initialStatics = new Dictionary<System.Reflection.FieldInfo, object>();
 
         /// <summary>
-        /// As Unity's domain reload before a new play: the scripts' static events and object references are emptied,
-        /// their other static values set back to what they were at the first reset.
+        /// As Unity's domain reload before a new play: the scripts' static events, object references and singletons are
+        /// emptied, their other static values set back to what they were when their assembly was first seen here.
         /// </summary>
         static void ReloadScripts()
         {
-            bool first = _initialStatics == null;
-            if (first)
-                _initialStatics = new Dictionary<System.Reflection.FieldInfo, object>();
             foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+                if (_scannedAssemblies.Add(assembly) && assembly != typeof(Object).Assembly
+                    && Array.Exists(assembly.GetReferencedAssemblies(), a => a.Name == "UnityEngine"))
+                    FindStatics(assembly);
+            foreach (var entry in _initialStatics)
+                entry.Key.SetValue(null, entry.Value);
+        }
+
+        /// <summary>The static fields a reload resets, with the value each gets: null, or its value now.</summary>
+        static void FindStatics(System.Reflection.Assembly assembly)
+        {
+            var types = new HashSet<Type>();
+            var all = assembly.GetTypes();
+            foreach (var type in all)
             {
-                if (assembly == typeof(Object).Assembly || !Array.Exists(assembly.GetReferencedAssemblies(), a => a.Name == "UnityEngine"))
-                    continue;
-                var types = new HashSet<Type>();
-                var all = assembly.GetTypes();
-                foreach (var type in all)
-                {
-                    if (type.IsGenericTypeDefinition && type.GetGenericArguments().Length == 1)
-                        foreach (var argument in all)
-                            if (!argument.ContainsGenericParameters)
-                                try { types.Add(type.MakeGenericType(argument)); } catch (ArgumentException) { }
-                    for (var t = type; t != null && !t.ContainsGenericParameters && t.Assembly == assembly; t = t.BaseType)
-                        types.Add(t);
-                }
-                foreach (var type in types)
-                {
-                    foreach (var f in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public
-                        | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
-                    {
-                        if (f.IsLiteral || f.IsInitOnly)
-                            continue;
-                        if (!f.FieldType.IsValueType && f.FieldType.IsGenericType && type.IsGenericType && f.FieldType == type)
-                        {
-                            f.SetValue(null, null);
-                            continue;
-                        }
-                        if (typeof(Delegate).IsAssignableFrom(f.FieldType) || typeof(Object).IsAssignableFrom(f.FieldType))
-                            f.SetValue(null, null);
-                        else if (f.FieldType.IsValueType || f.FieldType == typeof(string))
-                        {
-                            if (first)
-                                _initialStatics[f] = f.GetValue(null);
-                            else if (_initialStatics.TryGetValue(f, out var value))
-                                f.SetValue(null, value);
-                        }
-                    }
-                }
+                if (type.IsGenericTypeDefinition && type.GetGenericArguments().Length == 1)
+                    foreach (var argument in all)
+                        if (!argument.ContainsGenericParameters)
+                            try { types.Add(type.MakeGenericType(argument)); } catch (ArgumentException) { }
+                for (var t = type; t != null && !t.ContainsGenericParameters && t.Assembly == assembly; t = t.BaseType)
+                    types.Add(t);
             }
+            foreach (var type in types)
+                foreach (var f in type.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public
+                    | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsLiteral || f.IsInitOnly)
+                        continue;
+                    if (f.FieldType == type || typeof(Delegate).IsAssignableFrom(f.FieldType) || typeof(Object).IsAssignableFrom(f.FieldType))
+                        _initialStatics[f] = null;
+                    else if (f.FieldType.IsValueType || f.FieldType == typeof(string))
+                        _initialStatics[f] = f.GetValue(null);
+                }
         }
 
         internal static void ScheduleDestroy(Object obj, float delay) => _destroyQueue.Add((obj, Time.time + delay));
