@@ -1,7 +1,6 @@
 using System.Linq;
 using TORDATRA.TelbetorStarterKit;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace SpinnyGun.Play
@@ -64,13 +63,7 @@ namespace SpinnyGun.Play
             homePage.id = HomePageId;
             var t = homePage.transform;
             // The gun fires while a finger is down on the screen's middle.
-            var touch = Ui<EventTrigger>("GunTouchArea", t, typeof(Image));
-            var down = new EventTrigger.Entry { eventID = EventTriggerType.PointerDown };
-            down.callback.AddPersistentListener(homePage, "OnPointerDownGun");
-            var up = new EventTrigger.Entry { eventID = EventTriggerType.PointerUp };
-            up.callback.AddPersistentListener(homePage, "OnPointerUpGun");
-            touch.triggers.Add(down);
-            touch.triggers.Add(up);
+            SceneKit.TouchArea("GunTouchArea", t, homePage, "OnPointerDownGun", "OnPointerUpGun");
             SceneKit.Ui("HomeButtons", t);
             homePage.Set("_premiumBtn", SceneKit.Button("HomePremiumButton", t, homePage, "OnPremiumButtonClicked").gameObject);
         }

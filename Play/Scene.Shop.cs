@@ -2,7 +2,6 @@ using System.Linq;
 using TORDATRA.TelbetorStarterKit;
 using TORDATRA.TelbetorStarterKit.InApp;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
@@ -244,13 +243,7 @@ namespace SpinnyGun.Play
                 .Set("_skinShareBtn", share);
 
             // The gun fires while a finger is down on it.
-            var touch = Ui<EventTrigger>("InventoryGunTouchArea", t, typeof(Image));
-            var down = new EventTrigger.Entry { eventID = EventTriggerType.PointerDown };
-            down.callback.AddPersistentListener(page, "OnPointerDownGun");
-            var up = new EventTrigger.Entry { eventID = EventTriggerType.PointerUp };
-            up.callback.AddPersistentListener(page, "OnPointerUpGun");
-            touch.triggers.Add(down);
-            touch.triggers.Add(up);
+            SceneKit.TouchArea("InventoryGunTouchArea", t, page, "OnPointerDownGun", "OnPointerUpGun");
 
             var gacha = SceneKit.Button("GachaButton", t).gameObject.AddComponent<SGGachaButton>();
             gacha.Set("_canvasGroup", gacha.gameObject.AddComponent<CanvasGroup>())

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
@@ -55,6 +56,19 @@ namespace SpinnyGun.Play
             var button = Ui<Button>(name, parent);
             button.onClick.AddPersistentListener(target, method, argument);
             return button;
+        }
+
+        /// <summary>A touch area wired, as in the editor, to target's pointer down and pointer up methods.</summary>
+        public static EventTrigger TouchArea(string name, Transform parent, Object target, string downMethod, string upMethod)
+        {
+            var touch = Obj(name, parent, typeof(RectTransform), typeof(EventTrigger), typeof(Image)).GetComponent<EventTrigger>();
+            var down = new EventTrigger.Entry { eventID = EventTriggerType.PointerDown };
+            down.callback.AddPersistentListener(target, downMethod);
+            var up = new EventTrigger.Entry { eventID = EventTriggerType.PointerUp };
+            up.callback.AddPersistentListener(target, upMethod);
+            touch.triggers.Add(down);
+            touch.triggers.Add(up);
+            return touch;
         }
 
         /// <summary>A prefab: kept under an inactive holder, so it is never awake itself, and its clones are active.</summary>
