@@ -106,19 +106,11 @@ namespace SpinnyGun.Play
                 Fill(asset, null, 0);
         }
 
-        static IEnumerable<FieldInfo> SerializedFields(Type type)
-        {
-            for (var t = type; t != null && t.Assembly != typeof(Object).Assembly && t != typeof(object); t = t.BaseType)
-                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField))))
-                        yield return f;
-        }
-
         static void Fill(object owner, Transform parent, int depth)
         {
             if (depth > 5)
                 return;
-            foreach (var f in SerializedFields(owner.GetType()))
+            foreach (var f in StandIn.SerializedFields(owner.GetType()))
             {
                 var value = f.GetValue(owner);
                 if (value is Object o ? o != null : value != null)

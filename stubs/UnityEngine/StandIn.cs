@@ -158,6 +158,9 @@ namespace UnityEngine
         /// <summary>The file PlayerPrefs are read from and saved to.</summary>
         public static void UsePrefsFile(string path) => PlayerPrefs.UseFile(path);
 
+        /// <summary>The fields Unity's serializer keeps for the type (public or [SerializeField], of a serializable type).</summary>
+        public static IReadOnlyList<System.Reflection.FieldInfo> SerializedFields(Type type) => FieldRules.SerializedFields(type);
+
         /// <summary>Sets a serialized field, as the scene file would: the host's way to fill in what the editor sets.</summary>
         public static T Set<T>(this T target, string field, object value)
         {
