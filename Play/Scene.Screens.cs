@@ -30,8 +30,7 @@ namespace SpinnyGun.Play
             BuildPopups(canvas);
         }
 
-        static T Ui<T>(string name, Transform parent, params Type[] more) where T : Component
-            => SceneKit.Obj(name, parent, new[] { typeof(RectTransform), typeof(T) }.Concat(more).ToArray()).GetComponent<T>();
+        static T Ui<T>(string name, Transform parent, params Type[] more) where T : Component => SceneKit.Ui<T>(name, parent, more);
 
         static void BuildHome(Transform canvas)
         {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
@@ -32,7 +33,9 @@ namespace SpinnyGun.Play
 
         public static RectTransform Ui(string name, Transform parent) => (RectTransform)Obj(name, parent, typeof(RectTransform)).transform;
 
-        public static T Ui<T>(string name, Transform parent) where T : Component => Obj(name, parent, typeof(RectTransform), typeof(T)).GetComponent<T>();
+        /// <summary>A UI object with T and, after it, the other components given.</summary>
+        public static T Ui<T>(string name, Transform parent, params Type[] more) where T : Component
+            => Obj(name, parent, new[] { typeof(RectTransform), typeof(T) }.Concat(more).ToArray()).GetComponent<T>();
 
         public static Text Label(string name, Transform parent, string text = "")
         {
@@ -61,7 +64,7 @@ namespace SpinnyGun.Play
         /// <summary>A touch area wired, as in the editor, to target's pointer down and pointer up methods.</summary>
         public static EventTrigger TouchArea(string name, Transform parent, Object target, string downMethod, string upMethod)
         {
-            var touch = Obj(name, parent, typeof(RectTransform), typeof(EventTrigger), typeof(Image)).GetComponent<EventTrigger>();
+            var touch = Ui<EventTrigger>(name, parent, typeof(Image));
             var down = new EventTrigger.Entry { eventID = EventTriggerType.PointerDown };
             down.callback.AddPersistentListener(target, downMethod);
             var up = new EventTrigger.Entry { eventID = EventTriggerType.PointerUp };
