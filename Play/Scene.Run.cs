@@ -29,14 +29,10 @@ namespace SpinnyGun.Play
         const float TrackSize = 5f;
         const int PlayerLayer = 8, TargetLayer = 9, TrackLayer = 10;
 
-        static Sprite Art() => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
-
-        static AudioClip Clip(string name) => AudioClip.Create(name, 44100, 1, 44100, false);
-
         static SpriteRenderer SpriteChild(string name, Transform parent)
         {
             var renderer = SceneKit.Add<SpriteRenderer>(name, parent);
-            renderer.sprite = Art();
+            renderer.sprite = SceneKit.Art();
             return renderer;
         }
 
@@ -115,7 +111,7 @@ namespace SpinnyGun.Play
             managers.GetComponent<SoundManager>()
                 .Set("_sfxSource", new[] { SceneKit.Add<AudioSource>("Sfx", root), SceneKit.Add<AudioSource>("Sfx2", root) }.ToList())
                 .Set("_musicSource", SceneKit.Add<AudioSource>("Music", root))
-                .Set("_sfxs", new[] { "button", "unlock", "tick_gacha", "BossVictorySound" }.Select(Clip).ToArray());
+                .Set("_sfxs", new[] { "button", "unlock", "tick_gacha", "BossVictorySound" }.Select(SceneKit.Clip).ToArray());
 
             var csv = Path.Combine(AppContext.BaseDirectory, "Localization.csv");
             managers.GetComponent<LocalizationManager>()
@@ -145,7 +141,7 @@ namespace SpinnyGun.Play
                 .Set("_autoReportLeaderboardName", "Score");
 
             managers.GetComponent<LevelBadgeManager>().Set("_levelBadges", new[] { 0, 5, 10 }
-                .Select(level => new LevelBadgeManager.LevelBadge { levelToUnlock = level, badge = Art(), color = Color.white }).ToArray());
+                .Select(level => new LevelBadgeManager.LevelBadge { levelToUnlock = level, badge = SceneKit.Art(), color = Color.white }).ToArray());
         }
 
         static SGSkinData Skin(string id) => gunSkins.First(skin => skin.id == id);
@@ -162,7 +158,7 @@ namespace SpinnyGun.Play
             var nerfBullet = BulletPrefab<NerfBullet>("NerfBullet", impact);
             var onomatopoeia = SceneKit.Prefab("Onomatopoeia", typeof(SpriteRenderer), typeof(OnomatopoeiaItem));
             nerfBullet.Set("_trailRenderers", new[] { SceneKit.Add<TrailRenderer>("Trail", nerfBullet.transform) })
-                .Set("_hitSpawningSprites", new[] { Art(), Art() })
+                .Set("_hitSpawningSprites", new[] { SceneKit.Art(), SceneKit.Art() })
                 .Set("_onomatopeiaItem", onomatopoeia.GetComponent<SpriteRenderer>());
             var muzzleFlash = Particles("MuzzleFlash", 0.3f);
             var flame = SceneKit.Prefab("Flame", typeof(ParticleSystem));
@@ -177,7 +173,7 @@ namespace SpinnyGun.Play
                 muzzle.transform.localPosition = new Vector3(0.5f, 0f, 0f);
                 data.Set("_muzzle", muzzle.transform).Set("_bullet", shot).Set("_capacity", capacity).Set("_rpm", rpm)
                     .Set("_fireForce", fireForce).Set("_pellets", pellets).Set("_spreadAngle", spread).Set("_angularDrag", 2f)
-                    .Set("_muzzleParticles", muzzleFlash).Set("_fireSound", Clip(id + "_fire")).Set("_reloadSound", Clip(id + "_reload"))
+                    .Set("_muzzleParticles", muzzleFlash).Set("_fireSound", SceneKit.Clip(id + "_fire")).Set("_reloadSound", SceneKit.Clip(id + "_reload"))
                     .Set("_useBullets", rpm <= 0);
                 if (typeof(T).GetField("_completeGunSprite", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) != null)
                     data.Set("_completeGunSprite", sprite.sprite);
@@ -208,7 +204,7 @@ namespace SpinnyGun.Play
                         .Set("_taptics", new[] { new GunHaptic { feedbackMode = Haptic.FeedbackMode.HEAVY, delay = 0.1f } })),
                 Make<TromblonGunData>("tromblon", LocalizationKey.SGGuns_PirateGun, SkinRarity.Epic, "Default", bullet, 3, pellets: 4, spread: 25f, fireForce: 15f),
                 Make<BowGunData>("bow", LocalizationKey.SGGuns_Bow, SkinRarity.Secret, "Secret", bullet, 4,
-                    extra: g => g.Set("_bowArrow", SpriteChild("Arrow", g.transform)).Set("_normalArrowSprite", Art()).Set("_feverModeArrowSprite", Art())),
+                    extra: g => g.Set("_bowArrow", SpriteChild("Arrow", g.transform)).Set("_normalArrowSprite", SceneKit.Art()).Set("_feverModeArrowSprite", SceneKit.Art())),
                 Make<GrapplerGunData>("grappler", LocalizationKey.SGGuns_Grappler, SkinRarity.Secret, "Secret", bullet, 5,
                     extra: g => g.Set("_ammoSpriteRenderer", SpriteChild("Hook", g.transform))
                         .Set("_shootingParticleSystems", new[] { SceneKit.Add<ParticleSystem>("Rope", g.transform) })),
@@ -222,8 +218,8 @@ namespace SpinnyGun.Play
                         return barrel.transform;
                     }).ToArray())),
                 Make<GunData>("flamethrower", LocalizationKey.SGGuns_Flamethrower, SkinRarity.Premium, "Premium", bullet, 0, rpm: 600, fireForce: 1f,
-                    extra: g => g.Set("_fireSound", null).Set("_fireSoundStart", Clip("flame_start")).Set("_fireSoundLoop", Clip("flame_loop"))
-                        .Set("_fireSoundEnd", Clip("flame_end")).Set("_oneShotFX", false).Set("_muzzleParticles", flame)),
+                    extra: g => g.Set("_fireSound", null).Set("_fireSoundStart", SceneKit.Clip("flame_start")).Set("_fireSoundLoop", SceneKit.Clip("flame_loop"))
+                        .Set("_fireSoundEnd", SceneKit.Clip("flame_end")).Set("_oneShotFX", false).Set("_muzzleParticles", flame)),
             };
         }
 
@@ -234,7 +230,7 @@ namespace SpinnyGun.Play
             var body = go.GetComponent<Rigidbody2D>();
             body.gravityScale = 0f;
             go.GetComponent<BoxCollider2D>().size = new Vector2(0.1f, 0.3f);
-            return go.GetComponent<T>().Set("_rigidBody", body).Set("_impactEffect", impact).Set("_impactSound", Clip(name + "_impact"));
+            return go.GetComponent<T>().Set("_rigidBody", body).Set("_impactEffect", impact).Set("_impactSound", SceneKit.Clip(name + "_impact"));
         }
 
         static Target TargetPrefab(string name, float width, bool ally = false, bool boss = false, int hp = 1)
@@ -246,7 +242,7 @@ namespace SpinnyGun.Play
                 go.AddComponent<Animator>();
             return go.GetComponent<Target>().Set("_isAlly", ally).Set("_isBoss", boss).Set("_hp", hp)
                 .Set("_target", SpriteChild("Sprite", go.transform)).Set("_particles", Particles(name + "Burst", 0.5f).GetComponent<ParticleSystem>())
-                .Set("_destroyedSound", Clip(name + "_destroyed"));
+                .Set("_destroyedSound", SceneKit.Clip(name + "_destroyed"));
         }
 
         static SpawnableTarget[] At(Target prefab, params float[] places)
@@ -354,7 +350,7 @@ namespace SpinnyGun.Play
 
             var emote = SceneKit.Prefab("EmoteBoss", typeof(SpriteRenderer), typeof(EmoteBoss)).GetComponent<EmoteBoss>();
             emote.Set("_bubble", emote.GetComponent<SpriteRenderer>())
-                .Set("_emotes", Enum.GetValues(typeof(BossEmoteState)).Cast<object>().Select(_ => Art()).ToArray());
+                .Set("_emotes", Enum.GetValues(typeof(BossEmoteState)).Cast<object>().Select(_ => SceneKit.Art()).ToArray());
 
             coinIcon = (RectTransform)SceneKit.Prefab("CoinIcon", typeof(RectTransform), typeof(UnityEngine.UI.Image)).transform;
             var wheel = SceneKit.Asset<MultipliedCurrencyWheel>("BossWheel");
@@ -369,7 +365,7 @@ namespace SpinnyGun.Play
             wheel.Set("_currencyRewards", new MultipliableCurrencyWheelReward[] { Reward(10, 0), Reward(20, 0), Reward(30, 0), Reward(50, 0) })
                 .Set("_multiplierRewards", new MultipliableCurrencyWheelReward[] { Reward(0, 2), Reward(0, 3), Reward(0, 5) });
 
-            mode.Set("_music", Clip("Music")).Set("_stagePools", new[] { easy, medium, hard }).Set("_bossPools", new[] { commonBosses, rareBosses })
+            mode.Set("_music", SceneKit.Clip("Music")).Set("_stagePools", new[] { easy, medium, hard }).Set("_bossPools", new[] { commonBosses, rareBosses })
                 .Set("_emoteBossPrefab", emote).Set("_superSecretBossPools", secretBosses).Set("_fortuneWheel", wheel);
 
             managers.GetComponent<BossManager>().Set("_gunsToUnlock", new[] { new BossGun { gun = Skin("grappler"), bossCountToKill = 2 } });

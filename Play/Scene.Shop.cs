@@ -171,7 +171,7 @@ namespace SpinnyGun.Play
             list.gameObject.SetActive(false);
             popup.Set("_items", new[]
                 {
-                    new ShopItemData { type = ShopItemType.RewardedVideo, spriteOverride = Art() },
+                    new ShopItemData { type = ShopItemType.RewardedVideo, spriteOverride = SceneKit.Art() },
                     new ShopItemData { type = ShopItemType.Currency, shopItemId = CoinsSmallId },
                     new ShopItemData { type = ShopItemType.Currency, shopItemId = CoinsBigId },
                     new ShopItemData { type = ShopItemType.NoAds, shopItemId = RemoveAdsId },

@@ -61,6 +61,12 @@ namespace SpinnyGun.Play
             return button;
         }
 
+        /// <summary>Blank art: a 1x1 sprite.</summary>
+        public static Sprite Art() => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
+
+        /// <summary>A silent clip of one second.</summary>
+        public static AudioClip Clip(string name) => AudioClip.Create(name, 44100, 1, 44100, false);
+
         /// <summary>A touch area wired, as in the editor, to target's pointer down and pointer up methods.</summary>
         public static EventTrigger TouchArea(string name, Transform parent, Object target, string downMethod, string upMethod)
         {
@@ -157,9 +163,9 @@ namespace SpinnyGun.Play
                 return placeholder.GetComponent(type) ?? placeholder.AddComponent(type);
             }
             if (type == typeof(Sprite))
-                return Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
+                return Art();
             if (type == typeof(AudioClip))
-                return AudioClip.Create(fieldName, 44100, 1, 44100, false);
+                return Clip(fieldName);
             if (type == typeof(Texture2D) || type == typeof(Texture))
                 return new Texture2D(1, 1);
             if (type == typeof(Material))
