@@ -226,11 +226,9 @@ namespace SpinnyGun.Play
             => rarity == SkinRarity.Rare ? LocalizationKey.RARITY_RARE : rarity == SkinRarity.Epic ? LocalizationKey.RARITY_EPIC
                 : rarity == SkinRarity.Legendary ? LocalizationKey.RARITY_LEGENDARY : LocalizationKey.RARITY_COMMON;
 
-        /// <summary>Under the PopupView, with its shared frame: the level-up and level recap popups, and the gun unlocked popup.</summary>
+        /// <summary>Under the PopupView, each with its frame: the level-up and level recap popups, and the gun unlocked popup.</summary>
         static void BuildLevelPopups()
         {
-            var popups = canvas.GetComponentInChildren<PopupView>(true).transform;
-
             var level = Framed<SGLevelPopup>("LevelPopup");
             var lt = level.transform;
             var levelUp = SceneKit.Ui("LevelUp", lt);

@@ -116,7 +116,7 @@ namespace SpinnyGun.Play
                 .Set("_timer", timer).Set("_timerText", SceneKit.Label("TimeLeft", timer.transform))
                 .Set("_autoSpinAfterRewardedAds", true).Set("_titleLocalizationKey", LocalizationKey.SpinnyGunWheels_Spin);
 
-            var button = Ui<SGUnlimitedFortuneWheelButton>("LuckyWheelButton", home, typeof(Button));
+            var button = Ui<SGUnlimitedFortuneWheelButton>("LuckyWheelButton", home);
             return button.Set("_fortuneWheelContainer", container).Set("_readyKey", LocalizationKey.SpinnyGunWheels_SpinNow)
                 .Set("_text", SceneKit.Label("LuckyWheelText", button.transform));
         }
@@ -157,7 +157,7 @@ namespace SpinnyGun.Play
                 .Set("_closeButtonTextId", LocalizationKey.Popup_Close)
                 .Set("_notReadyDescriptionText", LocalizationKey.SpinnyGunDailyGift_ComeBackInXTimes);
 
-            var button = Ui<SGDailyGiftButton>("DailyGiftButton", home, typeof(Button));
+            var button = Ui<SGDailyGiftButton>("DailyGiftButton", home);
             return button.Set("_dailyGift", gift).Set("_readyKey", LocalizationKey.SpinnyGunDailyGift_GiftReady)
                 .Set("_text", Ui<LocalizedText>("DailyGiftText", button.transform));
         }

@@ -196,15 +196,6 @@ namespace SpinnyGun.Play
         static void BuildPopups(Transform canvas)
         {
             var view = Ui<PopupView>("PopupView", canvas);
-            var t = view.transform;
-            // A CanvasGroup: the lucky wheel fades the main button out while it spins, through the button's parent.
-            var frame = Ui<CanvasGroup>("Frame", t).transform;
-            SceneKit.Label("Title", frame);
-            SceneKit.Label("Content", frame);
-            SceneKit.Label("MainButtonText", SceneKit.Button("MainButton", frame).transform);
-            SceneKit.Button("CloseButton", frame);
-
-
             var pause = Framed<SGPausePopup>("PausePopup");
             var pauseButtons = SceneKit.Ui("PauseButtons", pause.transform);
             var sound = managers.GetComponent<SoundManager>();

@@ -7,17 +7,16 @@ namespace SpinnyGun.Play
     {
         internal static Transform canvas;
 
-        /// <summary>A popup under the PopupView, given the shared frame's title, content and buttons.</summary>
+        /// <summary>A popup under the PopupView, with a frame of its own: title, content, main button and close button.</summary>
         static T Framed<T>(string name) where T : TORDATRA.TelbetorStarterKit.Popup
         {
-            var popups = canvas.GetComponentInChildren<TORDATRA.TelbetorStarterKit.PopupView>(true).transform;
-            var frame = popups.Find("Frame");
-            return Ui<T>(name, popups)
-                .Set("_titleTextUI", frame.Find("Title").GetComponent<UnityEngine.UI.Text>())
-                .Set("_contentTextUI", frame.Find("Content").GetComponent<UnityEngine.UI.Text>())
-                .Set("_mainBtnText", frame.Find("MainButton/MainButtonText").GetComponent<UnityEngine.UI.Text>())
-                .Set("_mainButton", frame.Find("MainButton").GetComponent<UnityEngine.UI.Button>())
-                .Set("_closeButton", frame.Find("CloseButton").GetComponent<UnityEngine.UI.Button>());
+            var popup = Ui<T>(name, canvas.GetComponentInChildren<TORDATRA.TelbetorStarterKit.PopupView>(true).transform);
+            // A CanvasGroup: the lucky wheel fades the main button out while it spins, through the button's parent.
+            var frame = Ui<CanvasGroup>("Frame", popup.transform).transform;
+            popup.Set("_titleTextUI", SceneKit.Label("Title", frame)).Set("_contentTextUI", SceneKit.Label("Content", frame));
+            var main = SceneKit.Button("MainButton", frame);
+            return popup.Set("_mainButton", main).Set("_mainBtnText", SceneKit.Label("MainButtonText", main.transform))
+                .Set("_closeButton", SceneKit.Button("CloseButton", frame));
         }
 
         public static void Build()

@@ -15,7 +15,7 @@ namespace SpinnyGun.Play
     {
         const string Fire = "Fire1";
 
-        public bool hasQuit { get; private set; }
+        public bool hasQuit => StandIn.hasQuit;
 
         public Session(string prefsFile = null, int? seed = null)
         {
@@ -31,7 +31,7 @@ namespace SpinnyGun.Play
         public void Execute(string line)
         {
             var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            if (words.Length == 0 || words[0].StartsWith("#"))
+            if (hasQuit || words.Length == 0 || words[0].StartsWith("#"))
                 return;
             switch (words[0])
             {
@@ -76,7 +76,6 @@ namespace SpinnyGun.Play
                 case "quit":
                     StandIn.Pause(true);
                     StandIn.Quit();
-                    hasQuit = true;
                     break;
                 default:
                     Console.WriteLine($"Unknown command: {words[0]}");
@@ -84,7 +83,14 @@ namespace SpinnyGun.Play
             }
         }
 
-        static bool CanPress(Button button) => button.isActiveAndEnabled && button.IsInteractable();
+        static bool CanPress(Button button) => button.isActiveAndEnabled && button.IsInteractable() && Reachable(button);
+
+        /// <summary>Under a finger: while a popup is open, only what is on the popup on top.</summary>
+        static bool Reachable(Component c)
+        {
+            var popups = Object.FindObjectOfType<PopupView>();
+            return popups == null || !popups.isOpen || c.GetComponentInParent<Popup>() == popups.current;
+        }
 
         /// <summary>A press of the button: its listeners run, what they throw is reported as the engine reports it.</summary>
         static void Invoke(Button button)
@@ -173,11 +179,9 @@ namespace SpinnyGun.Play
         /// <summary>The finger on the screen: the touch areas (EventTriggers) shown under it get it, unless a popup covers them.</summary>
         static void Touch(bool down)
         {
-            var popups = Object.FindObjectOfType<PopupView>();
-            bool covered = popups != null && popups.isOpen;
             var data = new PointerEventData(EventSystem.current);
             foreach (var trigger in Object.FindObjectsOfType<EventTrigger>())
-                if (trigger.isActiveAndEnabled && Visible(trigger) && (!covered || trigger.GetComponentInParent<PopupView>() == popups))
+                if (trigger.isActiveAndEnabled && Visible(trigger) && Reachable(trigger))
                 {
                     if (down)
                         trigger.OnPointerDown(data);
@@ -186,20 +190,59 @@ namespace SpinnyGun.Play
                 }
         }
 
-        /// <summary>The open views, pages and popups, with the texts on them.</summary>
+        /// <summary>
+        /// The open views, pages and popups (a covered popup marked so), with the texts on them and the buttons that can be
+        /// pressed there now, by the name press takes; in a run, the play field.
+        /// </summary>
         public static string Show()
         {
             var text = new StringBuilder();
+            var buttons = Object.FindObjectsOfType<Button>().Where(CanPress).ToList();
+            var names = buttons.Select(b => buttons.Count(o => o.name == b.name) == 1 ? b.name
+                : $"{b.name} {buttons.Where(o => o.name == b.name).ToList().IndexOf(b) + 1}").ToList();
+            void List(Component owner, string indent)
+            {
+                foreach (var t in owner.GetComponentsInChildren<Text>())
+                    if (Owner(t) == owner && !string.IsNullOrEmpty(t.text) && Visible(t))
+                        text.AppendLine($"{indent}{t.name}: {t.text}");
+                var here = names.Where((name, i) => Owner(buttons[i]) == owner).ToList();
+                if (here.Count > 0)
+                    text.AppendLine($"{indent}buttons: {string.Join(", ", here)}");
+            }
             foreach (var view in Object.FindObjectsOfType<View>())
             {
                 text.AppendLine($"[{view.GetType().Name}]");
+                List(view, "  ");
                 foreach (var popup in view.GetComponentsInChildren<Popup>())
-                    text.AppendLine($"  ({popup.GetType().Name})");
-                foreach (var t in view.GetComponentsInChildren<Text>())
-                    if (t.GetComponentInParent<View>() == view && !string.IsNullOrEmpty(t.text) && Visible(t))
-                        text.AppendLine($"  {t.name}: {t.text}");
+                {
+                    text.AppendLine($"  ({popup.GetType().Name}{(Reachable(popup) ? "" : ", covered")})");
+                    List(popup, "    ");
+                }
             }
+            if (MainProcess.instance != null && MainProcess.instance.currentMode() is SpinnyGunMode mode && mode.isPlaying)
+                PlayField(text, mode);
             return text.ToString();
         }
+
+        /// <summary>The popup or else the view a UI element is on.</summary>
+        static Component Owner(Component c) => (Component)c.GetComponentInParent<Popup>() ?? c.GetComponentInParent<View>();
+
+        /// <summary>
+        /// The run as the screen shows it: score, ammo, the gun's heading and each target's bearing from the gun, in degrees
+        /// counter-clockwise from the right (as Unity's rotation about z).
+        /// </summary>
+        static void PlayField(StringBuilder text, SpinnyGunMode mode)
+        {
+            var gun = GameObject.FindGameObjectWithTag("Player").GetComponent<Gun>();
+            var muzzle = gun.equippedGun.muzzle.right;
+            text.AppendLine("[Play field]");
+            text.AppendLine($"  Score: {StatsManager.instance.currentScore}  Ammo: {gun.ammo}  Heading: {Degrees(muzzle)}");
+            foreach (var target in mode.spawnedTargets)
+                if (target != null && !target._isDestroyed)
+                    text.AppendLine($"  {target.name}: bearing {Degrees(target.transform.position - gun.transform.position)}, "
+                        + $"{(target.isBoss ? "boss" : target.isAlly ? "ally" : "enemy")}, lives {target.hp}");
+        }
+
+        static string Degrees(Vector3 direction) => ((Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg + 360f) % 360f).ToString("0", CultureInfo.InvariantCulture);
     }
 }

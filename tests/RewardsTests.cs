@@ -106,6 +106,7 @@ namespace SpinnyGun.Tests
                     player.Do("quit");
             using (var player = new Player(prefs))
             {
+                player.Do("press MainButton", "wait 1", "press MainButton", "press FooterPlay");
                 int coins = StatsManager.instance.currency;
                 Assert.Contains("[Share]", player.Do("press ScoreShareButton", "wait 4"));
                 Assert.Equal(coins + 100, StatsManager.instance.currency);

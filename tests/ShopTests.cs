@@ -42,7 +42,9 @@ namespace SpinnyGun.Tests
             player.Do("tap");
             Assert.Contains(Object.FindObjectsOfType<Bullet>(), b => b.name.StartsWith("Bullet"));
             Assert.Contains("The purchase could not be completed.", player.Do("press BuyGunButton", "show"));
-            player.Do("press MainButton");
+            var back = player.Do("press MainButton", "wait 0.5", "show");
+            Assert.Contains("Title: Minigun", back);
+            Assert.DoesNotContain("could not be completed", back);
             var skin = SkinManager.instance.GetSkin<SGSkinData>("minigun");
             Assert.False(SkinManager.IsSkinUnlockedInSave(skin));
             for (int video = 0; video < 3; video++)
@@ -68,7 +70,7 @@ namespace SpinnyGun.Tests
             Assert.Equal(380, StatsManager.instance.currency);
             Assert.Contains("[Ads] rewarded video watched", player.Do("press ShopItem(Clone) 1", "wait 1"));
             Assert.Equal(380 + AdsManager.instance.rewardedVideoCurrency, StatsManager.instance.currency);
-            Assert.Contains("No purchases to restore", player.Do("press CloseButton", "press SettingsButton", "press RestoreButton"));
+            Assert.Contains("No purchases to restore", player.Do("press MainButton", "press SettingsButton", "press RestoreButton"));
         }
 
         static string GameOverAfterHalfAMinute(Player player)
@@ -90,9 +92,9 @@ namespace SpinnyGun.Tests
                 player.Do("press CoinButton", "press ShopItem(Clone) 2", "wait 1");
                 Assert.Equal(880, StatsManager.instance.currency);
                 LetNextPurchaseSucceed();
-                player.Do("press ShopItem(Clone) 4", "wait 1");
+                player.Do("press MainButton", "press ShopItem(Clone) 4", "wait 1");
                 Assert.True(AdsManager.instance.IsAdsDisabled());
-                player.Do("press CloseButton", "press CloseButton");
+                player.Do("press MainButton", "press MainButton", "press MainButton");
                 Assert.DoesNotContain("[Ads] interstitial shown", GameOverAfterHalfAMinute(player));
             }
         }

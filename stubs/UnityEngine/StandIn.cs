@@ -15,6 +15,7 @@ namespace UnityEngine
         internal static readonly List<MonoBehaviour> pendingStart = new List<MonoBehaviour>();
         internal static readonly List<MonoBehaviour> deferred = new List<MonoBehaviour>();
         internal static bool loading;
+        internal static bool quitRequested;
         static readonly List<(Object obj, float time)> _destroyQueue = new List<(Object, float)>();
         static float _fixedTime;
 
@@ -108,12 +109,14 @@ namespace UnityEngine
             Scheduler.Resume(Coroutine.Wait.EndOfFrame);
             ProcessDestroys();
             Input.EndFrame();
+            if (quitRequested && !hasQuit)
+                Quit();
         }
 
         /// <summary>Lets the given game time pass (scaled by Time.timeScale only through the scripts' own use of it).</summary>
         public static void Run(float seconds)
         {
-            for (int i = 0, n = Mathf.CeilToInt(seconds / FrameTime - 0.001f); i < n; i++)
+            for (int i = 0, n = Mathf.CeilToInt(seconds / FrameTime - 0.001f); i < n && !hasQuit; i++)
                 Step();
         }
 
@@ -146,9 +149,13 @@ namespace UnityEngine
         /// <summary>The player leaves the app (true) or comes back (false).</summary>
         public static void Pause(bool paused) => SendToLive("OnApplicationPause", paused);
 
+        /// <summary>Set once the app has closed, by the player or by the game's Application.Quit.</summary>
+        public static bool hasQuit { get; private set; }
+
         /// <summary>The player closes the app: OnApplicationQuit, prefs saved, every object destroyed.</summary>
         public static void Quit()
         {
+            hasQuit = true;
             SendToLive("OnApplicationQuit");
             PlayerPrefs.Save();
             foreach (var go in roots)
@@ -201,6 +208,7 @@ namespace UnityEngine
             deferred.Clear();
             _destroyQueue.Clear();
             exceptions.Clear();
+            hasQuit = quitRequested = false;
             Scheduler.Reset();
             Input.Reset();
             Physics2D.Reset();

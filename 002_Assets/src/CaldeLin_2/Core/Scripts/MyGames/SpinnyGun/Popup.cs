@@ -4,7 +4,7 @@ using UnityEngine.UI;
 namespace TORDATRA.TelbetorStarterKit
 {
     /// <summary>
-    /// A popup shown by the PopupView over the other views, with the shared title, content and buttons.
+    /// A popup shown by the PopupView over the other views, with its title, content and buttons.
     /// </summary>
     public class Popup : MonoBehaviour
     {
@@ -37,7 +37,7 @@ namespace TORDATRA.TelbetorStarterKit
         }
 
         /// <summary>
-        /// The shared buttons answer the popup on top only.
+        /// Its buttons answer only while it is on top.
         /// </summary>
         internal void Listen(bool listen)
         {
@@ -51,7 +51,7 @@ namespace TORDATRA.TelbetorStarterKit
         }
 
         /// <summary>
-        /// Shows or hides the shared elements: title, content, main button and close button.
+        /// Shows or hides its elements: title, content, main button and close button.
         /// </summary>
         protected void SetUIElementsActive(bool title, bool content, bool mainButton, bool closeButton)
         {

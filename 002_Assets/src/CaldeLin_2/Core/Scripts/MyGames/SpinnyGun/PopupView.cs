@@ -19,7 +19,7 @@ namespace TORDATRA.TelbetorStarterKit
         private Popup[] _popups;
         private Popup _current;
 
-        internal Popup current => _current;
+        public Popup current => _current;
         private readonly Queue<Popup> _queue = new Queue<Popup>();
         private readonly Stack<Popup> _covered = new Stack<Popup>();
 
@@ -53,6 +53,11 @@ namespace TORDATRA.TelbetorStarterKit
 
         public static void QueuePopup(Popup popup)
         {
+            if (popup == _instance._current || _instance._covered.Contains(popup))
+            {
+                return;
+            }
+
             if (_instance._current == null)
             {
                 _instance.Show(popup);
