@@ -9,14 +9,14 @@ namespace SpinnyGun.Play
     {
         /// <summary>The menu's pages; a page's id is the index of its footer button (SGPageIndex, GameOverView's home index 2).</summary>
         internal static PageView pageView;
-        /// <summary>Its _dailyGiftButton and _fortuneWheelButton (siblings under "HomeButtons") come with the rewards (issue 6).</summary>
+        /// <summary>Its _dailyGiftButton and _fortuneWheelButton (siblings under "HomeButtons") come with the rewards (BuildRewards).</summary>
         internal static SGHomePage homePage;
         /// <summary>The gun unlocked popup (boss gun, level gun, gacha...); its "ShareGunButton" is an SGSkinShareButton.</summary>
         internal static SGSkinPopup skinPopup;
 
         const int AchievementsPageId = 0, MissionsPageId = 1, HomePageId = 2, BossPageId = 4;
 
-        /// <summary>The page view and its pages, the footer, the XP and level popups, the gun popup, the achievement notice (issue 4).</summary>
+        /// <summary>The page view and its pages, the footer, the XP and level popups, the gun popup, the achievement notice.</summary>
         static void BuildPages()
         {
             // Beside the SGXpView, which looks for it among its parent's children (SGXpView.cs:119).

@@ -10,7 +10,7 @@ namespace SpinnyGun.Play
 {
     static partial class Scene
     {
-        /// <summary>The wheels, the daily gift, the rewarded-video and share buttons, notifications, settings (issue 6).</summary>
+        /// <summary>The wheels, the daily gift, the rewarded-video and share buttons, notifications, settings.</summary>
         static void BuildRewards()
         {
             BuildBossWheel();

@@ -12,7 +12,7 @@ namespace SpinnyGun.Play
         const string CoinsSmallId = "coins_small", CoinsBigId = "coins_big", RemoveAdsId = "remove_ads";
         const string PremiumGunId = "premium_minigun", VipId = "vip";
 
-        /// <summary>The inventory, gacha, premium and VIP items, the coin shop and the purchase popup (issue 5).</summary>
+        /// <summary>The inventory, gacha, premium and VIP items, the coin shop and the purchase popup.</summary>
         static void BuildShop()
         {
             var p90 = BuildVipGun();

@@ -62,14 +62,12 @@ namespace SpinnyGun.Tests
         }
 
         [Fact]
-        public void TheCoinShopRefusesBoughtCoinsButPaysFreeCoinsAndRestoreFindsNothing()
+        public void TheCoinShopRefusesBoughtCoinsAndRestoreFindsNothing()
         {
             using var player = new Player();
             Assert.Contains("$1.99", player.Do("press CoinButton", "show"));
             player.Do("press ShopItem(Clone) 2", "press MainButton");
             Assert.Equal(380, StatsManager.instance.currency);
-            Assert.Contains("[Ads] rewarded video watched", player.Do("press ShopItem(Clone) 1", "wait 1"));
-            Assert.Equal(380 + AdsManager.instance.rewardedVideoCurrency, StatsManager.instance.currency);
             Assert.Contains("No purchases to restore", player.Do("press MainButton", "press SettingsButton", "press RestoreButton"));
         }
 

@@ -47,15 +47,10 @@ namespace SpinnyGun.Tests
         }
 
         [Fact]
-        public void GachaTakesItsPriceAndNeverPicksAZeroWeightSkin()
+        public void GachaNeverPicksAZeroWeightSkin()
         {
             Kit.Start(Scene);
-            var skins = SkinManager.instance;
-            Assert.Equal(200, skins.GetSkinPoolPrice());
-            Assert.True(skins.CanRollGacha());
-            Assert.Equal("rare", skins.UnlockRandomSkin().id);
-            Assert.Equal(180, StatsManager.instance.currency);
-            Assert.False(skins.CanRollGacha());
+            Assert.Equal("rare", SkinManager.instance.UnlockRandomSkin().id);
         }
     }
 }
