@@ -19,10 +19,14 @@ namespace SpinnyGun.Tests
         [Fact]
         public void TheHomePageOpensAtStartAndItsGunFiresOnATap()
         {
-            using var player = new Player();
+            var prefs = Kit.NewPrefsFile();
+            File.WriteAllText(prefs, "{\"ints\":{\"NumberOfGameOvers\":9,\"Rating_GameOver_Save\":9}}");
+            using var player = new Player(prefs);
             Assert.Contains("[PageView]", player.Do("show"));
             player.Do("tap");
             Assert.NotEmpty(Object.FindObjectsOfType<Bullet>());
+            PlayARunAndGoHome(player);
+            Assert.Equal(1, PlayerPrefs.GetInt("Rating_Times_Displayed_Save"));
         }
 
         [Fact]
