@@ -13,7 +13,8 @@ namespace SpinnyGun.Tests
         public void TheInventoryShowsALockedGunsConditionAndSelectsTheNextRunsGun()
         {
             using var player = new Player();
-            var locked = player.Do("press FooterGuns", "press grappler", "show");
+            Assert.Contains("GunName: Pistol", player.Do("press FooterGuns", "show"));
+            var locked = player.Do("press grappler", "show");
             Assert.Contains("GunName: Grappler", locked);
             Assert.Contains("UnlockCondition: Beat 2 more bosses to unlock it", locked);
             SkinManager.instance.UnlockSkin(SkinManager.instance.GetSkin<SGSkinData>("knife"), true);
@@ -30,6 +31,8 @@ namespace SpinnyGun.Tests
             Assert.True(won.Contains("GunName: Machine Gun") || won.Contains("GunName: Shotgun"), won);
             Assert.Contains("No button named GachaButton can be pressed now.", player.Do("press MainButton", "press GachaButton"));
             Assert.Equal(180, StatsManager.instance.currency);
+            player.Do("press FooterPlay", "click SpinnyGunMode.Clear", "wait 1.2");
+            Assert.DoesNotContain("pistol", player.gun.equippedGun.name);
         }
 
         [Fact]

@@ -48,6 +48,8 @@ namespace TORDATRA.TelbetorStarterKit
             }
 
             SkinManager.onSkinUnlocked += OnSkinUnlocked;
+            SkinManager.onSkinSelected += OnSelectedSkinChanged;
+            OnSelectedSkinChanged(SingletonMB<SkinManager>.instance.GetSelectedSkin(_category), _category);
         }
 
         protected virtual void Start()
@@ -57,7 +59,6 @@ namespace TORDATRA.TelbetorStarterKit
             {
                 if (item.data == selectedSkin)
                 {
-                    OnSkinSelected(item);
                     CenterOnItem(item.transform);
                 }
             }
@@ -66,6 +67,7 @@ namespace TORDATRA.TelbetorStarterKit
         protected virtual void OnDestroy()
         {
             SkinManager.onSkinUnlocked -= OnSkinUnlocked;
+            SkinManager.onSkinSelected -= OnSelectedSkinChanged;
         }
 
         protected void CenterOnItem(Transform item)
@@ -81,7 +83,7 @@ namespace TORDATRA.TelbetorStarterKit
         }
 
         /// <summary>
-        /// Called once the pressed skin is the selected one (a locked skin is shown but not saved as selected).
+        /// Called once the item's skin is the selected one, pressed here or selected elsewhere (a locked skin is shown but not saved as selected).
         /// </summary>
         protected virtual void OnSkinSelected(SkinItemView item)
         {
@@ -92,7 +94,17 @@ namespace TORDATRA.TelbetorStarterKit
         private void OnItemPressed(SkinItemView item)
         {
             SingletonMB<SkinManager>.instance.SetSelectedSkin(item.data);
-            OnSkinSelected(item);
+        }
+
+        private void OnSelectedSkinChanged(SkinData skin, string skinCategory)
+        {
+            foreach (SkinItemView item in GetComponentsInChildren<SkinItemView>(true))
+            {
+                if (item.data == skin)
+                {
+                    OnSkinSelected(item);
+                }
+            }
         }
 
         private void OnSkinUnlocked(SkinData skin, bool isGacha)
