@@ -8,7 +8,8 @@ using TORDATRA.TelbetorStarterKit;
 [CreateAssetMenu(fileName = "VipItem", menuName = "Shop/SG VIP Item")]
 public class SGVipItem : SkinItem
 {
-    private const string LAST_REWARD_DAY_KEY = "VIP_LAST_REWARD_DAY";
+    private const string LAST_REWARD_DAY_KEY = "last_subscription_reward";
+    private const string LAST_REWARD_YEAR_KEY = "year_subscription_reward";
 
     /// <summary>The second VIP gun (the first one is <see cref="SkinItem.skin"/>).</summary>
     public SkinData skin2;
@@ -31,11 +32,6 @@ public class SGVipItem : SkinItem
     public static string subscriptionID
     {
         get { return _subscriptionID; }
-    }
-
-    private static int today
-    {
-        get { return (int)(DateTime.Today.Ticks / TimeSpan.TicksPerDay); }
     }
 
     public override ShopItemType GetItemType()
@@ -71,7 +67,8 @@ public class SGVipItem : SkinItem
     /// </summary>
     public static void CheckSubscriptionReward()
     {
-        _shouldReceiveSubscriptionReward = _isSubscribed && PlayerPrefs.GetInt(LAST_REWARD_DAY_KEY, 0) != today;
+        _shouldReceiveSubscriptionReward = _isSubscribed && (PlayerPrefs.GetInt(LAST_REWARD_DAY_KEY, 0) != DateTime.Today.DayOfYear
+            || PlayerPrefs.GetInt(LAST_REWARD_YEAR_KEY, 0) != DateTime.Today.Year);
     }
 
     /// <summary>
@@ -79,7 +76,8 @@ public class SGVipItem : SkinItem
     /// </summary>
     public static void HasReceiveDailySubscriptionReward()
     {
-        PlayerPrefs.SetInt(LAST_REWARD_DAY_KEY, today);
+        PlayerPrefs.SetInt(LAST_REWARD_DAY_KEY, DateTime.Today.DayOfYear);
+        PlayerPrefs.SetInt(LAST_REWARD_YEAR_KEY, DateTime.Today.Year);
         _shouldReceiveSubscriptionReward = false;
     }
 }
