@@ -1,4 +1,3 @@
-using System.IO;
 using TORDATRA.TelbetorStarterKit;
 using UnityEngine;
 using Xunit;
@@ -103,23 +102,24 @@ namespace SpinnyGun.Tests
         [Fact]
         public void APaidVipGetsItsTwoGunsAndADailyRewardOnceADay()
         {
-            using (var player = new Player())
+            var prefs = Kit.NewPrefsFile();
+            using (var player = new Player(prefs))
             {
                 LetNextPurchaseSucceed();
                 player.Do("click SGHomePage.OnPremiumButtonClicked", "press SubscribeButton", "wait 1");
+                Assert.True(SGVipItem.isSubscribed);
                 Assert.True(SkinManager.IsSkinUnlockedInSave(SkinManager.instance.GetSkin<SGSkinData>("flamethrower")));
                 Assert.True(SkinManager.IsSkinUnlockedInSave(SkinManager.instance.GetSkin<SGSkinData>("p90")));
-            }
-            var prefs = Kit.NewPrefsFile();
-            File.WriteAllText(prefs, "{\"ints\":{\"subscription_exp_vip\":2000000000}}");
-            using (var player = new Player(prefs))
-            {
-                Assert.True(SGVipItem.isSubscribed);
-                Assert.Contains("You received 100 coins!", player.Do("wait 1", "show"));
+                Assert.Contains("You received 100 coins!", player.Do("press MainButton", "wait 1", "press MainButton", "wait 1", "show"));
                 player.Do("press MainButton", "quit");
             }
             using (var player = new Player(prefs))
+            {
+                Assert.True(SGVipItem.isSubscribed);
                 Assert.DoesNotContain("You received 100 coins!", player.Do("wait 1", "show"));
+                player.Do("click SROptions.SetLastConnectionSubscriptionToYesterday", "press FooterGuns", "press FooterPlay", "wait 1");
+                Assert.Contains("You received 100 coins!", player.Do("show"));
+            }
         }
     }
 }

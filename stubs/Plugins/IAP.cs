@@ -1,11 +1,13 @@
 // Stand-in for the Sdkbox IAP plugin (the platform store). It takes no payment: it lists the products
 // it was configured with, a purchase ends in onFailure, a restore completes with nothing restored.
-// Only a test's own call to LetNextPurchaseSucceed() makes the next purchase succeed.
+// Only a test's own call to LetNextPurchaseSucceed() makes the next purchase succeed; its receipt, a week's
+// subscription from now, is known to the App Store receipt stand-in.
 using System;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.Purchasing.Security;
 
 namespace Sdkbox
 {
@@ -63,6 +65,7 @@ namespace Sdkbox
             {
                 product.receipt = $"stand-in receipt for {product.id}";
                 product.receiptCipheredPayload = Convert.ToBase64String(Encoding.UTF8.GetBytes(product.receipt));
+                AppleReceiptParser.Issue(product.receipt, product.id, DateTime.UtcNow.AddDays(7));
                 Debug.Log($"[Store] '{name}' purchased (allowed by a test)");
                 callbacks.onSuccess.Invoke(product);
             }

@@ -1,5 +1,8 @@
-// Stand-in for Unity IAP's App Store receipt validation types: every receipt parses to one with no purchases.
+// Stand-in for Unity IAP's App Store receipt validation types: a receipt that the store stand-in issued for a purchase
+// a test let through parses to that purchase (kept in memory, in this process only); any other receipt has no purchases.
 using System;
+using System.Collections.Generic;
+using System.Text;
 
 namespace UnityEngine.Purchasing.Security
 {
@@ -18,6 +21,14 @@ namespace UnityEngine.Purchasing.Security
 
     public class AppleReceiptParser
     {
-        public AppleReceipt Parse(byte[] receiptData) => new AppleReceipt();
+        static readonly Dictionary<string, AppleReceipt> _issued = new Dictionary<string, AppleReceipt>();
+
+        // The store stand-in's side: the receipt it issued for a purchase of that product.
+        internal static void Issue(string receipt, string productID, DateTime subscriptionExpirationDate) =>
+            _issued[receipt] = new AppleReceipt { inAppPurchaseReceipts = new[]
+                { new AppleInAppPurchaseReceipt { productID = productID, subscriptionExpirationDate = subscriptionExpirationDate } } };
+
+        public AppleReceipt Parse(byte[] receiptData) =>
+            _issued.TryGetValue(Encoding.UTF8.GetString(receiptData), out AppleReceipt receipt) ? receipt : new AppleReceipt();
     }
 }
