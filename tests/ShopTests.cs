@@ -1,4 +1,3 @@
-using System.IO;
 using TORDATRA.TelbetorStarterKit;
 using UnityEngine;
 using Xunit;
@@ -13,7 +12,8 @@ namespace SpinnyGun.Tests
         public void TheInventoryShowsALockedGunsConditionAndSelectsTheNextRunsGun()
         {
             using var player = new Player();
-            var locked = player.Do("press FooterGuns", "press grappler", "show");
+            Assert.Contains("GunName: Pistol", player.Do("press FooterGuns", "show"));
+            var locked = player.Do("press grappler", "show");
             Assert.Contains("GunName: Grappler", locked);
             Assert.Contains("UnlockCondition: Beat 2 more bosses to unlock it", locked);
             SkinManager.instance.UnlockSkin(SkinManager.instance.GetSkin<SGSkinData>("knife"), true);
@@ -30,6 +30,8 @@ namespace SpinnyGun.Tests
             Assert.True(won.Contains("GunName: Machine Gun") || won.Contains("GunName: Shotgun"), won);
             Assert.Contains("No button named GachaButton can be pressed now.", player.Do("press MainButton", "press GachaButton"));
             Assert.Equal(180, StatsManager.instance.currency);
+            player.Do("press FooterPlay", "click SpinnyGunMode.Clear", "wait 1.2");
+            Assert.DoesNotContain("pistol", player.gun.equippedGun.name);
         }
 
         [Fact]
@@ -100,23 +102,24 @@ namespace SpinnyGun.Tests
         [Fact]
         public void APaidVipGetsItsTwoGunsAndADailyRewardOnceADay()
         {
-            using (var player = new Player())
+            var prefs = Kit.NewPrefsFile();
+            using (var player = new Player(prefs))
             {
                 LetNextPurchaseSucceed();
                 player.Do("click SGHomePage.OnPremiumButtonClicked", "press SubscribeButton", "wait 1");
+                Assert.True(SGVipItem.isSubscribed);
                 Assert.True(SkinManager.IsSkinUnlockedInSave(SkinManager.instance.GetSkin<SGSkinData>("flamethrower")));
                 Assert.True(SkinManager.IsSkinUnlockedInSave(SkinManager.instance.GetSkin<SGSkinData>("p90")));
-            }
-            var prefs = Kit.NewPrefsFile();
-            File.WriteAllText(prefs, "{\"ints\":{\"subscription_exp_vip\":2000000000}}");
-            using (var player = new Player(prefs))
-            {
-                Assert.True(SGVipItem.isSubscribed);
-                Assert.Contains("You received 100 coins!", player.Do("wait 1", "show"));
+                Assert.Contains("You received 100 coins!", player.Do("press MainButton", "wait 1", "press MainButton", "wait 1", "show"));
                 player.Do("press MainButton", "quit");
             }
             using (var player = new Player(prefs))
+            {
+                Assert.True(SGVipItem.isSubscribed);
                 Assert.DoesNotContain("You received 100 coins!", player.Do("wait 1", "show"));
+                player.Do("click SROptions.SetLastConnectionSubscriptionToYesterday", "press FooterGuns", "press FooterPlay", "wait 1");
+                Assert.Contains("You received 100 coins!", player.Do("show"));
+            }
         }
     }
 }
