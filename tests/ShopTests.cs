@@ -117,7 +117,7 @@ namespace SpinnyGun.Tests
             {
                 Assert.True(SGVipItem.isSubscribed);
                 Assert.DoesNotContain("You received 100 coins!", player.Do("wait 1", "show"));
-                player.Do("click SROptions.SetLastConnectionSubscriptionToYesterday", "press FooterGuns", "press FooterPlay", "wait 1");
+                player.Do("press MainButton", "wait 1", "press MainButton", "click SROptions.SetLastConnectionSubscriptionToYesterday", "press FooterPlay", "wait 1");
                 Assert.Contains("You received 100 coins!", player.Do("show"));
             }
         }
