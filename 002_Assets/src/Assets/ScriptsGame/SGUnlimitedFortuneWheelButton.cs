@@ -95,7 +95,7 @@ public class SGUnlimitedFortuneWheelButton : UnlimitedFortuneWheelButton
 
         while (_shouldTimerCoroutineBeActive)
         {
-            Refresh(false);
+            Refresh(_fortuneWheelContainer.IsFreeSpinAvailable());
             yield return new WaitForSeconds(1);
         }
 
