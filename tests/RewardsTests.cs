@@ -38,7 +38,11 @@ namespace SpinnyGun.Tests
                 player.Do("quit");
             }
             using (var player = new Player(prefs))
+            {
                 Assert.Matches(@"LuckyWheelText: 0\d:\d\d:\d\d", player.Do("show"));
+                PlayerPrefs.SetString("nextFreeSpin", System.DateTime.UtcNow.Ticks.ToString());
+                Assert.Contains("LuckyWheelText: Spin now!", player.Do("wait 1.1", "show"));
+            }
         }
 
         static string FirstGiftClaimed()
