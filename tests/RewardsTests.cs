@@ -115,6 +115,7 @@ namespace SpinnyGun.Tests
                 Assert.Equal(coins + 100, StatsManager.instance.currency);
                 player.Do("press ScoreShareButton", "wait 4");
                 Assert.Equal(coins + 100, StatsManager.instance.currency);
+                Assert.Contains("the Pistol, a Common gun", player.Do("press FooterGuns", "press pistol", "press InventoryShareButton"));
             }
         }
 

@@ -15,16 +15,22 @@ public class SGSkinShareButton : ShareButton
             switch (skin.Rarity)
             {
                 case SkinRarity.Common:
-                    rankString = SingletonMB<LocalizationManager>.instance.GetLocalizedString(1016);
+                    rankString = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.BallzRushShop_CommonBall);
                     break;
                 case SkinRarity.Rare:
-                    rankString = SingletonMB<LocalizationManager>.instance.GetLocalizedString(1017);
+                    rankString = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.BallzRushShop_RareBall);
+                    break;
+                case SkinRarity.Epic:
+                    rankString = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.BallzRushShop_EpicBall);
+                    break;
+                case SkinRarity.Secret:
+                    rankString = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.BallzRushShop_SecretBall);
                     break;
                 case SkinRarity.Legendary:
-                    rankString = SingletonMB<LocalizationManager>.instance.GetLocalizedString(1018);
+                    rankString = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.RARITY_LEGENDARY);
                     break;
                 default:
-                    rankString = SingletonMB<LocalizationManager>.instance.GetLocalizedString(1015);
+                    rankString = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.BallzRushShop_PremiumBall);
                     break;
             }
         }
