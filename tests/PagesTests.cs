@@ -53,6 +53,8 @@ namespace SpinnyGun.Tests
             var renewed = player.Do("press NewMissionsButton", "wait 1", "show");
             Assert.Contains("[Ads] rewarded video watched", renewed);
             Assert.DoesNotContain("Play 3 games", renewed);
+            player.Do("pause");
+            Assert.Equal(0, NotificationManager.Scheduled[0].Delay.Days);
         }
 
         [Fact]

@@ -578,7 +578,7 @@ namespace TORDATRA.TelbetorStarterKit
         //Remaining time
         public TimeSpan GetTimeBeforeNextDailyMission()
         {
-            DateTime currentDateTime = DateTime.Now;
+            DateTime currentDateTime = DateTime.Now.AddDays(_inGameData.MissionDayOffset);
             int dailyMissionID = GetDailyMissionID();
             return _originDateTime.AddDays(dailyMissionID + 1).Subtract(currentDateTime);
         }
