@@ -416,7 +416,7 @@ namespace SpinnyGun.Play
             };
             data.GlobalReward = new GlobalMissionReward
             {
-                RewardType = GlobalMissionRewardType.Additive, Multiplier = 1f, Rewards = new[] { new ProgressionReward(50, 20) },
+                RewardType = GlobalMissionRewardType.Fixed, Multiplier = 1f, Rewards = new[] { new ProgressionReward(50, 20) },
             };
             data.Achievements = new[]
             {

@@ -80,15 +80,20 @@ namespace SpinnyGun.Tests
         [Fact]
         public void XpFromClaimsLevelsUpAndTheRecapListsTheGunsToCome()
         {
-            using var player = new Player();
+            var prefs = Kit.NewPrefsFile();
+            File.WriteAllText(prefs, "{\"ints\":{\"Level_XP_\":25}}");
+            using var player = new Player(prefs);
             int level = ProgressionManager.instance.GetLevel();
             player.Do("press FooterMissions");
             for (int i = 0; i < 3; i++)
-                player.Do("press SkipButton", "wait 1", "press ClaimButton", "wait 2");
-            var show = player.Do("press ClaimButton", "wait 2", "show");
+                player.Do("press SkipButton", "wait 1");
+            var show = player.Do("press ClaimButton", "wait 3", "show");
             Assert.True(ProgressionManager.instance.GetLevel() > level);
             Assert.Contains("(SGLevelPopup)", show);
             Assert.Contains("Level up!", show);
+            Assert.Contains($"Coins: {StatsManager.instance.currency}", show);
+            show = player.Do("press MainButton", "press ClaimButton", "wait 3", "show");
+            Assert.Contains($"Coins: {StatsManager.instance.currency}", show);
             Assert.Contains("(SGLevelRecapPopup)", player.Do("press MainButton", "press MainButton", "press XpButton", "show"));
         }
 

@@ -242,7 +242,7 @@ public sealed class SGCurrencyView : View
         Destroy(coin.gameObject);
         if (shouldIncreaseCount)
         {
-            SetTextDisplayed(_currentDisplayed + amountPerCoin);
+            SetTextDisplayed(Mathf.Min(_currentDisplayed + amountPerCoin, StatsManager.instance.currency));
         }
         if ( _numberCurrentCoins == 1 )
         {
