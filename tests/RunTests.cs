@@ -159,9 +159,18 @@ namespace SpinnyGun.Tests
             Assert.Contains("[SGGameOverView]", show);
             Assert.Contains("Score: 1", show);
             Assert.Contains("Stage 1", show);
+            Assert.Contains("No button for SGGameOverView.OnPremiumButtonClicked", player.Do("click SGGameOverView.OnPremiumButtonClicked"));
             player.Do("press Replay", "wait 1.2");
             Assert.True(player.mode.isPlaying);
             Assert.Equal(0, StatsManager.instance.currentScore);
+            for (int over = 2; over <= 3; over++)
+            {
+                player.EmptyTheGun();
+                player.Do("wait 6", "press Replay", "wait 1.2");
+            }
+            player.EmptyTheGun();
+            player.Do("wait 6");
+            Assert.False(Object.FindObjectOfType<SGGameOverView>()._crossPromoSquare.gameObject.activeInHierarchy);
         }
 
         [Fact]

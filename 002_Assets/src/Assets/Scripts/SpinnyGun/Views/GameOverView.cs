@@ -74,7 +74,7 @@ namespace SpinnyGun
             
             if (_showPremiumBanner && !SGVipItem.isSubscribed)
             {
-                premiumBtn.gameObject.SetActive(true);
+                premiumBtn.gameObject.SetActive(isOpen);
                 _showPremiumBanner = false;
             }
             else
@@ -92,6 +92,7 @@ namespace SpinnyGun
         private void OnDisable()
         {
             premiumBtn.gameObject.SetActive(false);
+            _crossPromoSquare.gameObject.SetActive(false);
         }
 
         private void OnDestroy()
