@@ -38,7 +38,11 @@ namespace SpinnyGun.Tests
                 player.Do("quit");
             }
             using (var player = new Player(prefs))
+            {
                 Assert.Matches(@"LuckyWheelText: 0\d:\d\d:\d\d", player.Do("show"));
+                PlayerPrefs.SetString("nextFreeSpin", System.DateTime.UtcNow.Ticks.ToString());
+                Assert.Contains("LuckyWheelText: Spin now!", player.Do("wait 1.1", "show"));
+            }
         }
 
         static string FirstGiftClaimed()
@@ -112,6 +116,7 @@ namespace SpinnyGun.Tests
                 Assert.Equal(coins + 100, StatsManager.instance.currency);
                 player.Do("press ScoreShareButton", "wait 4");
                 Assert.Equal(coins + 100, StatsManager.instance.currency);
+                Assert.Contains("the Pistol, a Common gun", player.Do("press FooterGuns", "press pistol", "press InventoryShareButton"));
             }
         }
 
