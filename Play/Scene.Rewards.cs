@@ -170,13 +170,13 @@ namespace SpinnyGun.Play
         {
             managers.GetComponent<ViralityManager>().Set("_scoreShareLocaleId", (int)LocalizationKey.Common_ShareText);
 
-            Ui<SGHomePageScoreShareButton>("ScoreShareButton", home, typeof(Button))
+            Ui<SGHomePageScoreShareButton>("ScoreShareButton", home)
                 .Set("_prefabToSpawn", coinIcon)
                 .Set("_initialPosition", AnimationSpotsEnum.Center)
                 .Set("_destination", AnimationSpotsEnum.Currency);
 
             var gameOver = canvas.GetComponentInChildren<SGGameOverView>(true);
-            Ui<ShareButton>("LevelShareButton", gameOver.transform, typeof(Button))
+            Ui<ShareButton>("LevelShareButton", gameOver.transform)
                 .Set("_shareLocalizationKey", LocalizationKey.SGShare_LevelShare);
 
             skinPopup.GetComponentInChildren<SGSkinShareButton>(true).Set("_shareLocalizationKey", LocalizationKey.SGShare_UnlockSkinShare);
