@@ -23,8 +23,7 @@ public static class NotificationManager
             Id = ++_lastId,
             Delay = delay,
             Title = title,
-            Message = message,
-            SmallIconColor = smallIconColor
+            Message = message
         });
     }
 

@@ -1,7 +1,6 @@
 // Stand-in for Unity's Component, Behaviour, MonoBehaviour and ScriptableObject: what the scripts derive from.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -16,7 +15,6 @@ namespace UnityEngine
         public string tag { get => gameObjectValue.tag; set => gameObjectValue.tag = value; }
 
         public bool CompareTag(string tag) => gameObjectValue.tag == tag;
-        public Component GetComponent(Type type) => gameObjectValue.GetComponent(type);
         public T GetComponent<T>() => gameObjectValue.GetComponent<T>();
         public T[] GetComponents<T>() => gameObjectValue.GetComponents<T>();
         public T GetComponentInChildren<T>() => gameObjectValue.GetComponentInChildren<T>();
@@ -60,11 +58,7 @@ namespace UnityEngine
 
         public void StopCoroutine(Coroutine routine) => Scheduler.Stop(routine);
 
-        public void StopCoroutine(IEnumerator routine) => Scheduler.Stop(this, routine);
-
         public void StopAllCoroutines() => Scheduler.StopAll(this);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object

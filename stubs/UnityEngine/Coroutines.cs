@@ -28,7 +28,6 @@ namespace UnityEngine
         internal enum Wait { Frame, Seconds, Realtime, EndOfFrame, Fixed, Routine }
 
         internal MonoBehaviour owner;
-        internal IEnumerator routine;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done;
         internal Wait wait;
@@ -52,7 +51,7 @@ namespace UnityEngine
                 Debug.LogError($"Coroutine couldn't be started because the the game object '{owner.name}' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = owner, routine = routine };
+            var co = new Coroutine { owner = owner };
             co.stack.Push(routine);
             _running.Add(co);
             Advance(co);
@@ -65,13 +64,6 @@ namespace UnityEngine
                 return;
             co.done = true;
             _running.Remove(co);
-        }
-
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (var co in _running.ToArray())
-                if (co.owner == (object)owner && co.routine == routine)
-                    Stop(co);
         }
 
         internal static void StopAll(MonoBehaviour owner)

@@ -19,7 +19,6 @@ namespace UnityEngine.Events
         [SerializeField] bool _hasArgument;
         [SerializeField] object _argument;
 
-        public PersistentCall() { }
         public PersistentCall(Object target, string methodName) { _target = target; _methodName = methodName; }
 
         /// <summary>A call with a fixed argument (an int, float, string, bool or Object set in the inspector).</summary>
@@ -139,7 +138,6 @@ namespace UnityEngine.Events
         static readonly Type[] _types = { typeof(T0) };
         protected override Type[] ArgumentTypes => _types;
         public void AddListener(UnityAction<T0> call) => AddCall(call);
-        public void RemoveListener(UnityAction<T0> call) => RemoveCall(call);
         public void Invoke(T0 arg0) => InvokeAll(new object[] { arg0 }, d => ((UnityAction<T0>)d)(arg0));
     }
 
@@ -149,7 +147,6 @@ namespace UnityEngine.Events
         static readonly Type[] _types = { typeof(T0), typeof(T1) };
         protected override Type[] ArgumentTypes => _types;
         public void AddListener(UnityAction<T0, T1> call) => AddCall(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => RemoveCall(call);
         public void Invoke(T0 arg0, T1 arg1) => InvokeAll(new object[] { arg0, arg1 }, d => ((UnityAction<T0, T1>)d)(arg0, arg1));
     }
 }

@@ -12,8 +12,6 @@ namespace UnityEngine
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, null) { }
 
         public GameObject(string name, params Type[] components)
@@ -64,8 +62,6 @@ namespace UnityEngine
             if (was != activeInHierarchy)
                 Lifecycle.ActivationChanged(this, !was);
         }
-
-        public bool CompareTag(string tag) => this.tag == tag;
 
         internal Component AddComponentRaw(Type type)
         {

@@ -18,17 +18,6 @@ namespace UnityEngine
             Names[11] = "GunUI";
         }
 
-        private int mask;
-
-        public int value
-        {
-            get { return mask; }
-            set { mask = value; }
-        }
-
-        public static implicit operator int(LayerMask layerMask) { return layerMask.mask; }
-        public static implicit operator LayerMask(int intVal) { return new LayerMask { mask = intVal }; }
-
         // -1 for an unknown name.
         public static int NameToLayer(string layerName)
         {
@@ -38,13 +27,6 @@ namespace UnityEngine
                 if (Names[i] == layerName) return i;
             }
             return -1;
-        }
-
-        // Empty string for an unnamed or out-of-range layer.
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer >= Names.Length) return "";
-            return Names[layer] ?? "";
         }
 
         // Bitmask of the named layers; unknown names are ignored.

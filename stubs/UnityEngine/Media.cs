@@ -1,6 +1,5 @@
 // Stand-in for Unity's audio, animation and particle types (AudioClip/AudioSource, Animator, ParticleSystem, AnimationCurve, Gradient): state only, nothing is heard or shown.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -9,13 +8,12 @@ namespace UnityEngine
         AudioClip() { }
 
         public int samples { get; private set; }
-        public int channels { get; private set; }
         public int frequency { get; private set; }
         /// <summary>Seconds: samples / frequency.</summary>
         public float length => frequency > 0 ? (float)samples / frequency : 0f;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-            => new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+            => new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
     }
 
     /// <summary>Plays in real time (Time.unscaledTime): isPlaying stays true for the clip's length (divided by |pitch|) unless looping.</summary>
@@ -43,13 +41,6 @@ namespace UnityEngine
 
         public bool isPlaying => isActiveAndEnabled && (ClipPlaying || Time.unscaledTime < _oneShotsEnd);
 
-        /// <summary>Position in the clip, in seconds.</summary>
-        public float time
-        {
-            get => ClipPlaying ? (_clip.length > 0f ? Elapsed % _clip.length : 0f) : 0f;
-            set { if (Rate > 0f) _startTime = Time.unscaledTime - value / Rate; }
-        }
-
         /// <summary>Starts the clip from the beginning; a disabled source or no clip plays nothing.</summary>
         public void Play()
         {
@@ -72,75 +63,27 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>No controller runs: parameters are kept, and every trigger set is recorded in <see cref="triggerHistory"/>.</summary>
+    /// <summary>No controller runs: nothing reads the parameters and triggers set.</summary>
     public class Animator : Behaviour
     {
-        [SerializeField] float _speed = 1f;
-        readonly Dictionary<string, bool> _bools = new Dictionary<string, bool>();
-        readonly HashSet<string> _triggers = new HashSet<string>();
-        readonly List<string> _history = new List<string>();
+        public void SetTrigger(string name) { }
 
-        public float speed { get => _speed; set => _speed = value; }
-
-        /// <summary>Not Unity API: every SetTrigger name, oldest first, for the host and tests.</summary>
-        public IReadOnlyList<string> triggerHistory => _history;
-        /// <summary>Not Unity API: the last SetTrigger name, or null.</summary>
-        public string lastTrigger => _history.Count > 0 ? _history[_history.Count - 1] : null;
-
-        public void SetTrigger(string name)
-        {
-            _triggers.Add(name);
-            _history.Add(name);
-        }
-
-        public void ResetTrigger(string name) => _triggers.Remove(name);
-
-        public void SetBool(string name, bool value) => _bools[name] = value;
-
-        /// <summary>A bool parameter, or whether a trigger is still set (nothing consumes them here).</summary>
-        public bool GetBool(string name) => _bools.TryGetValue(name, out var v) ? v : _triggers.Contains(name);
+        public void SetBool(string name, bool value) { }
     }
 
-    public enum ParticleSystemCurveMode { Constant, Curve, TwoCurves, TwoConstants }
-
-    public enum ParticleSystemGradientMode { Color, Gradient, TwoColors, TwoGradients, RandomColor }
-
-    /// <summary>Play/Stop state; a non-looping system stops playing duration + the longest start lifetime after Play (scaled time).</summary>
+    /// <summary>Nothing is shown: the modules hold what the scripts set.</summary>
     public class ParticleSystem : Component
     {
         [SerializeField] float _duration = 5f;
-        [SerializeField] bool _loop = true;
         [SerializeField] MinMaxCurve _startLifetime = 5f;
-        [SerializeField] bool _colorOverLifetimeEnabled;
         [SerializeField] MinMaxGradient _colorOverLifetime = Color.white;
-        [NonSerialized] bool _playing;
-        [NonSerialized] float _playTime;
 
         public MainModule main => new MainModule(this);
         public ColorOverLifetimeModule colorOverLifetime => new ColorOverLifetimeModule(this);
 
-        public bool isPlaying => _playing && (_loop || Time.time - _playTime < _duration + _startLifetime.constantMax);
+        public void Play() { }
 
-        public void Play() => Play(true);
-
-        public void Play(bool withChildren)
-        {
-            foreach (var ps in Systems(withChildren))
-            {
-                ps._playing = true;
-                ps._playTime = Time.time;
-            }
-        }
-
-        public void Stop() => Stop(true);
-
-        public void Stop(bool withChildren)
-        {
-            foreach (var ps in Systems(withChildren))
-                ps._playing = false;
-        }
-
-        IEnumerable<ParticleSystem> Systems(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
+        public void Stop() { }
 
         /// <summary>Writes through to its particle system, as Unity's module structs do.</summary>
         public struct MainModule
@@ -149,7 +92,6 @@ namespace UnityEngine
             internal MainModule(ParticleSystem system) { _system = system; }
 
             public float duration { get => _system._duration; set => _system._duration = value; }
-            public bool loop { get => _system._loop; set => _system._loop = value; }
             public MinMaxCurve startLifetime { get => _system._startLifetime; set => _system._startLifetime = value; }
         }
 
@@ -158,23 +100,15 @@ namespace UnityEngine
             readonly ParticleSystem _system;
             internal ColorOverLifetimeModule(ParticleSystem system) { _system = system; }
 
-            public bool enabled { get => _system._colorOverLifetimeEnabled; set => _system._colorOverLifetimeEnabled = value; }
             public MinMaxGradient color { get => _system._colorOverLifetime; set => _system._colorOverLifetime = value; }
         }
 
         [Serializable]
         public struct MinMaxCurve
         {
-            [SerializeField] ParticleSystemCurveMode _mode;
-            [SerializeField] float _min, _max;
+            [SerializeField] float _constant;
 
-            public MinMaxCurve(float constant) { _mode = ParticleSystemCurveMode.Constant; _min = _max = constant; }
-            public MinMaxCurve(float min, float max) { _mode = ParticleSystemCurveMode.TwoConstants; _min = min; _max = max; }
-
-            public ParticleSystemCurveMode mode { get => _mode; set => _mode = value; }
-            public float constant { get => _max; set => _min = _max = value; }
-            public float constantMin { get => _min; set => _min = value; }
-            public float constantMax { get => _max; set => _max = value; }
+            public MinMaxCurve(float constant) { _constant = constant; }
 
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
@@ -182,16 +116,11 @@ namespace UnityEngine
         [Serializable]
         public struct MinMaxGradient
         {
-            [SerializeField] ParticleSystemGradientMode _mode;
             [SerializeField] Color _color;
             [SerializeField] Gradient _gradient;
 
-            public MinMaxGradient(Color color) { _mode = ParticleSystemGradientMode.Color; _color = color; _gradient = null; }
-            public MinMaxGradient(Gradient gradient) { _mode = ParticleSystemGradientMode.Gradient; _color = Color.white; _gradient = gradient; }
-
-            public ParticleSystemGradientMode mode { get => _mode; set => _mode = value; }
-            public Color color { get => _color; set => _color = value; }
-            public Gradient gradient { get => _gradient; set => _gradient = value; }
+            public MinMaxGradient(Color color) { _color = color; _gradient = null; }
+            public MinMaxGradient(Gradient gradient) { _color = Color.white; _gradient = gradient; }
 
             public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
             public static implicit operator MinMaxGradient(Gradient gradient) => new MinMaxGradient(gradient);
@@ -232,8 +161,6 @@ namespace UnityEngine
                 Array.Sort(_keys, (a, b) => a.time.CompareTo(b.time));
             }
         }
-
-        public int length => _keys?.Length ?? 0;
 
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
@@ -290,24 +217,6 @@ namespace UnityEngine
     {
         [SerializeField] GradientColorKey[] _colorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
         [SerializeField] GradientAlphaKey[] _alphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
-
-        public GradientColorKey[] colorKeys
-        {
-            get => (GradientColorKey[])_colorKeys.Clone();
-            set { _colorKeys = (GradientColorKey[])value.Clone(); Array.Sort(_colorKeys, (a, b) => a.time.CompareTo(b.time)); }
-        }
-
-        public GradientAlphaKey[] alphaKeys
-        {
-            get => (GradientAlphaKey[])_alphaKeys.Clone();
-            set { _alphaKeys = (GradientAlphaKey[])value.Clone(); Array.Sort(_alphaKeys, (a, b) => a.time.CompareTo(b.time)); }
-        }
-
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-        {
-            this.colorKeys = colorKeys;
-            this.alphaKeys = alphaKeys;
-        }
 
         public Color Evaluate(float time)
         {

@@ -49,8 +49,6 @@ namespace UnityEngine
 
         public static void DontDestroyOnLoad(Object target) { }
 
-        public static Object Instantiate(Object original) => Cloner.Clone(original, null, false, null, default);
-
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false, null, default);
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false);

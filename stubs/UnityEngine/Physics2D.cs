@@ -1,5 +1,5 @@
 // Stand-in for Unity's 2D physics: just what the game needs. Rigidbody2D bodies are integrated once per fixed
-// step (gravity, forces, impulses, linear and angular drag, torque) and move their transforms; BoxCollider2Ds are
+// step (gravity, forces, impulses, angular drag, torque) and move their transforms; BoxCollider2Ds are
 // (possibly rotated) boxes used by Physics2D.Raycast and by the trigger messages OnTriggerEnter2D/OnTriggerExit2D,
 // which are sent when a pair of colliders (one a trigger, one on a rigidbody) starts or stops overlapping.
 // No contact resolution: solid colliders never push each other, nothing sleeps, there are no joints.
@@ -23,10 +23,8 @@ namespace UnityEngine
     {
         [NonSerialized] Vector2 _velocity;
         [NonSerialized] float _angularVelocity;
-        float _drag;
         float _angularDrag = 0.05f;
         float _gravityScale = 1f;
-        float _mass = 1f;
         float _inertia;
         bool _inertiaSet;
 
@@ -40,24 +38,18 @@ namespace UnityEngine
         /// <summary>Angular velocity in degrees per second (positive = counter-clockwise).</summary>
         public float angularVelocity { get { return _angularVelocity; } set { _angularVelocity = value; } }
 
-        /// <summary>Linear drag coefficient (default 0).</summary>
-        public float drag { get { return _drag; } set { _drag = Math.Max(0f, value); } }
-
         /// <summary>Angular drag coefficient (default 0.05, as in Unity).</summary>
         public float angularDrag { get { return _angularDrag; } set { _angularDrag = Math.Max(0f, value); } }
 
         /// <summary>Multiplier of Physics2D.gravity for this body (default 1).</summary>
         public float gravityScale { get { return _gravityScale; } set { _gravityScale = value; } }
 
-        /// <summary>Mass (default 1, never below 0.0001).</summary>
-        public float mass { get { return _mass; } set { _mass = Math.Max(0.0001f, value); } }
-
         /// <summary>
-        /// Rotational inertia used by torques. Not computed from the colliders: it is mass * 1 unless set.
+        /// Rotational inertia used by torques (mass 1). Not computed from the colliders: it is 1 unless set.
         /// </summary>
         public float inertia
         {
-            get { return _inertiaSet ? _inertia : _mass * 1f; }
+            get { return _inertiaSet ? _inertia : 1f; }
             set { _inertia = Math.Max(0.0001f, value); _inertiaSet = true; }
         }
 
@@ -69,14 +61,9 @@ namespace UnityEngine
         public void AddForce(Vector2 force, ForceMode2D mode)
         {
             if (mode == ForceMode2D.Impulse)
-                _velocity = _velocity + force / _mass;
+                _velocity = _velocity + force;
             else
                 pendingForce = pendingForce + force;
-        }
-
-        public void AddTorque(float torque)
-        {
-            AddTorque(torque, ForceMode2D.Force);
         }
 
         /// <summary>Torque in N·m (radians); the resulting change of angularVelocity is converted to degrees.</summary>
@@ -88,16 +75,13 @@ namespace UnityEngine
                 pendingTorque += torque;
         }
 
-        // One integration step (semi-implicit Euler with Box2D-style drag), then the transform follows the body.
+        // One integration step (semi-implicit Euler with Box2D-style angular drag), then the transform follows the body.
         internal void Integrate(float dt)
         {
             Vector2 v = _velocity;
             Vector2 g = Physics2D.gravity;
-            v.x += (g.x * _gravityScale + pendingForce.x / _mass) * dt;
-            v.y += (g.y * _gravityScale + pendingForce.y / _mass) * dt;
-            float linearDamping = 1f / (1f + dt * _drag);
-            v.x *= linearDamping;
-            v.y *= linearDamping;
+            v.x += (g.x * _gravityScale + pendingForce.x) * dt;
+            v.y += (g.y * _gravityScale + pendingForce.y) * dt;
 
             float w = _angularVelocity + pendingTorque / inertia * Mathf.Rad2Deg * dt;
             w *= 1f / (1f + dt * _angularDrag);
@@ -127,13 +111,9 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         bool _isTrigger;
-        Vector2 _offset;
 
         /// <summary>A trigger reports overlaps (OnTriggerEnter2D/Exit2D) instead of colliding.</summary>
         public bool isTrigger { get { return _isTrigger; } set { _isTrigger = value; } }
-
-        /// <summary>Local offset of the shape from the transform's origin.</summary>
-        public Vector2 offset { get { return _offset; } set { _offset = value; } }
 
         /// <summary>The Rigidbody2D on this game object or the nearest parent that has one (null if none).</summary>
         public Rigidbody2D attachedRigidbody
@@ -168,16 +148,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>True if the world point is inside the shape (regardless of enabled/active, like a query).</summary>
-        public bool OverlapPoint(Vector2 point)
-        {
-            Physics2D.Box box;
-            if (!TryGetBox(out box)) return false;
-            double lx, ly;
-            if (!box.ToLocal(point.x, point.y, out lx, out ly)) return false;
-            return Math.Abs(lx) <= 1.0 && Math.Abs(ly) <= 1.0;
-        }
-
         // The world shape as a parallelogram (a rotated, scaled box). False if the collider has no shape.
         internal virtual bool TryGetBox(out Physics2D.Box box)
         {
@@ -186,7 +156,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A rectangle collider: size (default 1×1) around offset, scaled and rotated with the transform.</summary>
+    /// <summary>A rectangle collider: size (default 1×1) around the transform's origin, scaled and rotated with it.</summary>
     public class BoxCollider2D : Collider2D
     {
         Vector2 _size = new Vector2(1f, 1f);
@@ -199,12 +169,10 @@ namespace UnityEngine
             Vector3 p = t.position;
             Quaternion q = t.rotation;
             Vector3 s = t.lossyScale;
-            Vector2 off = offset;
-            // Local offset and half edges, scaled, then rotated by the full world rotation and projected on xy.
-            Vector3 c = q * new Vector3(off.x * s.x, off.y * s.y, 0f);
+            // Half edges, scaled, then rotated by the full world rotation and projected on xy.
             Vector3 e1 = q * new Vector3(_size.x * s.x * 0.5f, 0f, 0f);
             Vector3 e2 = q * new Vector3(0f, _size.y * s.y * 0.5f, 0f);
-            box = new Physics2D.Box(p.x + c.x, p.y + c.y, e1.x, e1.y, e2.x, e2.y);
+            box = new Physics2D.Box(p.x, p.y, e1.x, e1.y, e2.x, e2.y);
             return !box.Degenerate;
         }
     }
@@ -213,32 +181,13 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         Collider2D _collider;
-        Vector2 _point;
-        Vector2 _normal;
-        float _distance;
-        float _fraction;
 
-        internal RaycastHit2D(Collider2D collider, Vector2 point, Vector2 normal, float distance, float fraction)
+        internal RaycastHit2D(Collider2D collider)
         {
             _collider = collider;
-            _point = point;
-            _normal = normal;
-            _distance = distance;
-            _fraction = fraction;
         }
 
         public Collider2D collider { get { return _collider; } }
-        /// <summary>World point where the ray hit the collider's surface (the origin if it started inside).</summary>
-        public Vector2 point { get { return _point; } set { _point = value; } }
-        /// <summary>Surface normal at the hit point (the reverse of the ray if it started inside).</summary>
-        public Vector2 normal { get { return _normal; } set { _normal = value; } }
-        /// <summary>Distance from the ray origin to the hit point.</summary>
-        public float distance { get { return _distance; } set { _distance = value; } }
-        /// <summary>distance / the ray's maximum distance (0 for an unlimited ray).</summary>
-        public float fraction { get { return _fraction; } set { _fraction = value; } }
-        public Vector2 centroid { get { return _point; } set { _point = value; } }
-        public Rigidbody2D rigidbody { get { return (object)_collider == null ? null : _collider.attachedRigidbody; } }
-        public Transform transform { get { return (object)_collider == null ? null : _collider.transform; } }
 
         public static implicit operator bool(RaycastHit2D hit)
         {
@@ -249,20 +198,8 @@ namespace UnityEngine
     /// <summary>Global settings and queries of the 2D physics, and the step the frame loop runs.</summary>
     public static class Physics2D
     {
-        public const int IgnoreRaycastLayer = 1 << 2;
-        public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
-
-        static readonly Vector2 DefaultGravity = new Vector2(0f, -9.81f);
-
-        /// <summary>Acceleration applied to every body, times its gravityScale (default (0, -9.81)).</summary>
-        public static Vector2 gravity = DefaultGravity;
-        /// <summary>Raycasts hit trigger colliders too (Unity's default: true).</summary>
-        public static bool queriesHitTriggers = true;
-        /// <summary>A ray starting inside a collider hits it at distance 0 (Unity's default: true).</summary>
-        public static bool queriesStartInColliders = true;
-        /// <summary>A collider disabled, deactivated or destroyed ends its overlaps with OnTriggerExit2D (default true).</summary>
-        public static bool callbacksOnDisable = true;
+        /// <summary>Acceleration applied to every body, times its gravityScale (Unity's default).</summary>
+        internal static readonly Vector2 gravity = new Vector2(0f, -9.81f);
 
         // Pairs of colliders that overlapped at the end of the last step.
         static HashSet<Pair> s_overlaps = new HashSet<Pair>();
@@ -287,14 +224,10 @@ namespace UnityEngine
             return into;
         }
 
-        /// <summary>Forget every body, collider and overlap and restore the default settings.</summary>
+        /// <summary>Forget every overlap.</summary>
         internal static void Reset()
         {
             s_overlaps.Clear();
-            gravity = DefaultGravity;
-            queriesHitTriggers = true;
-            queriesStartInColliders = true;
-            callbacksOnDisable = true;
         }
 
         static bool Dead(Component c)
@@ -371,8 +304,6 @@ namespace UnityEngine
             foreach (var pair in previous)
             {
                 if (now.Contains(pair)) continue;
-                bool aLive = IsLive(pair.a), bLive = IsLive(pair.b);
-                if (!callbacksOnDisable && (!aLive || !bLive)) continue;
                 Send(pair.a, "OnTriggerExit2D", pair.b);
                 Send(pair.b, "OnTriggerExit2D", pair.a);
             }
@@ -439,13 +370,6 @@ namespace UnityEngine
                 ly = (e1x * y - e1y * x) / det;
             }
 
-            public bool ToLocal(double x, double y, out double lx, out double ly)
-            {
-                if (Degenerate) { lx = ly = 0; return false; }
-                VectorToLocal(x - cx, y - cy, out lx, out ly);
-                return true;
-            }
-
             // Half-width of the box's projection on the axis (nx, ny).
             public double Radius(double nx, double ny)
             {
@@ -470,16 +394,6 @@ namespace UnityEngine
             }
         }
 
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
-        {
-            return Raycast(origin, direction, float.PositiveInfinity, DefaultRaycastLayers);
-        }
-
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance)
-        {
-            return Raycast(origin, direction, distance, DefaultRaycastLayers);
-        }
-
         /// <summary>
         /// The nearest collider (of an active game object whose layer is in layerMask) that the ray meets within
         /// distance; triggers count. A ray starting inside a collider hits it at distance 0.
@@ -493,51 +407,36 @@ namespace UnityEngine
 
             Collider2D best = null;
             double bestT = double.PositiveInfinity;
-            double bestNx = 0, bestNy = 0;
             foreach (var c in Collect<Collider2D>(true))
             {
                 if (!IsLive(c)) continue;
                 if ((layerMask & (1 << (c.gameObject.layer & 31))) == 0) continue;
-                if (c.isTrigger && !queriesHitTriggers) continue;
                 Box box;
                 if (!c.TryGetBox(out box)) continue;
 
-                double t, nx, ny;
-                if (!RayBox(box, origin.x, origin.y, dx, dy, out t, out nx, out ny)) continue;
+                double t;
+                if (!RayBox(box, origin.x, origin.y, dx, dy, out t)) continue;
                 if (t > maxDistance || t >= bestT) continue;
                 best = c;
                 bestT = t;
-                bestNx = nx;
-                bestNy = ny;
             }
 
-            if ((object)best == null) return default(RaycastHit2D);
-            var point = new Vector2((float)(origin.x + dx * bestT), (float)(origin.y + dy * bestT));
-            float fraction = double.IsInfinity(maxDistance) || maxDistance == 0 ? 0f : (float)(bestT / maxDistance);
-            return new RaycastHit2D(best, point, new Vector2((float)bestNx, (float)bestNy), (float)bestT, fraction);
+            return new RaycastHit2D(best);
         }
 
         // Ray (unit direction) against a box: the ray is taken into the box's frame ([-1,1]², an affine map that
-        // keeps the ray parameter) and clipped by the two slabs. Outputs the entry distance and world normal.
-        static bool RayBox(Box box, double ox, double oy, double dx, double dy, out double t, out double nx, out double ny)
+        // keeps the ray parameter) and clipped by the two slabs. Outputs the entry distance.
+        static bool RayBox(Box box, double ox, double oy, double dx, double dy, out double t)
         {
-            t = nx = ny = 0;
+            t = 0;
             double lox, loy, ldx, ldy;
             box.VectorToLocal(ox - box.cx, oy - box.cy, out lox, out loy);
             box.VectorToLocal(dx, dy, out ldx, out ldy);
 
             if (Math.Abs(lox) <= 1.0 && Math.Abs(loy) <= 1.0)
-            {
-                if (!queriesStartInColliders) return false;
-                t = 0;
-                nx = -dx;
-                ny = -dy;
                 return true;
-            }
 
             double tMin = double.NegativeInfinity, tMax = double.PositiveInfinity;
-            int axis = -1;
-            double sign = 0;
             for (int i = 0; i < 2; i++)
             {
                 double o = i == 0 ? lox : loy;
@@ -548,27 +447,13 @@ namespace UnityEngine
                     continue;
                 }
                 double t1 = (-1.0 - o) / d, t2 = (1.0 - o) / d;
-                double enterSign = -1.0; // entering through the -1 face
-                if (t1 > t2) { double tmp = t1; t1 = t2; t2 = tmp; enterSign = 1.0; }
-                if (t1 > tMin) { tMin = t1; axis = i; sign = enterSign; }
+                if (t1 > t2) { double tmp = t1; t1 = t2; t2 = tmp; }
+                if (t1 > tMin) tMin = t1;
                 if (t2 < tMax) tMax = t2;
                 if (tMin > tMax) return false;
             }
-            if (axis < 0 || tMax < 0 || tMin < 0) return false;
-
-            // Normal of the entered face: the local face normal taken through the inverse-transpose of the box map.
-            // For face ±x the world normal is perpendicular to e2, pointing away from the centre; likewise for ±y.
-            double wx, wy;
-            if (axis == 0) { wx = box.e2y; wy = -box.e2x; }
-            else { wx = -box.e1y; wy = box.e1x; }
-            // Orient it outwards: along sign * (e1 for x, e2 for y).
-            double ex = axis == 0 ? box.e1x : box.e2x, ey = axis == 0 ? box.e1y : box.e2y;
-            if ((wx * ex + wy * ey) * sign < 0) { wx = -wx; wy = -wy; }
-            double wl = Math.Sqrt(wx * wx + wy * wy);
-            if (wl > 0) { wx /= wl; wy /= wl; }
+            if (double.IsNegativeInfinity(tMin) || tMax < 0 || tMin < 0) return false;
             t = tMin;
-            nx = wx;
-            ny = wy;
             return true;
         }
     }

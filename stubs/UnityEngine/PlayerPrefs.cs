@@ -2,7 +2,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
-using System.Text.Json.Serialization;
 
 namespace UnityEngine
 {
@@ -11,12 +10,10 @@ namespace UnityEngine
         sealed class Store
         {
             public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-            public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
             public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
         }
 
-        static readonly JsonSerializerOptions options = new JsonSerializerOptions
-            { WriteIndented = true, NumberHandling = JsonNumberHandling.AllowNamedFloatingPointLiterals };
+        static readonly JsonSerializerOptions options = new JsonSerializerOptions { WriteIndented = true };
         static Store store = new Store();
         static string file;
 
@@ -26,7 +23,6 @@ namespace UnityEngine
             file = path;
             store = File.Exists(path) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(path), options) ?? new Store() : new Store();
             store.ints ??= new Dictionary<string, int>();
-            store.floats ??= new Dictionary<string, float>();
             store.strings ??= new Dictionary<string, string>();
         }
 
@@ -40,22 +36,18 @@ namespace UnityEngine
         static void Remove(string key)
         {
             store.ints.Remove(key);
-            store.floats.Remove(key);
             store.strings.Remove(key);
         }
 
         public static void SetInt(string key, int value) { Remove(key); store.ints[key] = value; }
-        public static void SetFloat(string key, float value) { Remove(key); store.floats[key] = value; }
         public static void SetString(string key, string value) { Remove(key); store.strings[key] = value ?? ""; }
 
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => store.ints.TryGetValue(key, out int v) ? v : defaultValue;
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-        public static float GetFloat(string key, float defaultValue) => store.floats.TryGetValue(key, out float v) ? v : defaultValue;
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => store.strings.TryGetValue(key, out string v) ? v : defaultValue;
 
-        public static bool HasKey(string key) => store.ints.ContainsKey(key) || store.floats.ContainsKey(key) || store.strings.ContainsKey(key);
+        public static bool HasKey(string key) => store.ints.ContainsKey(key) || store.strings.ContainsKey(key);
         public static void DeleteKey(string key) => Remove(key);
         public static void DeleteAll() => store = new Store();
 

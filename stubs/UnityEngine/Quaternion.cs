@@ -193,11 +193,6 @@ namespace UnityEngine
             return new Quaternion(c.x, c.y, c.z, 1f + dot).normalized;
         }
 
-        public static Quaternion LookRotation(Vector3 forward)
-        {
-            return LookRotation(forward, Vector3.up);
-        }
-
         // Rotation whose local +Z points along forward and local +Y as close to upwards as possible.
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {

@@ -33,8 +33,5 @@ namespace UnityEngine
             get { return extents * 2f; }
             set { extents = value * 0.5f; }
         }
-
-        public Vector3 min { get { return center - extents; } }
-        public Vector3 max { get { return center + extents; } }
     }
 }

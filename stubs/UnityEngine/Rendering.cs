@@ -4,9 +4,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum FilterMode { Point, Bilinear, Trilinear }
+    public enum FilterMode { Bilinear = 1 }
 
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
     /// <summary>A fixed portrait phone screen.</summary>
     public sealed class Screen
@@ -18,9 +18,6 @@ namespace UnityEngine
     public class Shader : Object
     {
         static readonly Dictionary<string, int> _ids = new Dictionary<string, int>();
-        static readonly Dictionary<string, Shader> _shaders = new Dictionary<string, Shader>();
-
-        Shader() { }
 
         /// <summary>The same id for the same name, for the whole run.</summary>
         public static int PropertyToID(string name)
@@ -28,14 +25,6 @@ namespace UnityEngine
             if (!_ids.TryGetValue(name, out var id))
                 _ids[name] = id = _ids.Count + 1;
             return id;
-        }
-
-        /// <summary>Every shader name exists here.</summary>
-        public static Shader Find(string name)
-        {
-            if (!_shaders.TryGetValue(name, out var s))
-                _shaders[name] = s = new Shader { name = name };
-            return s;
         }
     }
 
@@ -75,11 +64,9 @@ namespace UnityEngine
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
     }
 
-    /// <summary>Keeps its pixels; nothing is uploaded anywhere.</summary>
+    /// <summary>Nothing reads its pixels back: they are not kept, and nothing is uploaded anywhere.</summary>
     public class Texture2D : Texture
     {
-        Color[] _pixels;
-
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false) { }
 
@@ -87,33 +74,14 @@ namespace UnityEngine
         {
             this.width = width;
             this.height = height;
-            format = textureFormat;
-            _pixels = new Color[width * height];
         }
 
-        public TextureFormat format { get; }
-
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (format == TextureFormat.RGB24)
-                color.a = 1f;
-            _pixels[Index(x, y)] = color;
-        }
-
-        public Color GetPixel(int x, int y) => _pixels[Index(x, y)];
-
-        int Index(int x, int y) => Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1);
+        public void SetPixel(int x, int y, Color color) { }
 
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
 
-        /// <summary>Copies from the active render target, where nothing is ever drawn: the area becomes opaque black.</summary>
-        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
-        {
-            for (int y = 0; y < (int)source.height; y++)
-                for (int x = 0; x < (int)source.width; x++)
-                    if (destX + x < width && destY + y < height)
-                        _pixels[(destY + y) * width + destX + x] = Color.black;
-        }
+        /// <summary>Copies from the active render target, where nothing is ever drawn.</summary>
+        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true) { }
     }
 
     public class RenderTexture : Texture
@@ -122,10 +90,7 @@ namespace UnityEngine
         {
             this.width = width;
             this.height = height;
-            this.depth = depth;
         }
-
-        public int depth { get; set; }
         public static RenderTexture active { get; set; }
 
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0) => new RenderTexture(width, height, depthBuffer);
@@ -136,7 +101,6 @@ namespace UnityEngine
     {
         Sprite() { }
 
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         /// <summary>In pixels from the rect's bottom-left corner.</summary>
         public Vector2 pivot { get; private set; }
@@ -158,7 +122,6 @@ namespace UnityEngine
         {
             return new Sprite
             {
-                texture = texture,
                 rect = rect,
                 pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
                 pixelsPerUnit = pixelsPerUnit,
@@ -287,9 +250,7 @@ namespace UnityEngine.Rendering
     public sealed class SortingGroup : Behaviour
     {
         [SerializeField] string _sortingLayerName = "Default";
-        [SerializeField] int _sortingOrder;
 
         public string sortingLayerName { get => _sortingLayerName; set => _sortingLayerName = value; }
-        public int sortingOrder { get => _sortingOrder; set => _sortingOrder = value; }
     }
 }

@@ -8,7 +8,6 @@ namespace UnityEngine.SocialPlatforms
     public interface ILocalUser
     {
         string userName { get; }
-        string id { get; }
         bool authenticated { get; }
         void Authenticate(Action<bool> callback);
     }
@@ -21,7 +20,6 @@ namespace UnityEngine
         sealed class LocalUser : ILocalUser
         {
             public string userName => "Player";
-            public string id => "local";
             public bool authenticated { get; private set; }
             public void Authenticate(Action<bool> callback)
             {

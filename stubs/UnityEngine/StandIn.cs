@@ -93,7 +93,7 @@ namespace UnityEngine
             Time.time += Time.deltaTime;
             RunStarts();
             _fixedTime += Time.deltaTime;
-            while (_fixedTime >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0f)
+            while (_fixedTime >= Time.fixedDeltaTime)
             {
                 _fixedTime -= Time.fixedDeltaTime;
                 float frameDelta = Time.deltaTime;
@@ -185,8 +185,6 @@ namespace UnityEngine
         }
 
         public static void Seed(int seed) => Random.InitState(seed);
-
-        public static RuntimePlatform platform { get => Application.platform; set => Application.platform = value; }
 
         public static SystemLanguage systemLanguage { get => Application.systemLanguage; set => Application.systemLanguage = value; }
 

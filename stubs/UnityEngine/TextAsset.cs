@@ -3,7 +3,6 @@ namespace UnityEngine
 {
     public class TextAsset : Object
     {
-        public TextAsset() : this("") { }
         public TextAsset(string text) { this.text = text ?? ""; }
 
         public string text { get; }

@@ -9,8 +9,7 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float realtimeSinceStartup => unscaledTime;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedDeltaTime => 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
     }
@@ -19,7 +18,6 @@ namespace UnityEngine
     {
         static readonly HashSet<string> _held = new HashSet<string>(), _down = new HashSet<string>(), _up = new HashSet<string>();
 
-        public static bool GetButton(string buttonName) => _held.Contains(buttonName);
         public static bool GetButtonDown(string buttonName) => _down.Contains(buttonName);
         public static bool GetButtonUp(string buttonName) => _up.Contains(buttonName);
 

@@ -30,8 +30,6 @@ namespace UnityEngine
             set => _localRotation = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value;
         }
 
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-
         public Vector3 lossyScale => parentValue == null ? _localScale : Vector3.Scale(parentValue.lossyScale, _localScale);
 
         public Vector3 up => rotation * Vector3.up;
@@ -147,10 +145,6 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
-        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 offsetMin { get; set; }
         public Vector2 offsetMax { get; set; }
 
         public Vector2 anchoredPosition
@@ -159,6 +153,7 @@ namespace UnityEngine
             set => localPosition = new Vector3(value.x, value.y, localPosition.z);
         }
 
-        public Rect rect => new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);
+        /// <summary>Around the pivot, which is the centre.</summary>
+        public Rect rect => new Rect(-sizeDelta.x * 0.5f, -sizeDelta.y * 0.5f, sizeDelta.x, sizeDelta.y);
     }
 }

@@ -5,12 +5,10 @@ using UnityEngine.Events;
 
 namespace UnityEngine
 {
-    /// <summary>What a Graphic hands its look to; only the alpha is kept.</summary>
+    /// <summary>What a Graphic hands its look to; nothing is drawn.</summary>
     public class CanvasRenderer : Component
     {
-        float _alpha = 1f;
-        public void SetAlpha(float alpha) => _alpha = alpha;
-        public float GetAlpha() => _alpha;
+        public void SetAlpha(float alpha) { }
     }
 }
 
@@ -20,28 +18,22 @@ namespace UnityEngine.EventSystems
     {
         protected virtual void OnEnable() { }
         protected virtual void OnDisable() { }
-        public virtual bool IsActive() => isActiveAndEnabled;
     }
 
     public class BaseEventData
     {
-        public BaseEventData(EventSystem eventSystem) { currentEventSystem = eventSystem; }
-        public EventSystem currentEventSystem { get; }
-        public GameObject selectedObject { get; set; }
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class PointerEventData : BaseEventData
     {
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public Vector2 position { get; set; }
-        public GameObject pointerPress { get; set; }
     }
 
     /// <summary>The current one is the most recently enabled EventSystem still enabled.</summary>
     public class EventSystem : UIBehaviour
     {
         static readonly List<EventSystem> _systems = new List<EventSystem>();
-        [NonSerialized] GameObject _selected;
 
         public static EventSystem current
         {
@@ -58,8 +50,8 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public GameObject currentSelectedGameObject => _selected;
-        public void SetSelectedGameObject(GameObject selected) => _selected = selected;
+        /// <summary>Nothing is ever selected here.</summary>
+        public GameObject currentSelectedGameObject => null;
 
         /// <summary>No pointer is ever over the UI here: input reaches the game as buttons.</summary>
         public bool IsPointerOverGameObject() => false;
@@ -70,8 +62,7 @@ namespace UnityEngine.EventSystems
 
     public enum EventTriggerType
     {
-        PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, Scroll, UpdateSelected,
-        Select, Deselect, Move, InitializePotentialDrag, BeginDrag, EndDrag, Submit, Cancel
+        PointerDown = 2, PointerUp = 3, PointerClick = 4,
     }
 
     /// <summary>Calls the callback of each entry whose eventID matches the pointer event it receives.</summary>
@@ -103,7 +94,6 @@ namespace UnityEngine.EventSystems
 
         public virtual void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
         public virtual void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
-        public virtual void OnPointerClick(PointerEventData eventData) => Execute(EventTriggerType.PointerClick, eventData);
     }
 }
 
@@ -196,13 +186,10 @@ namespace UnityEngine.UI
     {
         [SerializeField] RectTransform _content;
         [SerializeField] float _vertical = 1f;
-        [SerializeField] float _horizontal;
 
         public RectTransform content { get => _content; set => _content = value; }
         /// <summary>1 = top, 0 = bottom; kept as set (no layout is computed).</summary>
         public float verticalNormalizedPosition { get => _vertical; set => _vertical = value; }
-        /// <summary>0 = left, 1 = right; kept as set.</summary>
-        public float horizontalNormalizedPosition { get => _horizontal; set => _horizontal = value; }
     }
 
     [RequireComponent(typeof(RectTransform))]
