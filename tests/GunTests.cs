@@ -32,6 +32,13 @@ namespace SpinnyGun.Tests
                 Assert.True(gun.rpm > 0 ? fired > 1 : fired == 1, $"{skin.id} fired {fired} times");
                 Assert.Equal(gun.capacity == 0 ? ammo : ammo - fired, player.gun.ammo);
                 Assert.True(Object.FindObjectsOfType<Bullet>().Length >= System.Math.Max(1, gun.pellets), skin.id);
+                if (skin.id == "nerfgun")
+                    for (int shot = 0; shot < 3; shot++)
+                    {
+                        int score = StatsManager.instance.currentScore;
+                        player.Hit();
+                        Assert.True(StatsManager.instance.currentScore > score, $"aimed dart {shot} missed");
+                    }
                 Assert.Empty(StandIn.exceptions);
             }
         }

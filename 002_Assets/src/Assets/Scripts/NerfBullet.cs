@@ -39,6 +39,7 @@ public class NerfBullet : Bullet
     public override void ReUse()
     {
         base.ReUse();
+        _rigidBody.gravityScale = 0;
         
         // Re-enable trail
         foreach (var trail in _trailRenderers)
