@@ -138,6 +138,9 @@ namespace SpinnyGun.Tests
             int coins = StatsManager.instance.currency;
             player.Do("click SROptions.UnlimitedCurrency");
             Assert.True(StatsManager.instance.currency > coins);
+            int level = ProgressionManager.instance.GetLevel();
+            player.Do("click SROptions.Add100Xp");
+            Assert.True(ProgressionManager.instance.GetLevel() > level);
         }
     }
 }

@@ -41,16 +41,19 @@ public class SROptions
     [Category("Debug")]
     public void SetMultipliableFortuneWheelAvailableNextBoss()
     {
+        MainProcess.instance.GetMode<SpinnyGunMode>().Debug_SetFortuneWheelNextBoss();
     }
 
     [Category("Debug")]
     public void BossEveryStage()
     {
+        MainProcess.instance.GetMode<SpinnyGunMode>().Debug_BossEveryStage();
     }
 
     [Category("Debug")]
     public void OnlySecretBosses()
     {
+        MainProcess.instance.GetMode<SpinnyGunMode>().Debug_OnlySecretBosses();
     }
 
     [Category("Debug")]
@@ -61,16 +64,19 @@ public class SROptions
     [Category("Debug")]
     public void Add100Xp()
     {
+        SingletonMB<ProgressionManager>.instance.Debug_IncrementXp(100);
     }
 
     [Category("Debug")]
     public void Add1000Xp()
     {
+        SingletonMB<ProgressionManager>.instance.Debug_IncrementXp(1000);
     }
 
     [Category("Debug")]
     public void Add10Xp()
     {
+        SingletonMB<ProgressionManager>.instance.Debug_IncrementXp(10);
     }
 
     [Category("Debug")]
@@ -97,6 +103,7 @@ public class SROptions
     [Category("Debug")]
     public void SetDayOffsetMission()
     {
+        SingletonMB<ProgressionManager>.instance.IncrementMissionDayOffset();
     }
 
     [Category("Debug")]
