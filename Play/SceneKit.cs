@@ -125,9 +125,11 @@ namespace SpinnyGun.Play
                 if (value is Object o ? o != null : value != null)
                 {
                     if (value is IList list && !(value is Array a && a.GetType().GetElementType().IsPrimitive))
+                    {
                         foreach (var item in list)
                             if (item != null && IsSerializableClass(item.GetType()))
                                 Fill(item, parent, depth + 1);
+                    }
                     else if (IsSerializableClass(f.FieldType) && !f.FieldType.IsValueType)
                         Fill(value, parent, depth + 1);
                     continue;

@@ -27,6 +27,8 @@ namespace SpinnyGun.Tests
             Assert.NotEmpty(Object.FindObjectsOfType<Bullet>());
             PlayARunAndGoHome(player);
             Assert.Equal(1, PlayerPrefs.GetInt("Rating_Times_Displayed_Save"));
+            ViralityManager.instance.SetDataFromPlayerPref(ViralityManager.DatasPlayerPrefs.Days, 3);
+            Assert.Equal(3, ViralityManager.instance.GetDataFromPlayerPref(ViralityManager.DatasPlayerPrefs.Days));
         }
 
         [Fact]

@@ -17,7 +17,7 @@ namespace SpinnyGun.Tests
             managers.AddComponent<SoundManager>()
                 .Set("_musicSource", _music)
                 .Set("_sfxSource", new System.Collections.Generic.List<AudioSource> { _sfx })
-                .Set("_sfxs", new AudioClip[0]);
+                .Set("_sfxs", new[] { AudioClip.Create("tick", 4410, 1, 44100, false) });
             managers.SetActive(true);
         }
 
@@ -37,6 +37,20 @@ namespace SpinnyGun.Tests
             Assert.True(_music.mute);
             SoundManager.instance.ToggleSfx();
             Assert.True(SoundManager.instance.isMuted);
+        }
+
+        [Fact]
+        public void AnEffectLoopsWhenAskedAndANewTrackIsNotReplacedByTheLastOnesLoop()
+        {
+            Kit.Start(Scene);
+            SoundManager.instance.PlaySfx("tick", true, 1f, true);
+            Assert.True(_sfx.loop);
+
+            var track = AudioClip.Create("track", 88200, 1, 44100, false);
+            SoundManager.instance.PlayMusic(AudioClip.Create("intro", 44100, 1, 44100, false), AudioClip.Create("loop", 44100, 1, 44100, false));
+            SoundManager.instance.PlayMusic(track, null);
+            StandIn.Run(1.5f);
+            Assert.Same(track, _music.clip);
         }
     }
 }

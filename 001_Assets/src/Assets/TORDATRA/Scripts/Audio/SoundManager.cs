@@ -89,6 +89,7 @@ namespace TORDATRA.TelbetorStarterKit {
         }
         
         public void PlayMusic(AudioClip intro, AudioClip loop) {
+            StopAllCoroutines();
             StartCoroutine(PlayMusicCoroutine(intro, loop));
         }
 
@@ -132,7 +133,7 @@ namespace TORDATRA.TelbetorStarterKit {
 
         public void PlaySfx(string name, bool overridePreviousSound = true, float pitch = 1.0f, bool shouldLoop = false) {
             AudioClip clip = _clips[name];
-            PlaySfx(clip, overridePreviousSound, pitch, false, true);
+            PlaySfx(clip, overridePreviousSound, pitch, shouldLoop, true);
         }
 
         public void PlaySfx(AudioClip clip, bool overridePreviousSound = true, float pitch = 1.0f, bool shouldLoop = false, bool primarySFX = true) {

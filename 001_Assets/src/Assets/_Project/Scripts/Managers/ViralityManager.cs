@@ -58,7 +58,7 @@ namespace TORDATRA.TelbetorStarterKit
             switch (typeData)
             {
                 case DatasPlayerPrefs.Days:
-                    DateTime _date = DateTime.Now.AddDays(datatoSet);
+                    DateTime _date = DateTime.Now.AddDays(-datatoSet);
                     PlayerPrefs.SetString(_keyDaysPlayerPref, _date.ToOADate().ToString());
                     break;
                 case DatasPlayerPrefs.GameOver:
@@ -187,6 +187,10 @@ namespace TORDATRA.TelbetorStarterKit
         [Obsolete]
         public void CaptureScreenshot()
         {
+            if (_shareScoreTexture != _defaultShareImage)
+            {
+                Destroy(_shareScoreTexture);
+            }
             _shareScoreTexture = TakeScreenshot();
         }
 

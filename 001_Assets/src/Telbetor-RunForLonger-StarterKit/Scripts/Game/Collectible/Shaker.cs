@@ -11,6 +11,7 @@ namespace TORDATRA.TelbetorStarterKit
         private float _shakeAmount = 0.7f;
 
         private bool _isShaking;
+        private Vector3 _initialPos;
 
         public void Shake()
         {
@@ -34,21 +35,30 @@ namespace TORDATRA.TelbetorStarterKit
 
             float t = 0.0f;
             var rectTransform = transform;
-            var initialPos = rectTransform.localPosition;
+            _initialPos = rectTransform.localPosition;
             float durationInverse = 1f / duration;
 
-            while (t <= duration)
+            while (t <= 1f)
             {
                 Vector3 random = Random.insideUnitCircle;
-                rectTransform.localPosition = initialPos + random * amount;
+                rectTransform.localPosition = _initialPos + random * amount;
 
                 yield return null;
 
                 t += Time.unscaledDeltaTime * durationInverse;
             }
 
-            rectTransform.localPosition = initialPos;
+            rectTransform.localPosition = _initialPos;
             _isShaking = false;
+        }
+
+        private void OnDisable()
+        {
+            if (_isShaking)
+            {
+                transform.localPosition = _initialPos;
+                _isShaking = false;
+            }
         }
     }
 }
