@@ -427,7 +427,7 @@ namespace TORDATRA.TelbetorStarterKit
                 int missionProgression = _inGameData.MissionsDictionary[mission.Name].Progression;
                 int missionLevel = _inGameData.MissionsDictionary[mission.Name].Level;
                 //Claimable
-                if (missionProgression == mission.Levels[missionLevel].Objective)
+                if (missionProgression >= mission.Levels[missionLevel].Objective)
                 {
                     _inGameData.MissionsDictionary[mission.Name].Claimed = true;
                     var reward = new ProgressionReward
@@ -706,6 +706,7 @@ namespace TORDATRA.TelbetorStarterKit
                     if (infiniteLoopController > 1000)
                     {
                         Debug.LogError("Infinite loop in progression manager : not enough missions defined");
+                        ids[i] = id;
                         break;
                     }
                 }
@@ -1269,7 +1270,7 @@ namespace TORDATRA.TelbetorStarterKit
 
             _inGameData.MissionsDictionary.OnBeforeSerialize();
 
-            string toJson = JsonUtility.ToJson(gameData);
+            string toJson = JsonUtility.ToJson(_inGameData);
             PlayerPrefs.SetString(JSONDataKey, toJson);
         }
         public void ClearJSON()
@@ -1350,8 +1351,8 @@ namespace TORDATRA.TelbetorStarterKit
                         //Deletion case
                         //Increment case
                         bool[] newLevels = new bool[Data.Achievements[i].Levels.Length];
-                        _inGameData.AchievementsDictionary[Data.Achievements[i].Name].Claimed.Levels
-                            .CopyTo(newLevels, 0);
+                        Array.Copy(_inGameData.AchievementsDictionary[Data.Achievements[i].Name].Claimed.Levels, newLevels,
+                            Mathf.Min(newLevels.Length, _inGameData.AchievementsDictionary[Data.Achievements[i].Name].Claimed.Levels.Length));
                         _inGameData.AchievementsDictionary[Data.Achievements[i].Name].Claimed.Levels = newLevels;
                     }
                     if (_inGameData.AchievementsDictionary[Data.Achievements[i].Name].Skipped.Levels.Length !=
@@ -1367,8 +1368,8 @@ namespace TORDATRA.TelbetorStarterKit
                         //Deletion case
                         //Increment case
                         bool[] newLevels = new bool[Data.Achievements[i].Levels.Length];
-                        _inGameData.AchievementsDictionary[Data.Achievements[i].Name].Skipped.Levels
-                            .CopyTo(newLevels, 0);
+                        Array.Copy(_inGameData.AchievementsDictionary[Data.Achievements[i].Name].Skipped.Levels, newLevels,
+                            Mathf.Min(newLevels.Length, _inGameData.AchievementsDictionary[Data.Achievements[i].Name].Skipped.Levels.Length));
                         _inGameData.AchievementsDictionary[Data.Achievements[i].Name].Skipped.Levels = newLevels;
                     }
                 }
