@@ -62,6 +62,31 @@ namespace SpinnyGun.Tests
         }
 
         [Fact]
+        public void TheDifferentGunsMissionCountsTheFirstGunOnTheNextStart()
+        {
+            var prefs = Kit.NewPrefsFile();
+            using (var player = new Player(prefs))
+            {
+                for (int day = 0; !ProgressionManager.instance.IsDailyMission("PlayWithDifferentGuns"); day++)
+                {
+                    Assert.True(day < 30);
+                    player.Do("press FooterMissions");
+                    for (int i = 0; i < 3; i++)
+                        player.Do("press SkipButton", "wait 1", "press ClaimButton", "wait 3", "press MainButton");
+                    player.Do("press ClaimButton", "wait 3", "press MainButton", "press NewMissionsButton", "wait 1");
+                }
+                player.Do("quit");
+            }
+            using (var player = new Player(prefs))
+            {
+                Assert.Empty(StandIn.exceptions);
+                player.Do("press MainButton", "wait 1", "press MainButton", "press FooterPlay");
+                PlayARunAndGoHome(player);
+                Assert.Contains("Progress: 1/2", player.Do("press FooterMissions", "show"));
+            }
+        }
+
+        [Fact]
         public void AchievementsProgressFromPlayShowTheirToastAndClaimAllPays()
         {
             using var player = new Player();

@@ -879,7 +879,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>
     {
         if (ProgressionManager.instance.IsDailyMission("PlayWithDifferentGuns"))
         {
-            var names = PlayerPrefs.GetString(_mission_playedGunsKey, null);
+            var names = PlayerPrefs.GetString(_mission_playedGunsKey, "");
             var array = names.Split('|');
             _mission_playedWithGuns = new List<string>(array);
         }
