@@ -23,7 +23,7 @@ public class LevelBadgeManager : SingletonMB<LevelBadgeManager>
     {
         for (int i = _levelBadges.Length-1; i >= 0; --i)
         {
-            if (level > _levelBadges[i].levelToUnlock)
+            if (level >= _levelBadges[i].levelToUnlock)
             {
                 return _levelBadges[i];
             }
