@@ -196,6 +196,12 @@ public class MissionPage : Page
     {
         base.OnHide();
         _isFocused = false;
+        StopAllCoroutines();
+    }
+
+    protected virtual void OnDestroy()
+    {
+        MainProcess.onModeChanged -= OnModeChanged;
     }
     #endregion
 }

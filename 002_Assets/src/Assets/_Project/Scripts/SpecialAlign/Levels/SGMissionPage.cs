@@ -32,6 +32,14 @@ public class SGMissionPage : MissionPage
         }
         
     }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        ProgressionManager.onMissionClaimed -= OnMissionClaimed;
+        ProgressionManager.onGlobalMissionClaimed -= OnGlobalMissionClaimed;
+        SkinManager.onSkinUnlocked -= OnSkinUnlocked;
+    }
     
     void OnSkinUnlocked(SkinData unlockedSkin, bool isGacha)
     {
