@@ -35,6 +35,16 @@ namespace SpinnyGun.Tests
         }
 
         [Fact]
+        public void TheGachaMovesPastScriptedGunsAlreadyOwned()
+        {
+            using var player = new Player();
+            foreach (var id in new[] { "machinegun", "shotgun", "crossbow", "knife" })
+                SkinManager.instance.UnlockSkin(SkinManager.instance.GetSkin<SGSkinData>(id), true);
+            Assert.Contains("You won a new gun!", player.Do("press FooterGuns", "press GachaButton", "wait 5", "show"));
+            Assert.Equal(180, StatsManager.instance.currency);
+        }
+
+        [Fact]
         public void APremiumGunIsTriedItsPurchaseIsRefusedAndItUnlocksAfterItsVideos()
         {
             using var player = new Player();

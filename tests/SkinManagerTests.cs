@@ -8,23 +8,25 @@ namespace SpinnyGun.Tests
     {
         static SkinData[] _skins;
 
-        static SkinData Skin(string id, float weight)
+        static SkinData Skin(string id, float weight, string category = "Default", string pool = "Default")
         {
             var skin = ScriptableObject.CreateInstance<BallzSkinData>();
             skin.id = skin.name = id;
             skin.weight = weight;
+            skin.category = category;
+            skin.pool = pool;
             return skin;
         }
 
         static void Scene()
         {
-            _skins = new[] { Skin("starter", 1f), Skin("rare", 1f), Skin("never", 0f) };
+            _skins = new[] { Skin("starter", 1f), Skin("rare", 1f), Skin("never", 0f), Skin("sky", 1f, "Background", ""), Skin("gift", 1f, "Background", "") };
             var managers = new GameObject("Managers");
             managers.SetActive(false);
             managers.AddComponent<StatsManager>();
             managers.AddComponent<SkinManager>()
                 .Set("_usedSkins", _skins)
-                .Set("_defaultUnlockedSkins", new[] { _skins[0] });
+                .Set("_defaultUnlockedSkins", new[] { _skins[3], _skins[0] });
             managers.SetActive(true);
         }
 
@@ -44,6 +46,25 @@ namespace SpinnyGun.Tests
             Assert.False(_skins[2].isUnlocked);
             Assert.Equal("rare", SkinManager.instance.GetSelectedSkin("Default").id);
             Assert.Equal(2, SkinManager.instance.GetUnockedSkinsCount());
+        }
+
+        [Fact]
+        public void ASkinInNoPoolIsUnlocked()
+        {
+            Kit.Start(Scene);
+            SkinManager.instance.UnlockSkin(_skins[4], true);
+            Assert.True(_skins[4].isUnlocked);
+        }
+
+        [Fact]
+        public void LockingTheSelectedSkinSelectsTheDefaultOfItsCategory()
+        {
+            Kit.Start(Scene);
+            var skins = SkinManager.instance;
+            skins.UnlockSkin(_skins[1], true);
+            skins.SetSelectedSkin(_skins[1]);
+            skins.LockSkin(_skins[1]);
+            Assert.Equal("starter", skins.GetSelectedSkin("Default").id);
         }
 
         [Fact]

@@ -222,6 +222,7 @@ namespace TORDATRA.TelbetorStarterKit.InApp
         private void OnProductFailed(Product product, string error) 
         {
             if (Application.platform == RuntimePlatform.Android &&
+                _checkSubPurchaseState == SubPurchaseCheckState.NotChecking &&
                 product.type == Product.Type.NON_CONSUMABLE &&
                 !error.StartsWith("Cancel"))
             {
@@ -652,6 +653,7 @@ namespace TORDATRA.TelbetorStarterKit.InApp
             lock (_callbacksLock)
             {
                 _storeInitResult = result;
+                _callbacksFlag = true;
             }
         }
 

@@ -88,7 +88,8 @@ public sealed class SGGachaButton : GachaButton<SGGachaPopup>
             {   
                 Debug.Log("Error, not enough first gatcha skins.");
                 
-                return null;
+                PlayerPrefs.SetInt(INITIAL_GACHA_STEPS, 1);
+                return GetSecondGatchaSkin();
             }
 
             rand = Random.Range(0, _firstGatchaSkinPossibilities.Count);
@@ -115,7 +116,8 @@ public sealed class SGGachaButton : GachaButton<SGGachaPopup>
             {
                 Debug.Log("Error, not enough second gatcha skins.");
                 
-                return null;
+                PlayerPrefs.SetInt(INITIAL_GACHA_STEPS, 2);
+                return GetRegularGatchaSkin();
             }
 
             rand = Random.Range(0, _secondGatchaSkinPossibilities.Count);

@@ -266,10 +266,15 @@ namespace TORDATRA.TelbetorStarterKit {
         /// <param name="cachedGachaSkins">Skins from the pool that are locked and will be present in the roll.</param>
         /// <returns></returns>
         public IEnumerator<SkinData> RollGacha(SkinData unlockedSkin, int tickCount, List<SkinData> cachedGachaSkins) {
-            GetLockedSkins(cachedGachaSkins, unlockedSkin.pool);
+            cachedGachaSkins = GetLockedSkins(cachedGachaSkins, unlockedSkin.pool);
             cachedGachaSkins.Add(unlockedSkin);
 
-            cachedGachaSkins.Sort((s1, s2) => UnityEngine.Random.Range(-1, 2));
+            for (int i = cachedGachaSkins.Count - 1; i > 0; i--) {
+                int j = UnityEngine.Random.Range(0, i + 1);
+                SkinData swapped = cachedGachaSkins[i];
+                cachedGachaSkins[i] = cachedGachaSkins[j];
+                cachedGachaSkins[j] = swapped;
+            }
             
             int unlockIndex = 0;
 
@@ -305,8 +310,8 @@ namespace TORDATRA.TelbetorStarterKit {
                 return;
             }
             
-            SkinPool skinPool = _skinPoolMap[skin.pool];
-            skinPool.UnlockSkin(skin);
+            if (_skinPoolMap.TryGetValue(skin.pool, out SkinPool skinPool))
+                skinPool.UnlockSkin(skin);
             SetSkinUnlocked(skin);
 
             if (!isFree && _gachaPriceMap.ContainsKey(skin.pool)) {
@@ -326,16 +331,19 @@ namespace TORDATRA.TelbetorStarterKit {
                 return;
             }
             
-            SkinPool skinPool = _skinPoolMap[skin.pool];
-            skinPool.LockSkin(skin);
+            if (_skinPoolMap.TryGetValue(skin.pool, out SkinPool skinPool))
+                skinPool.LockSkin(skin);
             
             SetSkinLocked(skin);
 
             if (GetSelectedSkin(skin.category) == skin) {
-                if (_defaultUnlockedSkins.Length == 0) {
+                SkinData defaultSkin = Array.Find(_defaultUnlockedSkins, s => s.category.Equals(skin.category));
+                if (defaultSkin == null) {
                     Debug.LogError("No default skin to set");
                 }
-                SetSelectedSkin(_defaultUnlockedSkins[0]);                
+                else {
+                    SetSelectedSkin(defaultSkin);
+                }
             }
             
             onSkinLocked?.Invoke(skin);
@@ -416,8 +424,8 @@ namespace TORDATRA.TelbetorStarterKit {
         [System.Diagnostics.Conditional("UNITY_EDITOR"), System.Diagnostics.Conditional("DEVELOPMENT_BUILD")]
         public void UnlockAll() {
             for (int i = 0; i < _usedSkins.Length; i++) {
-                SkinPool skinPool = _skinPoolMap[_usedSkins[i].pool];
-                skinPool.UnlockSkin(_usedSkins[i]);
+                if (_skinPoolMap.TryGetValue(_usedSkins[i].pool, out SkinPool skinPool))
+                    skinPool.UnlockSkin(_usedSkins[i]);
                 SetSkinUnlocked(_usedSkins[i]);
                 
                 InvokeSkinUnlockedEvent(_usedSkins[i], false);
