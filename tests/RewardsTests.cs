@@ -1,4 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using TORDATRA.TelbetorStarterKit;
 using UnityEngine;
 using Xunit;
@@ -35,6 +39,10 @@ namespace SpinnyGun.Tests
                 player.Do("press LuckyWheelButton", "press LuckySpinButton", "wait 14");
                 Assert.True(StatsManager.instance.currency > coins || PlayerPrefs.GetInt("Level_XP_") > xp);
                 Assert.Contains("[Ads] rewarded video watched", player.Do("press LuckySpinButton", "wait 14"));
+                var timeLeft = new List<TimeSpan>();
+                for (int i = 0; i < 8; i++)
+                    timeLeft.Add(TimeSpan.Parse(Regex.Match(player.Do("wait 0.25", "show"), @"TimeLeft: (\S+)").Groups[1].Value));
+                Assert.Equal(timeLeft.OrderByDescending(t => t), timeLeft);
                 player.Do("quit");
             }
             using (var player = new Player(prefs))
@@ -43,6 +51,16 @@ namespace SpinnyGun.Tests
                 PlayerPrefs.SetString("nextFreeSpin", System.DateTime.UtcNow.Ticks.ToString());
                 Assert.Contains("LuckyWheelText: Spin now!", player.Do("wait 1.1", "show"));
             }
+        }
+
+        [Fact]
+        public void AFailedVideoGivesTheLuckyWheelNoSpin()
+        {
+            using var player = new Player();
+            player.Do("press LuckyWheelButton", "press LuckySpinButton", "wait 14");
+            AdNetwork.failNextRewardedVideo = true;
+            Assert.Contains("[Ads] rewarded video failed", player.Do("press LuckySpinButton", "wait 14"));
+            Assert.Contains("[Ads] rewarded video watched", player.Do("press LuckySpinButton", "wait 14"));
         }
 
         static string FirstGiftClaimed()

@@ -163,6 +163,7 @@ namespace TORDATRA.TelbetorStarterKit
                 _timer.alpha = 1;
                 if (popupView.isOpen)
                 {
+                    StopTimer();
                     _currentTimerCoroutine = StartCoroutine(UpdateTimer());
                 }
             }

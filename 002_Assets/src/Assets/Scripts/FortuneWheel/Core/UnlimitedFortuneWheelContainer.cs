@@ -55,8 +55,8 @@ namespace TORDATRA.TelbetorStarterKit
         {
             return AdsManager.instance.ShowRewardedVideo((result) =>
             {
-                // Grant a spin ticket once the rewarded video has ended
-                _rewardedAdTicket.Set(true, true);
+                // Grant a spin ticket once the rewarded video has been watched to the end
+                if (result) { _rewardedAdTicket.Set(true, true); }
                 Refresh();
                 if (onComplete != null) onComplete(result);
             });
