@@ -113,7 +113,11 @@ namespace SpinnyGun.Tests
             using var player = new Player();
             player.Play();
             player.EmptyTheGun();
-            player.Do("wait 6");
+            for (int over = 1; !player.Do("wait 6", "show").Contains("GetCoins") && over < 10; over++)
+            {
+                player.Do("press Replay", "wait 1.2");
+                player.EmptyTheGun();
+            }
             int coins = StatsManager.instance.currency;
             player.Do("press GetCoins", "wait 2");
             Assert.Equal(coins + AdsManager.instance.rewardedVideoCurrency, StatsManager.instance.currency);

@@ -166,10 +166,11 @@ namespace SpinnyGun.Tests
             for (int over = 2; over <= 3; over++)
             {
                 player.EmptyTheGun();
-                player.Do("wait 6", "press Replay", "wait 1.2");
+                show += player.Do("wait 6", "show", "press Replay", "wait 1.2");
             }
             player.EmptyTheGun();
-            player.Do("wait 6");
+            show += player.Do("wait 6", "show");
+            Assert.Contains("RemoveAds", show);
             Assert.False(Object.FindObjectOfType<SGGameOverView>()._crossPromoSquare.gameObject.activeInHierarchy);
         }
 

@@ -140,7 +140,7 @@ namespace SpinnyGun
                 if (AdsManager.instance.IsAdsDisabled())
                     numberBannerDisplay = 0;
 
-                switch (UnityEngine.Random.Range(0, numberBannerDisplay))
+                switch (UnityEngine.Random.Range(0, numberBannerDisplay + 1))
                 {
                     case 0:
                         getCoinsBtn.SetActive(true);
