@@ -157,6 +157,7 @@ namespace TORDATRA.TelbetorStarterKit
             for (int i = 0; i < firstRewardIndex; i++)
             {
                 var reward = rewards[i] as MultipliableCurrencyWheelReward;
+                _currencyTexts[i].transform.SetParent(_currencies[i].transform);
                 _currencyTexts[i].text = reward.currencyAmount.ToString();
                 _currencyBgs[i].color = _currencyBaseColors[i];
                 if (reward.currencyAmount > maxCurrency)
@@ -177,6 +178,7 @@ namespace TORDATRA.TelbetorStarterKit
             for (int i = 0; i < lentgh; i++)
             {
                 var reward = rewards[i + firstRewardIndex] as MultipliableCurrencyWheelReward;
+                _multiplierTexts[i].transform.SetParent(_multipliers[i].transform);
                 _multiplierTexts[i].text = string.Format("X {0}", reward.multiplierAmount);
 
                 _multiplierBgs[i].color = _multiplierBaseColors[i];

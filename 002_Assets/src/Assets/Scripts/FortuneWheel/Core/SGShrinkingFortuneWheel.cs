@@ -16,7 +16,7 @@ public class SGShrinkingFortuneWheel : ShrinkingFortuneWheel
         SGAchievements.Increment(SGAchievements.AchievementType.LaunchLuckyWheel, 1);
 
         int index = 0;
-        if (_currentRewards.Count == 3 && !PlayerPrefs.HasKey(FIRST_SPIN_KEY))
+        if (_currentRewards.Count == 3 && !PlayerPrefs.HasKey(FIRST_SPIN_KEY) && _currentRewards.Exists(r => r is SGSkinFortuneWheelReward))
         {
             // The very first spin always lands on the skin
             for (int i = 0; i < _currentRewards.Count; ++i)

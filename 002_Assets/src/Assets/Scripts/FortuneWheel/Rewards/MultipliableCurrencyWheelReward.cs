@@ -18,6 +18,7 @@ namespace TORDATRA.TelbetorStarterKit
 
         public override void Claim()
         {
+            base.Claim();
             SingletonMB<StatsManager>.instance.AddCurrency(totalAmount, false);
         }
     }

@@ -12,6 +12,7 @@ namespace TORDATRA.TelbetorStarterKit
 
         public override void Claim()
         {
+            base.Claim();
             SingletonMB<SkinManager>.instance.UnlockSkin(_skin, true);
         }
     }

@@ -11,6 +11,7 @@ namespace TORDATRA.TelbetorStarterKit
 
         public override void Claim()
         {
+            base.Claim();
             SingletonMB<ProgressionManager>.instance.AddXp(_amount);
         }
     }
