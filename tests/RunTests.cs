@@ -174,6 +174,21 @@ namespace SpinnyGun.Tests
         }
 
         [Fact]
+        public void AReplayWhileTheHeaderWaitsToComeBackKeepsItHiddenInTheRun()
+        {
+            using var player = new Player();
+            player.Play();
+            while (player.gun.ammo > 0)
+                player.Miss();
+            // What Replay does, before the header's two seconds after the game over have passed
+            // (as when the app was left during the game over screen, whose waits run on real time).
+            player.mode.Clear(true);
+            player.Do("wait 3");
+            Assert.True(player.mode.isPlaying);
+            Assert.Equal(0f, Object.FindObjectOfType<SGHeader>().GetComponent<CanvasGroup>().alpha);
+        }
+
+        [Fact]
         public void BestScoreAndStageAreThereAfterARestart()
         {
             var prefs = Kit.NewPrefsFile();

@@ -17,17 +17,17 @@ public class SGHeader : MonoBehaviour
 
     private void OnPlay()
     {
-        if (fadeInCoroutine == null)
+        if (fadeOutCoroutine == null)
         {
-            fadeInCoroutine = StartCoroutine(FadeOut(0.1f, 0));
+            fadeOutCoroutine = StartCoroutine(FadeOut(0.1f, 0));
         }
     }
 
     private void OnGameOver(bool isBestScore)
     {
-        if (fadeOutCoroutine == null)
+        if (fadeInCoroutine == null)
         {
-            fadeOutCoroutine = StartCoroutine(FadeIn(0.1f, 2f));
+            fadeInCoroutine = StartCoroutine(FadeIn(0.1f, 2f));
         }
     }
 
