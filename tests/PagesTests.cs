@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using TORDATRA.TelbetorStarterKit;
 using UnityEngine;
 using Xunit;
@@ -27,6 +28,15 @@ namespace SpinnyGun.Tests
             Assert.NotEmpty(Object.FindObjectsOfType<Bullet>());
             PlayARunAndGoHome(player);
             Assert.Equal(1, PlayerPrefs.GetInt("Rating_Times_Displayed_Save"));
+            var onModeChanged = (System.Delegate)typeof(MainProcess).GetField("onModeChanged", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Assert.Single(onModeChanged.GetInvocationList(), handler => handler.Target is SGHomePage);
+        }
+
+        [Fact]
+        public void TheHomePageAwakesBeforeTheGunIsThere()
+        {
+            // Disabled, the page only awakes: its OnEnable refreshes buttons that this scene leaves out.
+            Kit.Start(() => new GameObject("HomePage").AddComponent<SGHomePage>().enabled = false);
         }
 
         [Fact]
@@ -112,6 +122,19 @@ namespace SpinnyGun.Tests
             var output = player.Do("wait 8", "click SGGameOverView.OnBackButton", "press FooterBosses", "show");
             Assert.Contains("ReportScore:", player.output);
             Assert.Contains("BossesBeaten: 1/", output);
+        }
+
+        [Fact]
+        public void TheBossPageSelectsTheEasiestBossWhenTheFirstRarityHasNone()
+        {
+            using var player = new Player();
+            // Bosses of the rare pool alone: the common container, first on the page, stays empty.
+            player.mode.Set("_bossPools", player.mode.GetBossPools().Skip(1).ToArray());
+            var common = Object.FindObjectsOfType<BossRarityContainer>().Single(c => c.bossRarity == SkinRarity.Common)._bossContainer;
+            while (common.childCount > 0)
+                Object.DestroyImmediate(common.GetChild(0).gameObject);
+            Object.FindObjectOfType<SGBossPage>().PopulateItems();
+            Assert.Equal("CrazyClock", SGBossPage._currentSelectedBoss.stageBoss.id);
         }
     
         [Fact]

@@ -274,7 +274,7 @@ namespace TORDATRA.TelbetorStarterKit
                 BossRarityContainer temp = null;
                 foreach (var container in _bossContainers)
                 {
-                    if (temp == null)
+                    if (temp == null || temp._bossContainer.transform.childCount == 0)
                     {
                         temp = container;
                     }

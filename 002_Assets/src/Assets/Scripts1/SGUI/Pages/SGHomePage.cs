@@ -73,11 +73,17 @@ public sealed class SGHomePage : TORDATRA.TelbetorStarterKit.Page
         TORDATRA.TelbetorStarterKit.MainProcess.onModeChanged += MainProcess_onModeChanged;
     }
 
+    void OnDisable()
+    {
+        TORDATRA.TelbetorStarterKit.MainProcess.onModeChanged -= MainProcess_onModeChanged;
+    }
+
     void GetGun()
     {
         if (_player == null)
         {
-            _player = GameObject.FindGameObjectWithTag("Player").GetComponent<Gun>();
+            GameObject player = GameObject.FindGameObjectWithTag("Player");
+            _player = player != null ? player.GetComponent<Gun>() : null;
             if (_player == null)
             {
                 UnityEngine.Debug.LogError("No gun even tough FindObjectOfType !");
