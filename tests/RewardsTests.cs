@@ -117,6 +117,8 @@ namespace SpinnyGun.Tests
                 player.Do("press ScoreShareButton", "wait 4");
                 Assert.Equal(coins + 100, StatsManager.instance.currency);
                 Assert.Contains("the Pistol, a Common gun", player.Do("press FooterGuns", "press pistol", "press InventoryShareButton"));
+                GameObject.Find("InventoryShareButton").GetComponent<SGSkinShareButton>().SetParameters(null);
+                Assert.Contains("[Share]", player.Do("press InventoryShareButton"));
             }
         }
 

@@ -38,7 +38,7 @@ public class SGSkinShareButton : ShareButton
         var vm = SingletonMB<ViralityManager>.instance;
         var msg = string.Format(SingletonMB<LocalizationManager>.instance.GetLocalizedString(_shareLocalizationKey),
             rankString,
-            SingletonMB<LocalizationManager>.instance.GetLocalizedString(skin.displayNameKey),
+            skin != null ? SingletonMB<LocalizationManager>.instance.GetLocalizedString(skin.displayNameKey) : string.Empty,
             vm.nonWsTitle, vm.storeUrl);
 
         return msg;
