@@ -28,7 +28,7 @@ public class Background : UnityEngine.MonoBehaviour {
         int newIndex = index;
         if ((newIndex < 0)) {
             newIndex = this._currentBackground;
-            while ((newIndex == this._currentBackground)) {
+            while ((newIndex == this._currentBackground) && (this.textures.Length > 1)) {
                 newIndex = UnityEngine.Random.Range(0, this.textures.Length);
             }
         }
