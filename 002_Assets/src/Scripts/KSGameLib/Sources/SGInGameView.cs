@@ -250,7 +250,7 @@ namespace SpinnyGun
 			var dst = src + new Vector2(0, 100);
 			for (float t = 0; t <= duration && gameObject.activeInHierarchy; t+=Time.deltaTime) {
 				transform.anchoredPosition = Vector2.Lerp(src, dst, t/duration);
-                cg.alpha = Mathf.Lerp(1f, 0f, t);
+                cg.alpha = Mathf.Lerp(1f, 0f, t/duration);
                 yield return null;
             }
 			Destroy(cg.gameObject);
