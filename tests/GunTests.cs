@@ -42,5 +42,35 @@ namespace SpinnyGun.Tests
                 Assert.Empty(StandIn.exceptions);
             }
         }
+
+        static Player WithGun(string id)
+        {
+            var player = new Player();
+            var skin = SkinManager.instance.GetSkin<SGSkinData>(id);
+            SkinManager.instance.UnlockSkin(skin, true);
+            SkinManager.instance.SetSelectedSkin(skin);
+            return player;
+        }
+
+        [Fact]
+        public void AnAutomaticGunPressedAgainWithinItsIntervalKeepsItsRpm()
+        {
+            using var player = WithGun("machinegun");
+            player.Play();
+            int fired = 0;
+            Gun.onFire += () => fired++;
+            player.Do("hold", "wait 0.05", "release", "hold", "wait 0.5", "release");
+            Assert.InRange(fired, 2, 2 + (int)(0.5f * player.gun.equippedGun.rpm / 60));
+        }
+
+        [Fact]
+        public void AGunChosenDuringTheKnifesCooldownFires()
+        {
+            using var player = WithGun("knife");
+            player.Do("press FooterGuns", "tap", "press pistol", "press FooterPlay");
+            player.Play();
+            player.Do("tap");
+            Assert.Equal(player.gun.capacity - 1, player.gun.ammo);
+        }
     }
 }

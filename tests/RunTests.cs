@@ -92,6 +92,18 @@ namespace SpinnyGun.Tests
         }
 
         [Fact]
+        public void FeverModeRunsOnOnceTheBackgroundIsGone()
+        {
+            using var player = new Player();
+            player.Play();
+            Object.Destroy(Object.FindObjectOfType<FeverModeEffects>().gameObject);
+            while (!player.mode.isInFeverMode)
+                player.Hit();
+            player.Miss();
+            Assert.DoesNotContain("Coroutine couldn't be started", player.output);
+        }
+
+        [Fact]
         public void StagesStepUpThroughThePoolsByTheirMinimumStage()
         {
             using var player = new Player();

@@ -226,6 +226,7 @@ public class BossManager : SingletonMB < BossManager >
         List<SpinnyGunMode> modes = MainProcess.instance.GetAllModes<SpinnyGunMode>();
 
         _dictionnaryBossToDifficulty = new Dictionary<string, uint>();
+        bossSecretStages = new List<BossSecretStage>();
 
         foreach (SpinnyGunMode mode in modes)
         {
@@ -241,8 +242,8 @@ public class BossManager : SingletonMB < BossManager >
                     }
                 }
             }
-			bossSecretStages = mode.GetSecretBossPools().ToList();
-            foreach (var stageSecret in bossSecretStages)
+			bossSecretStages.AddRange(mode.GetSecretBossPools());
+            foreach (var stageSecret in mode.GetSecretBossPools())
             {
                 BossStage castedStage = stageSecret as BossStage;
                 if (castedStage != null)

@@ -22,6 +22,7 @@ public class Gun : MonoBehaviour
     private int _firedBulletCount;
     private bool _isSpinning;
     private bool _isFiring;
+    private Coroutine _firingRoutine;
     private bool _firstShotFlag;
     private bool _specificGunCooldown;
     private bool _canFire = true;
@@ -121,7 +122,11 @@ public class Gun : MonoBehaviour
         }
         else
         {
-            StartCoroutine(StartFiring(false, false, false, true, _currentGun.impactSoundOnShop));
+            if (_firingRoutine != null)
+            {
+                StopCoroutine(_firingRoutine);
+            }
+            _firingRoutine = StartCoroutine(StartFiring(false, false, false, true, _currentGun.impactSoundOnShop));
         }
     }
 
@@ -521,7 +526,11 @@ public class Gun : MonoBehaviour
                 }
                 else
                 {
-                    StartCoroutine(StartFiring(true, true, true, false, false));
+                    if (_firingRoutine != null)
+                    {
+                        StopCoroutine(_firingRoutine);
+                    }
+                    _firingRoutine = StartCoroutine(StartFiring(true, true, true, false, false));
                 }
             } 
             else if (_isFiring && Input.GetButtonUp(INPUT_NAME))

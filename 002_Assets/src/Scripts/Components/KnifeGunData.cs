@@ -24,6 +24,12 @@ public class KnifeGunData : GunData
         SGPremiumSkinTestPopup.onClose -= OnClosePopup;
     }
 
+    private void OnDisable()
+    {
+        _spriteRenderer.enabled = true;
+        _gun.specificGunCooldown(false);
+    }
+
     private void OnFire()
     {
         if (!gameObject.activeInHierarchy)

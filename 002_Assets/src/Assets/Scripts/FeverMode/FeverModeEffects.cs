@@ -43,6 +43,14 @@ public class FeverModeEffects : MonoBehaviour
         _spinnyGunMode = MainProcess.instance.GetMode<SpinnyGunMode>();
     }
 
+    private void OnDestroy()
+    {
+        SpinnyGunMode.onEnterFieverMode -= OnEnterFieverMode;
+        SpinnyGunMode.onExitFieverMode -= OnExitFieverMode;
+        SpinnyGunMode.onPause -= OnPause;
+        SpinnyGunMode.onContinue -= OnContinue;
+    }
+
     private void OnEnterFieverMode(int fieverLevel)
     {
         _shouldShake = true;

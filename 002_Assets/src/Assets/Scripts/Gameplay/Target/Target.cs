@@ -131,6 +131,7 @@ public class Target : MonoBehaviour {
                 if (_isTpPhase) {
                     yield return ApplyTpPhase(points);
                     _isTpPhase = false;
+                    durationInverse = ComputeDurationInverse(_src, _dst, _speed);
                 }
                 if (transform != null) {
                     transform.localPosition = Vector3.Lerp(_src, _dst, _trackTimer);

@@ -17,6 +17,7 @@ public class CanonGunData : GunData
 
     private bool _isFiring = false;
     private float _t;
+    private Coroutine _fireCooldown;
 
     public void Awake()
     {
@@ -57,7 +58,11 @@ public class CanonGunData : GunData
             _isFiring = true;
             if (gameObject.activeInHierarchy)
             {
-                StartCoroutine(FireCooldown(2f));
+                if (_fireCooldown != null)
+                {
+                    StopCoroutine(_fireCooldown);
+                }
+                _fireCooldown = StartCoroutine(FireCooldown(2f));
             }
         }
         else

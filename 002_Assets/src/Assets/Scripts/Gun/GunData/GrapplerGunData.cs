@@ -35,6 +35,12 @@ public class GrapplerGunData : GunData
 		SGPremiumSkinTestPopup.onClose -= OnClosePopup;
 	}
 
+	void OnDisable()
+	{
+		_ammoSpriteRenderer.enabled = true;
+		_gun.specificGunCooldown(false);
+	}
+
 	void OnFire()
 	{
 		if (!gameObject.activeInHierarchy) {
