@@ -1,9 +1,3 @@
-using C = System.Char;
-using S = System.String;
-using I = System.Int32;
-using O = System.Object;
-using B = System.Boolean;
-using SS = System.StringComparison;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -20,15 +14,15 @@ namespace TORDATRA.TelbetorStarterKit
         #endregion // Fields
 
         #region Events
-        public event Action<S> onLanguageChanged;
+        public event Action<string> onLanguageChanged;
         #endregion // Events
 
         #region Properties
-        public S language { get; private set; }
+        public string language { get; private set; }
         #endregion // Properties
 
         #region Private member
-        private Dictionary<I, S> _localizedStrings = new Dictionary<I, S>();
+        private Dictionary<int, string> _localizedStrings = new Dictionary<int, string>();
         #endregion // Private member
 
         #region Methods
@@ -43,7 +37,7 @@ namespace TORDATRA.TelbetorStarterKit
             }
         }
 
-        private void ChangeLanguage(S language)
+        private void ChangeLanguage(string language)
         {
             this.language = language;
             CsvParser.ParseLocalizationCSV(_csv.text, language, ref _localizedStrings);
@@ -53,7 +47,7 @@ namespace TORDATRA.TelbetorStarterKit
             }
         }
 
-        private S GetDefaultLanguage()
+        private string GetDefaultLanguage()
         {
             if (_supportedLanguages == null)
             {
@@ -72,12 +66,12 @@ namespace TORDATRA.TelbetorStarterKit
             return _defaultLanguageCode;
         }
 
-        public S GetLocalizedString(LocalizationKey id)
+        public string GetLocalizedString(LocalizationKey id)
         {
-            return GetLocalizedString((I)id);
+            return GetLocalizedString((int)id);
         }
 
-        public S GetLocalizedString(I id)
+        public string GetLocalizedString(int id)
         {
             if (_localizedStrings.ContainsKey(id))
             {
