@@ -45,7 +45,7 @@ namespace SpinnyGun.Tests
             Assert.True(_skins[1].isUnlocked);
             Assert.False(_skins[2].isUnlocked);
             Assert.Equal("rare", SkinManager.instance.GetSelectedSkin("Default").id);
-            Assert.Equal(2, SkinManager.instance.GetUnockedSkinsCount());
+            Assert.Equal(2, SkinManager.instance.GetUnlockedSkinsCount());
         }
 
         [Fact]

@@ -40,27 +40,27 @@ namespace TORDATRA.TelbetorStarterKit.InApp
 
         private void Refresh()
         {
-            LocalizationKey text;
+            LocalizationKey textKey;
             switch (_result)
             {
                 case IapPopupType.Purchase:
-                    text = LocalizationKey.Popup_PurchaseComplete;
+                    textKey = LocalizationKey.Popup_PurchaseComplete;
                     break;
                 case IapPopupType.Restore:
-                    text = LocalizationKey.Popup_RestoreComplete;
+                    textKey = LocalizationKey.Popup_RestoreComplete;
                     break;
                 case IapPopupType.Error:
-                    text = LocalizationKey.Popup_PurchaseFailed;
+                    textKey = LocalizationKey.Popup_PurchaseFailed;
                     break;
                 case IapPopupType.RestoreFailed:
-                    text = LocalizationKey.Popup_RestoreFailed;
+                    textKey = LocalizationKey.Popup_RestoreFailed;
                     break;
                 default:
-                    text = LocalizationKey.Popup_SearchingPurchase;
+                    textKey = LocalizationKey.Popup_SearchingPurchase;
                     break;
             }
 
-            _contentTextUI.text = LocalizationManager.instance.GetLocalizedString(text);
+            _contentTextUI.text = LocalizationManager.instance.GetLocalizedString(textKey);
             _mainBtnText.text = LocalizationManager.instance.GetLocalizedString(LocalizationKey.Popup_Close);
             SetUIElementsActive(false, true, _result.HasValue, false);
         }

@@ -54,7 +54,7 @@ namespace TORDATRA.TelbetorStarterKit
         public static void AddGameOver(int count)
         {
             PlayerPrefs.SetInt(NUMBER_OF_GAME_OVERS_KEY, count + 1);
-            ViralityManager.instance.InscreaseData(ViralityManager.DatasPlayerPrefs.GameOver);
+            ViralityManager.instance.IncreaseData(ViralityManager.DatasPlayerPrefs.GameOver);
         }
 
         /// <summary>

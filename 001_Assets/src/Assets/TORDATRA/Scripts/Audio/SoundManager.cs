@@ -22,7 +22,7 @@ namespace TORDATRA.TelbetorStarterKit {
         [SerializeField][Tooltip("When a non-overriding SFX plays, the minimum time since the last play time to be able to play.")]
         private float _bufferTime = 0.05f;
         
-        private float _baseEfxVolume;
+        private float _baseSfxVolume;
         private float _baseMusicVolume;
 
         private float _lastPlayTime;
@@ -43,11 +43,11 @@ namespace TORDATRA.TelbetorStarterKit {
                 return;
             }
 
-            _baseEfxVolume = _sfxSource[0].volume;
+            _baseSfxVolume = _sfxSource[0].volume;
             _baseMusicVolume = _musicSource.volume;
 
             _enabledSounds = (Sounds)PlayerPrefs.GetInt(ENABLED_SOUNDS_KEY, (int)Sounds.Both);
-            UpdatedMuteSettings();
+            UpdateMuteSettings();
             
             _clips = new Dictionary<string, AudioClip>();
             
@@ -56,8 +56,8 @@ namespace TORDATRA.TelbetorStarterKit {
             }
         }
 
-        public void HalfMusicVolume(bool _Half){
-            if (_Half)
+        public void HalfMusicVolume(bool half){
+            if (half)
             {
                 _musicSource.volume = _baseMusicVolume * 0.5f;
             }
@@ -68,12 +68,12 @@ namespace TORDATRA.TelbetorStarterKit {
         }
 
         public void ToggleMusic() {
-            _enabledSounds = (_enabledSounds ^= Sounds.Music);
+            _enabledSounds ^= Sounds.Music;
             SaveSoundSettings();
         }
 
         public void ToggleSfx() {
-            _enabledSounds = (_enabledSounds ^= Sounds.SFX);
+            _enabledSounds ^= Sounds.SFX;
             SaveSoundSettings();
         }
 
@@ -82,10 +82,10 @@ namespace TORDATRA.TelbetorStarterKit {
             SaveSoundSettings();
         }
 
-        public void SetGlobalVolume(float _Volume)
+        public void SetGlobalVolume(float volume)
         {
-            _musicSource.volume = _baseMusicVolume * _Volume;
-            foreach (AudioSource _t in _sfxSource) _t.volume = _baseEfxVolume * _Volume;
+            _musicSource.volume = _baseMusicVolume * volume;
+            foreach (AudioSource sfxSource in _sfxSource) sfxSource.volume = _baseSfxVolume * volume;
         }
         
         public void PlayMusic(AudioClip intro, AudioClip loop) {
@@ -168,7 +168,7 @@ namespace TORDATRA.TelbetorStarterKit {
             }
         }
 
-        private void UpdatedMuteSettings() {
+        private void UpdateMuteSettings() {
             foreach (AudioSource sfxSource in _sfxSource) {
 				sfxSource.mute = (_enabledSounds & Sounds.SFX) == 0;
             }
@@ -177,7 +177,7 @@ namespace TORDATRA.TelbetorStarterKit {
         }
 
         private void SaveSoundSettings() {
-            UpdatedMuteSettings();
+            UpdateMuteSettings();
             
             PlayerPrefs.SetInt(ENABLED_SOUNDS_KEY, (int)_enabledSounds);
             PlayerPrefs.Save();

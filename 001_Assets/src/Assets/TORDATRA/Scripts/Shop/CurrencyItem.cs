@@ -17,7 +17,7 @@ namespace TORDATRA.TelbetorStarterKit {
 
 
         protected override void OnBought() {
-            SingletonMB<StatsManager>.instance.AddCurrency(amount, shouldPreventUpdateDisplay);
+            StatsManager.instance.AddCurrency(amount, shouldPreventUpdateDisplay);
         }
     }
 }

@@ -12,7 +12,7 @@ namespace TORDATRA.TelbetorStarterKit {
 
 
         protected override void OnBought() {
-            SingletonMB<AdsManager>.instance.DisableAds(true);
+            AdsManager.instance.DisableAds(true);
         }
     }
 }

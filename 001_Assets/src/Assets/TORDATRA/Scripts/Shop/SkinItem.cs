@@ -12,7 +12,7 @@ namespace TORDATRA.TelbetorStarterKit {
 
 
         protected override void OnBought() {
-            SingletonMB<SkinManager>.instance.UnlockSkin(skin, true);
+            SkinManager.instance.UnlockSkin(skin, true);
         }
     }
 }

@@ -89,8 +89,7 @@ namespace TORDATRA.TelbetorStarterKit {
 
             //We build for each pool the locked/unlocked skin lists to be able to pick a locked skin
             foreach (var pool in _skinPoolMap) {
-                SkinPool skinPool = pool.Value;
-                skinPool.Init();
+                pool.Value.Init();
             }
             
             // We build the map of gacha price by pool
@@ -118,7 +117,7 @@ namespace TORDATRA.TelbetorStarterKit {
         /// </summary>
         /// <param name="poolName">Name of the pool.</param>
         /// <returns>A positive integer if the pool exists, -1 otherwise.</returns>
-        public int GetUnockedSkinsCount(string poolName = DEFAULT_POOL_NAME) {
+        public int GetUnlockedSkinsCount(string poolName = DEFAULT_POOL_NAME) {
             if (_skinPoolMap.ContainsKey(poolName)) {
                 return _skinPoolMap[poolName].unlockedCount;
             }
@@ -164,7 +163,7 @@ namespace TORDATRA.TelbetorStarterKit {
         }
 
         /// <summary>
-        /// Get the skin with the given weight and name.
+        /// Get the skin with the given name.
         /// </summary>
         /// <param name="name">Name of the skin.</param>
         /// <param name="poolName">Name of the pool.</param>
@@ -187,7 +186,7 @@ namespace TORDATRA.TelbetorStarterKit {
         /// <param name="poolName">Name of the pool.</param>
         /// <param name="cachedSkinList"></param>
         /// <returns>A list containing the locked cached skins.</returns>
-        public List<SkinData> GetLockedSkins(List<SkinData> cachedSkinList, string poolName = "Default") {
+        public List<SkinData> GetLockedSkins(List<SkinData> cachedSkinList, string poolName = DEFAULT_POOL_NAME) {
             if (cachedSkinList == null) {
                 cachedSkinList = new List<SkinData>(_skinPoolMap[poolName].lockedCount);
             }
@@ -218,7 +217,7 @@ namespace TORDATRA.TelbetorStarterKit {
             SetSkinUnlocked(unlockedSkin);
 
             if (!isFree) {
-                SingletonMB<StatsManager>.instance.AddCurrency(-_gachaPriceMap[poolName], false);
+                StatsManager.instance.AddCurrency(-_gachaPriceMap[poolName], false);
             }
             
             InvokeSkinUnlockedEvent(unlockedSkin, true);
@@ -229,7 +228,7 @@ namespace TORDATRA.TelbetorStarterKit {
         
         public void TakeCoinForGatcha(string poolName = DEFAULT_POOL_NAME, bool isFree = false) {
             if (!isFree) {
-                SingletonMB<StatsManager>.instance.AddCurrency(-_gachaPriceMap[poolName], false);
+                StatsManager.instance.AddCurrency(-_gachaPriceMap[poolName], false);
             }
         }
         
@@ -254,7 +253,7 @@ namespace TORDATRA.TelbetorStarterKit {
                 return false;
             }
             
-            return SingletonMB<StatsManager>.instance.currency >= _gachaPriceMap[poolName];
+            return StatsManager.instance.currency >= _gachaPriceMap[poolName];
         }
 
 
@@ -315,7 +314,7 @@ namespace TORDATRA.TelbetorStarterKit {
             SetSkinUnlocked(skin);
 
             if (!isFree && _gachaPriceMap.ContainsKey(skin.pool)) {
-                SingletonMB<StatsManager>.instance.AddCurrency(-_gachaPriceMap[skin.pool], false);
+                StatsManager.instance.AddCurrency(-_gachaPriceMap[skin.pool], false);
             }
             
             InvokeSkinUnlockedEvent(skin, false);

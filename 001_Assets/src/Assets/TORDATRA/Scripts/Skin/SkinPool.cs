@@ -51,7 +51,7 @@ namespace TORDATRA.TelbetorStarterKit {
             _lockedSkins = new List<SkinData>(skins.Count);
             _unlockedSkins = new List<SkinData>(skins.Count);
             
-            SkinManager skinManager = SingletonMB<SkinManager>.instance;
+            SkinManager skinManager = SkinManager.instance;
             
             //We annoyingly have to iterate instead of using a simple AddRange because I don't find a way to create an IList from a List
             foreach (SkinData data in skins) {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
 
 namespace TORDATRA.TelbetorStarterKit
@@ -63,7 +62,7 @@ namespace TORDATRA.TelbetorStarterKit
         public static
             event Action<SkinData> onXPSkinUnlocked;
 
-        public bool IsInitialized { get; protected set; }
+        public bool IsInitialized { get; private set; }
 
         [Serializable]
         private struct GameData
@@ -175,7 +174,7 @@ namespace TORDATRA.TelbetorStarterKit
             }
         }
 
-        public int DebugOffsetKey()
+        public int GetDebugOffset()
         {
             return PlayerPrefs.GetInt(debugOffsetKey, 0);
         }
@@ -232,7 +231,7 @@ namespace TORDATRA.TelbetorStarterKit
             _achievementDictionary = new Dictionary<string, AchievementData>();
             for (int i = 0; i < Data.Missions.Length; i++)
             {
-                _missionDictionary[Data.Missions[i].Name] = (AchievementData)Data.Missions[i];
+                _missionDictionary[Data.Missions[i].Name] = Data.Missions[i];
             }
 
             for (int i = 0; i < Data.Achievements.Length; i++)
@@ -252,14 +251,14 @@ namespace TORDATRA.TelbetorStarterKit
             {
                 ApplyMissionScore();
                 ApplyAchievementScore();
-                SaveJSON(_inGameData);
+                SaveJSON();
             }
 
             private void OnApplicationPause(bool pause)
             {
                 if (pause)
                 {
-                    SaveJSON(_inGameData);
+                    SaveJSON();
                 }
             }
 
@@ -570,8 +569,7 @@ namespace TORDATRA.TelbetorStarterKit
         //Destroy & Generate daily missions
         public int GetDailyMissionID()
         {
-            DateTime currentDateTime = DateTime.Now; 
-            currentDateTime = currentDateTime.AddDays(_inGameData.MissionDayOffset);
+            DateTime currentDateTime = DateTime.Now.AddDays(_inGameData.MissionDayOffset);
 
             return Mathf.Abs((int)(_originDateTime - currentDateTime).TotalDays);
         }
@@ -596,7 +594,7 @@ namespace TORDATRA.TelbetorStarterKit
 
         public bool IsDailyMission(AchievementData mission)
         {
-            return Array.IndexOf(_inGameData.DailyMissions, mission) < 0 ? false : true;
+            return Array.IndexOf(_inGameData.DailyMissions, mission) >= 0;
         }
         public void IncrementMissionDayOffset()
         {
@@ -715,8 +713,7 @@ namespace TORDATRA.TelbetorStarterKit
             AchievementData[] dailyMissions = new AchievementData[MissionsPerDay];
             for (int i = 0; i < MissionsPerDay; i++)
             {
-                AchievementData mission = Data.Missions[ids[i]];
-                dailyMissions[i] = mission;
+                dailyMissions[i] = Data.Missions[ids[i]];
             }
 
             if (day == GetDailyMissionID())
@@ -750,7 +747,6 @@ namespace TORDATRA.TelbetorStarterKit
 
         private void ResetMissionsProgression()
         {
-            int missionID = GetDailyMissionID();
             AchievementData[] missions = GetDailyMissions(_inGameData.MissionDay);
             
             //Unclaimed ? generate new mission
@@ -858,8 +854,7 @@ namespace TORDATRA.TelbetorStarterKit
         }
         public AchievementData[] GetDailyMissions()
         {
-            AchievementData[] missions = GetDailyMissions(GetDailyMissionID());
-            return missions;
+            return GetDailyMissions(GetDailyMissionID());
         }
         public AchievementData[] GetCachedDailyMissions()
         {
@@ -971,7 +966,6 @@ namespace TORDATRA.TelbetorStarterKit
                         if (_inGameData.AchievementsDictionary[Data.Achievements[i].Name].Skipped.Levels[j])
                             return true;
 
-                        AchievementData achievement = Data.Achievements[i];
                         int progression = _inGameData.AchievementsDictionary[Data.Achievements[i].Name].Progression;
                         int objective = Data.Achievements[i].Levels[j].Objective;
                         if (progression >= objective)
@@ -1071,17 +1065,16 @@ namespace TORDATRA.TelbetorStarterKit
             if (!Data.HasLevels) return 0;
 
             int currXp = GetXP();
-            int nextLevelXP = 0;
+            int passedLevelsXp = 0;
             for (int i = 0; i < Data.PlayerLevels.Length; i++)
             {
                 int levelXP = Data.PlayerLevels[i].XP;
-                if (currXp < nextLevelXP + levelXP)
+                if (currXp < passedLevelsXp + levelXP)
                     break;
-                nextLevelXP += levelXP;
+                passedLevelsXp += levelXP;
             }
 
-            int localXP = currXp - nextLevelXP;
-            return localXP;
+            return currXp - passedLevelsXp;
         }
 
         public int GetLevel()
@@ -1117,9 +1110,7 @@ namespace TORDATRA.TelbetorStarterKit
         {
             if (!Data.HasLevels) return string.Empty;
             LocalizationKey titleKey = Data.PlayerLevels[level - 1].TitleKey;
-            string t = LocalizationManager.instance.GetLocalizedString(titleKey);
-
-            return t;
+            return LocalizationManager.instance.GetLocalizedString(titleKey);
         }
         public int GetXpToLevel(int level)
         {
@@ -1178,8 +1169,7 @@ namespace TORDATRA.TelbetorStarterKit
             if (unlockedLevel >= 999)
                 return -1;
 
-            int levelCurr = GetLevel();
-            return unlockedLevel - levelCurr;
+            return unlockedLevel - level;
         }
         private bool CheckUnlockableSkin()
         {
@@ -1217,20 +1207,20 @@ namespace TORDATRA.TelbetorStarterKit
             StatsManager.instance.AddCurrency(reward.CurrencyReward, true);
                 int xp = GetXP();
                 int currentLevel = GetLevel();
-                int currentLevelXP = GetXpToLevel(currentLevel + 1);
+                int nextLevelXp = GetXpToLevel(currentLevel + 1);
                 IncrementXP(reward.XpReward);
-                while (xp + reward.XpReward >= currentLevelXP)
+                while (xp + reward.XpReward >= nextLevelXp)
                 {
                     NotifyLevelUp(currentLevel + 1);
                     currentLevel++;
                     if (currentLevel + 1 > Data.PlayerLevels.Length) break;
-                    currentLevelXP = GetXpToLevel(currentLevel + 1);
+                    nextLevelXp = GetXpToLevel(currentLevel + 1);
                 }
         }
 
         private void NotifyLevelUp(int level)
         {
-            bool skinsUnlocked = CheckUnlockableSkin();
+            CheckUnlockableSkin();
             StatsManager.instance.AddCurrency(Data.CurrencyRewardPerLevel, false);
             onPlayerLevelUp?.Invoke(level);
         }
@@ -1253,7 +1243,7 @@ namespace TORDATRA.TelbetorStarterKit
             return true;
         }
 
-        private void SaveJSON(GameData gameData)
+        private void SaveJSON()
         {
             if (!IsInitialized)
             {
@@ -1380,9 +1370,9 @@ namespace TORDATRA.TelbetorStarterKit
         const string LevelsXPKey = "Level_XP_";
         private void IncrementXP(int value)
         {
-            int currentLevel = GetXP();
-            PlayerPrefs.SetInt(LevelsXPKey, currentLevel + value);
-            onXpIncremented?.Invoke(currentLevel + value);
+            int currentXp = GetXP();
+            PlayerPrefs.SetInt(LevelsXPKey, currentXp + value);
+            onXpIncremented?.Invoke(currentXp + value);
         }
         public int GetXP()
         {
@@ -1394,11 +1384,10 @@ namespace TORDATRA.TelbetorStarterKit
 
         int FakeRandom(int seed)
         {
-            Vector2 reuse = new Vector2(23.140692f, 2.6651442f);
+            Vector2 hashFactors = new Vector2(23.140692f, 2.6651442f);
             Vector2 uv = new Vector2(seed, -seed);
-            float fakeValue = Mathf.Cos(Vector2.Dot(uv, reuse)) * 12345.679f;
-            int value = Mathf.Abs(Mathf.RoundToInt(fakeValue));
-            return value;
+            float fakeValue = Mathf.Cos(Vector2.Dot(uv, hashFactors)) * 12345.679f;
+            return Mathf.Abs(Mathf.RoundToInt(fakeValue));
         }
         #endregion
         #endregion

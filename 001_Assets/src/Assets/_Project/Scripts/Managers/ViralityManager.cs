@@ -48,7 +48,7 @@ namespace TORDATRA.TelbetorStarterKit
 
         public string storeUrl { get { return _storeUrl; } }
 
-        public void InscreaseData(DatasPlayerPrefs typeData)
+        public void IncreaseData(DatasPlayerPrefs typeData)
         {
             SetDataFromPlayerPref(typeData, GetDataFromPlayerPref(typeData) + 1);
         }
@@ -58,8 +58,8 @@ namespace TORDATRA.TelbetorStarterKit
             switch (typeData)
             {
                 case DatasPlayerPrefs.Days:
-                    DateTime _date = DateTime.Now.AddDays(-datatoSet);
-                    PlayerPrefs.SetString(_keyDaysPlayerPref, _date.ToOADate().ToString());
+                    DateTime date = DateTime.Now.AddDays(-datatoSet);
+                    PlayerPrefs.SetString(_keyDaysPlayerPref, date.ToOADate().ToString());
                     break;
                 case DatasPlayerPrefs.GameOver:
                     PlayerPrefs.SetInt(_keyNumberOfGameOverPlayerPref, datatoSet);
@@ -84,7 +84,7 @@ namespace TORDATRA.TelbetorStarterKit
                     DateTime dateTime = DateTime.MinValue;
                     if (stringDate != string.Empty)
                     {
-                        double value = 0f;
+                        double value = 0;
                         if (double.TryParse(stringDate, out value))
                         {
                             dateTime = DateTime.FromOADate(value);
@@ -137,8 +137,7 @@ namespace TORDATRA.TelbetorStarterKit
                 gameOverToCompare = _stagesNumberOfGameOverRating[nbTimeRatingDisplayed];
             }
 
-            bool check = gameOverToCompare <= gameOverNumber && !(daysToCompare > nbDayInstalled);
-            return check;
+            return gameOverToCompare <= gameOverNumber && !(daysToCompare > nbDayInstalled);
         }
 
         protected override void OnAwake()

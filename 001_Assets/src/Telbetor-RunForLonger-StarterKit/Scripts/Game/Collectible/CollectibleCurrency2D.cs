@@ -25,14 +25,14 @@ namespace TORDATRA.TelbetorStarterKit.Gameplay
                 return;
             }
 
-            SingletonMB<PoolManager>.instance.CreatePool(PARTICLES_POOL_NAME, _particlesPrefab, 5);
+            PoolManager.instance.CreatePool(PARTICLES_POOL_NAME, _particlesPrefab, 5);
         }
 
         protected override void OnTriggerEnter2D(Collider2D collider)
         {
             if (collider.CompareTag("Player"))
             {
-                SingletonMB<StatsManager>.instance.AddCurrency(_amount);
+                StatsManager.instance.AddCurrency(_amount);
 
                 if (onCollected != null)
                 {
@@ -41,12 +41,12 @@ namespace TORDATRA.TelbetorStarterKit.Gameplay
 
                 if (!string.IsNullOrEmpty(_sfxName))
                 {
-                    SingletonMB<SoundManager>.instance.PlaySfx(_sfxName);
+                    SoundManager.instance.PlaySfx(_sfxName);
                 }
 
                 if (_particlesPrefab != null)
                 {
-                    var particles = SingletonMB<PoolManager>.instance.GetInstance<ParticleSystem>(PARTICLES_POOL_NAME);
+                    var particles = PoolManager.instance.GetInstance<ParticleSystem>(PARTICLES_POOL_NAME);
                     particles.transform.position = transform.position;
                 }
             }

@@ -80,7 +80,7 @@ namespace TORDATRA.TelbetorStarterKit
                     }
                     else
                     {
-                        if (Social.localUser.authenticated == true)
+                        if (Social.localUser.authenticated)
                         {
                             OnSocialConnected();
                         }
@@ -96,7 +96,7 @@ namespace TORDATRA.TelbetorStarterKit
             isConnecting = false;
             isConnected = true;
 
-            var bestScore = SingletonMB<StatsManager>.instance.bestScore;
+            var bestScore = StatsManager.instance.bestScore;
 
             if (bestScore > 0 && !string.IsNullOrEmpty(_autoReportLeaderboardName))
             {

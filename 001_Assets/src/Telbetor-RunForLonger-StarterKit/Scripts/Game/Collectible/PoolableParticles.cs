@@ -25,7 +25,7 @@ namespace TORDATRA.TelbetorStarterKit
         {
             yield return new WaitForSeconds(_particles.main.duration);
 
-            SingletonMB<PoolManager>.instance.FreeInstance(_particles, _poolName);
+            PoolManager.instance.FreeInstance(_particles, _poolName);
         }
     }
 }

@@ -34,21 +34,21 @@ namespace TORDATRA.TelbetorStarterKit
             _isShaking = true;
 
             float t = 0.0f;
-            var rectTransform = transform;
-            _initialPos = rectTransform.localPosition;
+            var shakenTransform = transform;
+            _initialPos = shakenTransform.localPosition;
             float durationInverse = 1f / duration;
 
             while (t <= 1f)
             {
                 Vector3 random = Random.insideUnitCircle;
-                rectTransform.localPosition = _initialPos + random * amount;
+                shakenTransform.localPosition = _initialPos + random * amount;
 
                 yield return null;
 
                 t += Time.unscaledDeltaTime * durationInverse;
             }
 
-            rectTransform.localPosition = _initialPos;
+            shakenTransform.localPosition = _initialPos;
             _isShaking = false;
         }
 

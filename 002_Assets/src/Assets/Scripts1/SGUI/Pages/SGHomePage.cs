@@ -37,7 +37,7 @@ public sealed class SGHomePage : TORDATRA.TelbetorStarterKit.Page
             TORDATRA.TelbetorStarterKit.SingletonMB<TORDATRA.TelbetorStarterKit.ViralityManager>.instance.SetDataFromPlayerPref(TORDATRA.TelbetorStarterKit.ViralityManager.DatasPlayerPrefs.GameTurn, 0);
 
             // We increment HowManyGamesPlayed
-            TORDATRA.TelbetorStarterKit.SingletonMB<TORDATRA.TelbetorStarterKit.ViralityManager>.instance.InscreaseData(TORDATRA.TelbetorStarterKit.ViralityManager.DatasPlayerPrefs.HowManyGamesPlayed);
+            TORDATRA.TelbetorStarterKit.SingletonMB<TORDATRA.TelbetorStarterKit.ViralityManager>.instance.IncreaseData(TORDATRA.TelbetorStarterKit.ViralityManager.DatasPlayerPrefs.HowManyGamesPlayed);
 
             TORDATRA.TelbetorStarterKit.SingletonMB<TORDATRA.TelbetorStarterKit.ViralityManager>.instance.RequestNativeReviewPopup();
 
