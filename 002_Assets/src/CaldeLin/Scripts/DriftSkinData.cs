@@ -1,13 +1,14 @@
 using System.Collections.Generic;
 using UnityEngine;
+using TORDATRA.TelbetorStarterKit;
 
 namespace CaldeLin
 {
     [CreateAssetMenu(fileName = "Skin", menuName = "Drift/Skin", order = 1)]
-    public class DriftSkinData : TORDATRA.TelbetorStarterKit.SkinData, TORDATRA.TelbetorStarterKit.IRarityClassifiable
+    public class DriftSkinData : SkinData, IRarityClassifiable
     {
         public Sprite Sprite;
-        public TORDATRA.TelbetorStarterKit.SkinRarity Rarity;
+        public SkinRarity Rarity;
 
         public override void Apply(Renderer renderer)
         {
@@ -15,7 +16,7 @@ namespace CaldeLin
             spriteRenderer.sprite = Sprite;
         }
 
-        public TORDATRA.TelbetorStarterKit.SkinRarity GetRarity()
+        public SkinRarity GetRarity()
         {
             return Rarity;
         }

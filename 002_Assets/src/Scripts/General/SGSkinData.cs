@@ -1,5 +1,8 @@
-[UnityEngine.CreateAssetMenuAttribute(fileName="Skin", menuName="SG/Skin", order=1)]
-public class SGSkinData : TORDATRA.TelbetorStarterKit.SkinData, TORDATRA.TelbetorStarterKit.IRarityClassifiable {
+using UnityEngine;
+using TORDATRA.TelbetorStarterKit;
+
+[CreateAssetMenu(fileName="Skin", menuName="SG/Skin", order=1)]
+public class SGSkinData : SkinData, IRarityClassifiable {
     
     public LocalizationKey displayNameKey;
 
@@ -9,18 +12,18 @@ public class SGSkinData : TORDATRA.TelbetorStarterKit.SkinData, TORDATRA.Telbeto
 
     public LocalizationKey unlockConditionKey = LocalizationKey.CHEST_REWARD_UNLOCK_STANDARD;
 
-    public UnityEngine.Sprite sprite;
+    public Sprite sprite;
 
-    public TORDATRA.TelbetorStarterKit.SkinRarity Rarity;
+    public SkinRarity Rarity;
 
     public string[] unlockConditionArguments;
     
-    public override void Apply(UnityEngine.Renderer renderer) {
-        UnityEngine.SpriteRenderer spriteRenderer = (renderer as UnityEngine.SpriteRenderer);
-        spriteRenderer.sprite = this.sprite;
+    public override void Apply(Renderer renderer) {
+        SpriteRenderer spriteRenderer = (renderer as SpriteRenderer);
+        spriteRenderer.sprite = sprite;
     }
     
-    public TORDATRA.TelbetorStarterKit.SkinRarity GetRarity() {
-        return this.Rarity;
+    public SkinRarity GetRarity() {
+        return Rarity;
     }
 }

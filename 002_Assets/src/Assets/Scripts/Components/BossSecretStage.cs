@@ -1,18 +1,19 @@
 using UnityEngine;
+using TORDATRA.TelbetorStarterKit;
 
 [CreateAssetMenu(fileName = "BossSecretStage", menuName = "SG/Boss Secret Stage", order = 2)]
 public class BossSecretStage : BossStage
 {
     [Header("Unlock condition")]
     public UnlockConditionBossSecret thisBossUnlockCondition;
-    public TORDATRA.TelbetorStarterKit.SkinRarity rarity;
+    public SkinRarity rarity;
     public GunType typeGun;
 
     [Header("Unlock condition arguments")]
     public string arg = "none";
     [Header("Others")]
-    [SerializeField] private LocalizationKey keyLocaBoss = (LocalizationKey)(-1);
-    [SerializeField] private LocalizationKey readyToBeEncounteredLocalizationKey = (LocalizationKey)1313;
+    [SerializeField] private LocalizationKey keyLocaBoss = LocalizationKey.None;
+    [SerializeField] private LocalizationKey readyToBeEncounteredLocalizationKey = LocalizationKey.BossSecret_BossSecretReadyToDiscover;
 
     public bool IsThisBossMeetable(SGSkinData skin)
     {
@@ -20,18 +21,18 @@ public class BossSecretStage : BossStage
         {
             case UnlockConditionBossSecret.NONE:
                 {
-                    Debug.Log("No Condition boss " + TORDATRA.TelbetorStarterKit.LocalizationManager.instance.GetLocalizedString(bossNameKey));
+                    Debug.Log("No Condition boss " + LocalizationManager.instance.GetLocalizedString(bossNameKey));
                     return true;
                 }
             case UnlockConditionBossSecret.LEVEL:
                 {
                     int levelToReach = int.Parse(arg);
-                    return levelToReach <= TORDATRA.TelbetorStarterKit.ProgressionManager.instance.GetLevel();
+                    return levelToReach <= ProgressionManager.instance.GetLevel();
                 }
             case UnlockConditionBossSecret.NUMBER_GUNS_UNLOCKED:
                 {
                     int nbGunUnlockedToReach = int.Parse(arg);
-                    return nbGunUnlockedToReach <= TORDATRA.TelbetorStarterKit.SkinManager.instance.GetAllUnlockedSkinsCount();
+                    return nbGunUnlockedToReach <= SkinManager.instance.GetAllUnlockedSkinsCount();
                 }
             case UnlockConditionBossSecret.GUN_EQUIPPED:
                 {
@@ -43,44 +44,44 @@ public class BossSecretStage : BossStage
                 }
             case UnlockConditionBossSecret.NUMBER_BOSS_DEFEATED:
                 {
-                    var boss = TORDATRA.TelbetorStarterKit.ProgressionManager.instance.GetAchievement("DefeatBosses");
-                    int bossesKilled = TORDATRA.TelbetorStarterKit.ProgressionManager.instance.GetAchievementProgression(boss);
+                    var boss = ProgressionManager.instance.GetAchievement("DefeatBosses");
+                    int bossesKilled = ProgressionManager.instance.GetAchievementProgression(boss);
                     int nbBossToReach = int.Parse(arg);
                     return nbBossToReach <= bossesKilled;
                 }
             case UnlockConditionBossSecret.NUMBER_GAME_PLAYED:
                 {
-                    var boss = TORDATRA.TelbetorStarterKit.ProgressionManager.instance.GetAchievement("PlayGames");
-                    int bossesKilled = TORDATRA.TelbetorStarterKit.ProgressionManager.instance.GetAchievementProgression(boss);
-                    int nbBossToReach = int.Parse(arg);
-                    return nbBossToReach <= bossesKilled;
+                    var achievement = ProgressionManager.instance.GetAchievement("PlayGames");
+                    int gamesPlayed = ProgressionManager.instance.GetAchievementProgression(achievement);
+                    int nbGamesToReach = int.Parse(arg);
+                    return nbGamesToReach <= gamesPlayed;
                 }
             case UnlockConditionBossSecret.HIGHSCORE:
                 {
-                    var boss = TORDATRA.TelbetorStarterKit.ProgressionManager.instance.GetAchievement("Highscore");
-                    int bossesKilled = TORDATRA.TelbetorStarterKit.ProgressionManager.instance.GetAchievementProgression(boss);
-                    int nbBossToReach = int.Parse(arg);
-                    return nbBossToReach <= bossesKilled;
+                    var highscore = ProgressionManager.instance.GetAchievement("Highscore");
+                    int doneHighscore = ProgressionManager.instance.GetAchievementProgression(highscore);
+                    int highscoreToReach = int.Parse(arg);
+                    return highscoreToReach <= doneHighscore;
                 }
             case UnlockConditionBossSecret.NUMBER_MISSIONS_DONE:
                 {
-                    var boss = TORDATRA.TelbetorStarterKit.ProgressionManager.instance.GetAchievement("CompleteMissions");
-                    int bossesKilled = TORDATRA.TelbetorStarterKit.ProgressionManager.instance.GetAchievementProgression(boss);
-                    int nbBossToReach = int.Parse(arg);
-                    return nbBossToReach <= bossesKilled;
+                    var achievement = ProgressionManager.instance.GetAchievement("CompleteMissions");
+                    int missionsDone = ProgressionManager.instance.GetAchievementProgression(achievement);
+                    int nbMissionsToReach = int.Parse(arg);
+                    return nbMissionsToReach <= missionsDone;
                 }
             case UnlockConditionBossSecret.NUMBER_ACHIEVEMENTS_DONE:
                 {
                     int nbAchievementsClaimed = 0;
-                    for (int i = 0; i < TORDATRA.TelbetorStarterKit.ProgressionManager.instance.Data.Achievements.Length; ++i)
+                    for (int i = 0; i < ProgressionManager.instance.Data.Achievements.Length; ++i)
                     {
-                        var achievementData = TORDATRA.TelbetorStarterKit.ProgressionManager.instance.Data.Achievements[i];
-                        var currentProgression = TORDATRA.TelbetorStarterKit.ProgressionManager.instance.GetAchievementProgression(achievementData);
+                        var achievementData = ProgressionManager.instance.Data.Achievements[i];
+                        var currentProgression = ProgressionManager.instance.GetAchievementProgression(achievementData);
                         for (int j = 0; j < achievementData.Levels.Length; ++j)
                         {
-                            if (currentProgression >= achievementData.Levels[j].Objective || TORDATRA.TelbetorStarterKit.ProgressionManager.instance.GetAchievementSkipped(achievementData, j))
+                            if (currentProgression >= achievementData.Levels[j].Objective || ProgressionManager.instance.GetAchievementSkipped(achievementData, j))
                             {
-                                if (TORDATRA.TelbetorStarterKit.ProgressionManager.instance.GetAchievementClaimed(achievementData, j))
+                                if (ProgressionManager.instance.GetAchievementClaimed(achievementData, j))
                                 {
 
                                     nbAchievementsClaimed += 1;
@@ -106,80 +107,80 @@ public class BossSecretStage : BossStage
             case UnlockConditionBossSecret.GUN_EQUIPPED:
             case UnlockConditionBossSecret.GUN_TYPE_RARITY_EQUIPED:
                 {
-                    return TORDATRA.TelbetorStarterKit.LocalizationManager.instance.GetLocalizedString(keyLocaBoss);
+                    return LocalizationManager.instance.GetLocalizedString(keyLocaBoss);
                 }
             case UnlockConditionBossSecret.NUMBER_BOSS_DEFEATED:
                 {
-                    var boss = TORDATRA.TelbetorStarterKit.ProgressionManager.instance.GetAchievement("DefeatBosses");
-                    int bossesKilled = TORDATRA.TelbetorStarterKit.ProgressionManager.instance.GetAchievementProgression(boss);
+                    var boss = ProgressionManager.instance.GetAchievement("DefeatBosses");
+                    int bossesKilled = ProgressionManager.instance.GetAchievementProgression(boss);
 
                     int nbBossToReach = int.Parse(arg);
                     if (nbBossToReach > bossesKilled)
                     {
-                        return string.Format(TORDATRA.TelbetorStarterKit.LocalizationManager.instance.GetLocalizedString(keyLocaBoss), nbBossToReach - bossesKilled);
+                        return string.Format(LocalizationManager.instance.GetLocalizedString(keyLocaBoss), nbBossToReach - bossesKilled);
                     }
                     else
                     {
-                        return TORDATRA.TelbetorStarterKit.LocalizationManager.instance.GetLocalizedString(readyToBeEncounteredLocalizationKey);
+                        return LocalizationManager.instance.GetLocalizedString(readyToBeEncounteredLocalizationKey);
                     }
 
                 }
             case UnlockConditionBossSecret.NUMBER_GAME_PLAYED:
                 {
-                    var boss = TORDATRA.TelbetorStarterKit.ProgressionManager.instance.GetAchievement("PlayGames");
-                    int bossesKilled = TORDATRA.TelbetorStarterKit.ProgressionManager.instance.GetAchievementProgression(boss);
+                    var achievement = ProgressionManager.instance.GetAchievement("PlayGames");
+                    int gamesPlayed = ProgressionManager.instance.GetAchievementProgression(achievement);
 
-                    int nbBossToReach = int.Parse(arg);
-                    if (nbBossToReach > bossesKilled)
+                    int nbGamesToReach = int.Parse(arg);
+                    if (nbGamesToReach > gamesPlayed)
                     {
-                        return string.Format(TORDATRA.TelbetorStarterKit.LocalizationManager.instance.GetLocalizedString(keyLocaBoss), nbBossToReach - bossesKilled);
+                        return string.Format(LocalizationManager.instance.GetLocalizedString(keyLocaBoss), nbGamesToReach - gamesPlayed);
                     }
                     else
                     {
-                        return TORDATRA.TelbetorStarterKit.LocalizationManager.instance.GetLocalizedString(readyToBeEncounteredLocalizationKey);
+                        return LocalizationManager.instance.GetLocalizedString(readyToBeEncounteredLocalizationKey);
                     }
 
                 }
             case UnlockConditionBossSecret.NUMBER_GUNS_UNLOCKED:
                 {
                     int nbGunUnlockedToReach = int.Parse(arg);
-                    int nbGunUnlocked = TORDATRA.TelbetorStarterKit.SkinManager.instance.GetAllUnlockedSkinsCount();
+                    int nbGunUnlocked = SkinManager.instance.GetAllUnlockedSkinsCount();
                     if (nbGunUnlockedToReach > nbGunUnlocked)
                     {
-                        return string.Format(TORDATRA.TelbetorStarterKit.LocalizationManager.instance.GetLocalizedString(keyLocaBoss), nbGunUnlockedToReach - nbGunUnlocked);
+                        return string.Format(LocalizationManager.instance.GetLocalizedString(keyLocaBoss), nbGunUnlockedToReach - nbGunUnlocked);
                     }
                     else
                     {
-                        return TORDATRA.TelbetorStarterKit.LocalizationManager.instance.GetLocalizedString(readyToBeEncounteredLocalizationKey);
+                        return LocalizationManager.instance.GetLocalizedString(readyToBeEncounteredLocalizationKey);
                     }
                 }
             case UnlockConditionBossSecret.NUMBER_MISSIONS_DONE:
                 {
-                    var boss = TORDATRA.TelbetorStarterKit.ProgressionManager.instance.GetAchievement("CompleteMissions");
-                    int bossesKilled = TORDATRA.TelbetorStarterKit.ProgressionManager.instance.GetAchievementProgression(boss);
+                    var achievement = ProgressionManager.instance.GetAchievement("CompleteMissions");
+                    int missionsDone = ProgressionManager.instance.GetAchievementProgression(achievement);
 
-                    int nbBossToReach = int.Parse(arg);
-                    if (nbBossToReach > bossesKilled)
+                    int nbMissionsToReach = int.Parse(arg);
+                    if (nbMissionsToReach > missionsDone)
                     {
-                        return string.Format(TORDATRA.TelbetorStarterKit.LocalizationManager.instance.GetLocalizedString(keyLocaBoss), nbBossToReach - bossesKilled);
+                        return string.Format(LocalizationManager.instance.GetLocalizedString(keyLocaBoss), nbMissionsToReach - missionsDone);
                     }
                     else
                     {
-                        return TORDATRA.TelbetorStarterKit.LocalizationManager.instance.GetLocalizedString(readyToBeEncounteredLocalizationKey);
+                        return LocalizationManager.instance.GetLocalizedString(readyToBeEncounteredLocalizationKey);
                     }
                 }
             case UnlockConditionBossSecret.NUMBER_ACHIEVEMENTS_DONE:
                 {
                     int nbAchievementsClaimed = 0;
-                    for (int i = 0; i < TORDATRA.TelbetorStarterKit.ProgressionManager.instance.Data.Achievements.Length; ++i)
+                    for (int i = 0; i < ProgressionManager.instance.Data.Achievements.Length; ++i)
                     {
-                        var achievementData = TORDATRA.TelbetorStarterKit.ProgressionManager.instance.Data.Achievements[i];
-                        var currentProgression = TORDATRA.TelbetorStarterKit.ProgressionManager.instance.GetAchievementProgression(achievementData);
+                        var achievementData = ProgressionManager.instance.Data.Achievements[i];
+                        var currentProgression = ProgressionManager.instance.GetAchievementProgression(achievementData);
                         for (int j = 0; j < achievementData.Levels.Length; ++j)
                         {
-                            if (currentProgression >= achievementData.Levels[j].Objective || TORDATRA.TelbetorStarterKit.ProgressionManager.instance.GetAchievementSkipped(achievementData, j))
+                            if (currentProgression >= achievementData.Levels[j].Objective || ProgressionManager.instance.GetAchievementSkipped(achievementData, j))
                             {
-                                if (TORDATRA.TelbetorStarterKit.ProgressionManager.instance.GetAchievementClaimed(achievementData, j))
+                                if (ProgressionManager.instance.GetAchievementClaimed(achievementData, j))
                                 {
 
                                     nbAchievementsClaimed += 1;
@@ -190,43 +191,43 @@ public class BossSecretStage : BossStage
                     int nbAchievementsDoneToReach = int.Parse(arg);
                     if (nbAchievementsDoneToReach > nbAchievementsClaimed)
                     {
-                        return string.Format(TORDATRA.TelbetorStarterKit.LocalizationManager.instance.GetLocalizedString(keyLocaBoss), nbAchievementsDoneToReach - nbAchievementsClaimed);
+                        return string.Format(LocalizationManager.instance.GetLocalizedString(keyLocaBoss), nbAchievementsDoneToReach - nbAchievementsClaimed);
                     }
                     else
                     {
-                        return TORDATRA.TelbetorStarterKit.LocalizationManager.instance.GetLocalizedString(readyToBeEncounteredLocalizationKey);
+                        return LocalizationManager.instance.GetLocalizedString(readyToBeEncounteredLocalizationKey);
                     }
                 }
             case UnlockConditionBossSecret.LEVEL:
                 {
                     int levelToReach = int.Parse(arg);
-                    int currentLevel = TORDATRA.TelbetorStarterKit.ProgressionManager.instance.GetLevel();
+                    int currentLevel = ProgressionManager.instance.GetLevel();
                     if (levelToReach > currentLevel)
                     {
-                        return string.Format(TORDATRA.TelbetorStarterKit.LocalizationManager.instance.GetLocalizedString(keyLocaBoss), levelToReach);
+                        return string.Format(LocalizationManager.instance.GetLocalizedString(keyLocaBoss), levelToReach);
                     }
                     else
                     {
-                        return TORDATRA.TelbetorStarterKit.LocalizationManager.instance.GetLocalizedString(readyToBeEncounteredLocalizationKey);
+                        return LocalizationManager.instance.GetLocalizedString(readyToBeEncounteredLocalizationKey);
                     }
                 }
             case UnlockConditionBossSecret.HIGHSCORE:
                 {
-                    var highscore = TORDATRA.TelbetorStarterKit.ProgressionManager.instance.GetAchievement("Highscore");
-                    int doneHighscore = TORDATRA.TelbetorStarterKit.ProgressionManager.instance.GetAchievementProgression(highscore);
+                    var highscore = ProgressionManager.instance.GetAchievement("Highscore");
+                    int doneHighscore = ProgressionManager.instance.GetAchievementProgression(highscore);
                     int highscoreToReach = int.Parse(arg);
                     if (highscoreToReach > doneHighscore)
                     {
-                        return string.Format(TORDATRA.TelbetorStarterKit.LocalizationManager.instance.GetLocalizedString(keyLocaBoss), highscoreToReach);
+                        return string.Format(LocalizationManager.instance.GetLocalizedString(keyLocaBoss), highscoreToReach);
                     }
                     else
                     {
-                        return TORDATRA.TelbetorStarterKit.LocalizationManager.instance.GetLocalizedString(readyToBeEncounteredLocalizationKey);
+                        return LocalizationManager.instance.GetLocalizedString(readyToBeEncounteredLocalizationKey);
                     }
                 }
             default:
                 {
-                    return string.Format(TORDATRA.TelbetorStarterKit.LocalizationManager.instance.GetLocalizedString(keyLocaBoss), arg);
+                    return string.Format(LocalizationManager.instance.GetLocalizedString(keyLocaBoss), arg);
                 }
         }
     }

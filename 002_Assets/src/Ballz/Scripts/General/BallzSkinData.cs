@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using TORDATRA.TelbetorStarterKit;
 
 public class SkinDataComparer : System.Collections.IComparer {
     public int Compare(object x, object y) {
@@ -8,12 +9,12 @@ public class SkinDataComparer : System.Collections.IComparer {
 }
 
 [CreateAssetMenu(fileName = "Skin", menuName = "Rush/Skin", order = 1)]
-public class BallzSkinData : TORDATRA.TelbetorStarterKit.SkinData {
+public class BallzSkinData : SkinData {
     public Texture2D Texture;
     
     public Gradient TrailColor;
     
-    public TORDATRA.TelbetorStarterKit.SkinRarity Rarity;
+    public SkinRarity Rarity;
     
     public GameObject[] Attachments;
     
@@ -44,31 +45,31 @@ public class BallzSkinData : TORDATRA.TelbetorStarterKit.SkinData {
     public Mesh Mesh;
     
     private void InitStatic(Renderer renderer) {
-        if ((s_Gradients == null)) {
+        if (s_Gradients == null) {
             s_Gradients = new Dictionary<BallzSkinData, Texture2D>();
         }
-        if ((s_BaseMesh == null)) {
-            s_BaseMesh = renderer.GetComponent<UnityEngine.MeshFilter>().sharedMesh;
+        if (s_BaseMesh == null) {
+            s_BaseMesh = renderer.GetComponent<MeshFilter>().sharedMesh;
         }
-        if ((s_BaseMaterial == null)) {
+        if (s_BaseMaterial == null) {
             s_BaseMaterial = new Material(renderer.sharedMaterial);
         }
-        if ((s_DeathParticle == null)) {
+        if (s_DeathParticle == null) {
             s_DeathParticle = renderer.transform.parent.GetComponentInChildren<ParticleSystem>(true);
         }
         TrailRenderer trailRenderer = renderer.transform.parent.GetComponentInChildren<TrailRenderer>();
-        if ((trailRenderer == null)) {
+        if (trailRenderer == null) {
             return;
         }
-        if ((s_TrailObject == null)) {
+        if (s_TrailObject == null) {
             s_TrailObject = trailRenderer.gameObject;
         }
-        if ((s_TrailMaterial == null)) {
+        if (s_TrailMaterial == null) {
             s_TrailMaterial = new Material(trailRenderer.sharedMaterial);
             trailRenderer.material = s_TrailMaterial;
         }
-        if ((s_RampPropertyID < 0)) {
-            s_RampPropertyID = UnityEngine.Shader.PropertyToID("_Ramp");
+        if (s_RampPropertyID < 0) {
+            s_RampPropertyID = Shader.PropertyToID("_Ramp");
         }
     }
     
@@ -78,13 +79,11 @@ public class BallzSkinData : TORDATRA.TelbetorStarterKit.SkinData {
             gradients = s_Gradients[skin];
         }
         else {
-            Texture2D newGradient = new Texture2D(256, 2, UnityEngine.TextureFormat.ARGB32, false, false);
-            newGradient.filterMode = UnityEngine.FilterMode.Bilinear;
-            gradients = newGradient;
-            for (int pixelNumber = 0; (pixelNumber < 256); pixelNumber++) {
-                UnityEngine.Color pixelColor = skin.TrailColor.Evaluate((((float)(pixelNumber)) 
-                                / 256f));
-                for (int lineNumber = 0; (lineNumber < 2); lineNumber++) {
+            gradients = new Texture2D(256, 2, TextureFormat.ARGB32, false, false);
+            gradients.filterMode = FilterMode.Bilinear;
+            for (int pixelNumber = 0; pixelNumber < 256; pixelNumber++) {
+                Color pixelColor = skin.TrailColor.Evaluate(pixelNumber / 256f);
+                for (int lineNumber = 0; lineNumber < 2; lineNumber++) {
                     gradients.SetPixel(pixelNumber, lineNumber, pixelColor);
                 }
             }
@@ -94,57 +93,56 @@ public class BallzSkinData : TORDATRA.TelbetorStarterKit.SkinData {
     }
     
     public override void Apply(Renderer renderer) {
-        this.InitStatic(renderer);
-        if ((this.Mesh != null)) {
-            renderer.GetComponent<UnityEngine.MeshFilter>().mesh = this.Mesh;
+        InitStatic(renderer);
+        if (Mesh != null) {
+            renderer.GetComponent<MeshFilter>().mesh = Mesh;
             s_ChangedMesh = true;
         }
         else {
             if (s_ChangedMesh) {
-                renderer.GetComponent<UnityEngine.MeshFilter>().mesh = s_BaseMesh;
+                renderer.GetComponent<MeshFilter>().mesh = s_BaseMesh;
                 s_ChangedMesh = false;
             }
         }
-        if ((this.Material != null)) {
-            if ((this.Texture != null)) {
-                this.Material.mainTexture = this.Texture;
+        if (Material != null) {
+            if (Texture != null) {
+                Material.mainTexture = Texture;
             }
-            renderer.material = this.Material;
+            renderer.material = Material;
             s_ChangedMaterial = true;
         }
         else {
             if (s_ChangedMaterial) {
-                s_BaseMaterial.mainTexture = this.Texture;
+                s_BaseMaterial.mainTexture = Texture;
                 renderer.material = s_BaseMaterial;
                 s_ChangedMaterial = false;
             }
             else {
-                s_BaseMaterial.mainTexture = this.Texture;
+                s_BaseMaterial.mainTexture = Texture;
                 renderer.material = s_BaseMaterial;
             }
         }
-        if ((s_Attachments != null)) {
-            for (int i = 0; (i < s_Attachments.Length); i++) {
-                if ((s_Attachments[i] != null)) {
-                    UnityEngine.Object.DestroyImmediate(s_Attachments[i]);
+        if (s_Attachments != null) {
+            for (int i = 0; i < s_Attachments.Length; i++) {
+                if (s_Attachments[i] != null) {
+                    Object.DestroyImmediate(s_Attachments[i]);
                 }
             }
             s_Attachments = null;
         }
-        if (((this.Attachments != null) 
-                    && (this.Attachments.Length > 0))) {
-            s_Attachments = new GameObject[this.Attachments.Length];
-            for (int i = 0; (i < this.Attachments.Length); i++) {
-                GameObject temp = UnityEngine.Object.Instantiate<GameObject>(this.Attachments[i], renderer.transform, false);
-                temp.transform.localPosition = new UnityEngine.Vector3(0, 0, 0);
+        if (Attachments != null && Attachments.Length > 0) {
+            s_Attachments = new GameObject[Attachments.Length];
+            for (int i = 0; i < Attachments.Length; i++) {
+                GameObject temp = Object.Instantiate<GameObject>(Attachments[i], renderer.transform, false);
+                temp.transform.localPosition = Vector3.zero;
                 s_Attachments[i] = temp;
             }
         }
         ApplyToDeathParticle(s_DeathParticle);
-        if ((s_TrailObject == null)) {
+        if (s_TrailObject == null) {
             return;
         }
-        if ((UseTrail == false)) {
+        if (!UseTrail) {
             s_TrailObject.SetActive(false);
             return;
         }
@@ -157,7 +155,7 @@ public class BallzSkinData : TORDATRA.TelbetorStarterKit.SkinData {
     }
     
     public void ApplyToDeathParticle(ParticleSystem particle) {
-        UnityEngine.ParticleSystem.ColorOverLifetimeModule colorModule = particle.colorOverLifetime;
+        ParticleSystem.ColorOverLifetimeModule colorModule = particle.colorOverLifetime;
         colorModule.color = TrailColor;
     }
     

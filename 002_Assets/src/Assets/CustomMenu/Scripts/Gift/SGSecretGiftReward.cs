@@ -1,62 +1,63 @@
-[UnityEngine.CreateAssetMenuAttribute(fileName="SGSecretGiftReward", menuName="Daily Reward/Spinny Gun Secret Reward", order=1)]
-public class SGSecretGiftReward : TORDATRA.TelbetorStarterKit.DailyGiftReward {
+using UnityEngine;
+using TORDATRA.TelbetorStarterKit;
+
+[CreateAssetMenu(fileName="SGSecretGiftReward", menuName="Daily Reward/Spinny Gun Secret Reward", order=1)]
+public class SGSecretGiftReward : DailyGiftReward {
     
     private const string HAS_GUN_REWARD = "hasRewardGun";
     
-    public TORDATRA.TelbetorStarterKit.SkinData skinToUnlock;
+    public SkinData skinToUnlock;
     
-    private TORDATRA.TelbetorStarterKit.PageView _pageView;
+    private PageView _pageView;
     
-    private TORDATRA.TelbetorStarterKit.InventoryPage _inventoryPage;
-    
-    [UnityEngine.SerializeField()]
+    [SerializeField]
     private int _amount;
     
-    [UnityEngine.SerializeField()]
+    [SerializeField]
     private string _sound;
     
     public int amount {
         get {
-            return this._amount;
+            return _amount;
         }
     }
     
     public override void GiveReward(int step) {
-        if ((this._pageView == null)) {
-            this._pageView = UnityEngine.Object.FindObjectOfType<TORDATRA.TelbetorStarterKit.PageView>();
+        if (_pageView == null) {
+            _pageView = Object.FindObjectOfType<PageView>();
         }
-        if ((UnityEngine.PlayerPrefs.HasKey(HAS_GUN_REWARD) == false)) {
-            UnityEngine.PlayerPrefs.SetInt(HAS_GUN_REWARD, 0);
+        if (!PlayerPrefs.HasKey(HAS_GUN_REWARD)) {
+            PlayerPrefs.SetInt(HAS_GUN_REWARD, 0);
         }
-        if ((UnityEngine.PlayerPrefs.GetInt(HAS_GUN_REWARD) == 0)) {
-            this.UnlockSkinAndGoToStore();
+        if (PlayerPrefs.GetInt(HAS_GUN_REWARD) == 0) {
+            UnlockSkinAndGoToStore();
         }
         else {
-            this.GiveNormalReward();
+            GiveNormalReward();
         }
     }
     
     public bool IsGunGiftRewarded() {
-        return (UnityEngine.PlayerPrefs.GetInt(HAS_GUN_REWARD) != 0);
+        return PlayerPrefs.GetInt(HAS_GUN_REWARD) != 0;
     }
     
     private void GiveNormalReward() {
-        TORDATRA.TelbetorStarterKit.SingletonMB<TORDATRA.TelbetorStarterKit.StatsManager>.instance.AddCurrency(this._amount);
-        TORDATRA.TelbetorStarterKit.CurrencyPopup popup = TORDATRA.TelbetorStarterKit.PopupView.GetPopup<TORDATRA.TelbetorStarterKit.CurrencyPopup>();
-        popup.SetAmount(this._amount);
-        TORDATRA.TelbetorStarterKit.PopupView.QueuePopup(popup);
-        if ((string.IsNullOrEmpty(this._sound) == false)) {
-            TORDATRA.TelbetorStarterKit.SingletonMB<TORDATRA.TelbetorStarterKit.SoundManager>.instance.PlaySfx(this._sound);
+        StatsManager.instance.AddCurrency(_amount);
+        CurrencyPopup popup = PopupView.GetPopup<CurrencyPopup>();
+        popup.SetAmount(_amount);
+        PopupView.QueuePopup(popup);
+        if (!string.IsNullOrEmpty(_sound)) {
+            SoundManager.instance.PlaySfx(_sound);
         }
     }
     
     private void UnlockSkinAndGoToStore() {
-        TORDATRA.TelbetorStarterKit.SingletonMB<TORDATRA.TelbetorStarterKit.SkinManager>.instance.UnlockSkin(this.skinToUnlock);
-        TORDATRA.TelbetorStarterKit.SingletonMB<TORDATRA.TelbetorStarterKit.SkinManager>.instance.SetSelectedSkin(this.skinToUnlock);
-        SGSkinPopup popup = TORDATRA.TelbetorStarterKit.PopupView.GetPopup<SGSkinPopup>();
-        popup.SetParameters(this.skinToUnlock);
-        TORDATRA.TelbetorStarterKit.PopupView.QueuePopup(popup);
-        this._pageView.Focus("SGInventoryPage");
-        UnityEngine.PlayerPrefs.SetInt(HAS_GUN_REWARD, 1);
+        SkinManager.instance.UnlockSkin(skinToUnlock);
+        SkinManager.instance.SetSelectedSkin(skinToUnlock);
+        SGSkinPopup popup = PopupView.GetPopup<SGSkinPopup>();
+        popup.SetParameters(skinToUnlock);
+        PopupView.QueuePopup(popup);
+        _pageView.Focus("SGInventoryPage");
+        PlayerPrefs.SetInt(HAS_GUN_REWARD, 1);
     }
 }

@@ -1,8 +1,9 @@
 using System.Collections;
 using System.Diagnostics;
 using UnityEngine;
+using TORDATRA.TelbetorStarterKit;
 
-public sealed class SGHomePage : TORDATRA.TelbetorStarterKit.Page
+public sealed class SGHomePage : Page
 {
     [SerializeField]
     SGDailyGiftButton _dailyGiftButton = null;
@@ -17,7 +18,7 @@ public sealed class SGHomePage : TORDATRA.TelbetorStarterKit.Page
 
     public void OnPremiumButtonClicked()
     {
-        TORDATRA.TelbetorStarterKit.PopupView.ShowPopup<SGPremiumPopup>();
+        PopupView.ShowPopup<SGPremiumPopup>();
     }
 
     protected override void OnFocused()
@@ -28,18 +29,18 @@ public sealed class SGHomePage : TORDATRA.TelbetorStarterKit.Page
         StartCoroutine(DailyGiftButtonUpdateCoroutine());
         _fortuneWheelButton.OnFocus();
 
-        if (TORDATRA.TelbetorStarterKit.SingletonMB<TORDATRA.TelbetorStarterKit.ViralityManager>.instance.ShouldDisplayRating())
+        if (ViralityManager.instance.ShouldDisplayRating())
         {
             // We RAZ the ForceRate data (for the improved success rate of HowManyGamesPlayed)
-            TORDATRA.TelbetorStarterKit.SingletonMB<TORDATRA.TelbetorStarterKit.ViralityManager>.instance.SetDataFromPlayerPref(TORDATRA.TelbetorStarterKit.ViralityManager.DatasPlayerPrefs.ForceRate, 0);
+            ViralityManager.instance.SetDataFromPlayerPref(ViralityManager.DatasPlayerPrefs.ForceRate, 0);
 
             // We RAZ the number of level played (to avoid multiple rate apparition)
-            TORDATRA.TelbetorStarterKit.SingletonMB<TORDATRA.TelbetorStarterKit.ViralityManager>.instance.SetDataFromPlayerPref(TORDATRA.TelbetorStarterKit.ViralityManager.DatasPlayerPrefs.GameTurn, 0);
+            ViralityManager.instance.SetDataFromPlayerPref(ViralityManager.DatasPlayerPrefs.GameTurn, 0);
 
             // We increment HowManyGamesPlayed
-            TORDATRA.TelbetorStarterKit.SingletonMB<TORDATRA.TelbetorStarterKit.ViralityManager>.instance.IncreaseData(TORDATRA.TelbetorStarterKit.ViralityManager.DatasPlayerPrefs.HowManyGamesPlayed);
+            ViralityManager.instance.IncreaseData(ViralityManager.DatasPlayerPrefs.HowManyGamesPlayed);
 
-            TORDATRA.TelbetorStarterKit.SingletonMB<TORDATRA.TelbetorStarterKit.ViralityManager>.instance.RequestNativeReviewPopup();
+            ViralityManager.instance.RequestNativeReviewPopup();
 
         }
     }
@@ -70,12 +71,12 @@ public sealed class SGHomePage : TORDATRA.TelbetorStarterKit.Page
     {
         CheckSubscriptionPopup();
         StartCoroutine(DailyGiftButtonUpdateCoroutine());
-        TORDATRA.TelbetorStarterKit.MainProcess.onModeChanged += MainProcess_onModeChanged;
+        MainProcess.onModeChanged += MainProcess_onModeChanged;
     }
 
     void OnDisable()
     {
-        TORDATRA.TelbetorStarterKit.MainProcess.onModeChanged -= MainProcess_onModeChanged;
+        MainProcess.onModeChanged -= MainProcess_onModeChanged;
     }
 
     void GetGun()
@@ -117,7 +118,7 @@ public sealed class SGHomePage : TORDATRA.TelbetorStarterKit.Page
         }
     }
 
-    void MainProcess_onModeChanged(TORDATRA.TelbetorStarterKit.Mode newMode, TORDATRA.TelbetorStarterKit.Mode previousMode)
+    void MainProcess_onModeChanged(Mode newMode, Mode previousMode)
     {
         if (previousMode.id == 0)
         {
@@ -152,7 +153,7 @@ public sealed class SGHomePage : TORDATRA.TelbetorStarterKit.Page
         SGVipItem.CheckSubscriptionReward();
         if (SGVipItem.isSubscribed && SGVipItem.shouldReceiveSubscriptionReward)
         {
-            TORDATRA.TelbetorStarterKit.PopupView.ShowPopup<SGSubscriptionGiftPopup>();
+            PopupView.ShowPopup<SGSubscriptionGiftPopup>();
         }
     }
 }
