@@ -13,7 +13,7 @@ namespace TORDATRA.TelbetorStarterKit
 
         protected virtual void Callback()
         {
-            SingletonMB<AdsManager>.instance.ShowCurrencyRewardedVideo(null);
+            AdsManager.instance.ShowCurrencyRewardedVideo(null);
         }
     }
 }

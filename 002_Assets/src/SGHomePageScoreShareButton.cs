@@ -65,8 +65,8 @@ public class SGHomePageScoreShareButton : ScoreShareButton
 
         var animationParameters = new UIAnimationsManager.AnimationParameters
             (_currencyReward, _initialPosition, _destination, _prefabToSpawn);
-        SingletonMB<UIAnimationsManager>.instance.SpawnAndMove(animationParameters);
+        UIAnimationsManager.instance.SpawnAndMove(animationParameters);
         yield return new WaitForSeconds(0.4f);
-        SingletonMB<StatsManager>.instance.AddCurrency(_currencyReward);
+        StatsManager.instance.AddCurrency(_currencyReward);
     }
 }

@@ -12,17 +12,17 @@ public class SGRewardedVideoButton : RewardedVideoButton
 
     protected override void Callback()
     {
-        SingletonMB<AdsManager>.instance.ShowCurrencyRewardedVideo(RewardedVideoCallback);
+        AdsManager.instance.ShowCurrencyRewardedVideo(RewardedVideoCallback);
     }
 
     private void RewardedVideoCallback(bool result)
     {
         if (result)
         {
-            var animationParameters = new UIAnimationsManager.AnimationParameters(SingletonMB<AdsManager>.instance
+            var animationParameters = new UIAnimationsManager.AnimationParameters(AdsManager.instance
                 .rewardedVideoCurrency,
                 initialPosition, destination, prefabToSpawn);
-            SingletonMB<UIAnimationsManager>.instance.SpawnAndMove(animationParameters);
+            UIAnimationsManager.instance.SpawnAndMove(animationParameters);
         }
     }
 }

@@ -14,7 +14,6 @@ public class SGShopItemView : MonoBehaviour
     [SerializeField] private Image filterAlreadyBought;
     [SerializeField] private Image backgroundItem;
     
-    private Action<ProductDesc, SGShopItemView> _todoWhenClick;
     public ProductDesc _thisItem;
 
     private Action<ShopItemData> _onClicked;
@@ -36,14 +35,14 @@ public class SGShopItemView : MonoBehaviour
         string priceStr;
         if (data.type == ShopItemType.RewardedVideo)
         {
-            priceStr = SingletonMB<LocalizationManager>.instance.GetLocalizedString(_freeLocalizationKey);
+            priceStr = LocalizationManager.instance.GetLocalizedString(_freeLocalizationKey);
             thisItemImage.sprite = data.spriteOverride;
             
-            thisItemContent.text = SingletonMB<AdsManager>.instance.rewardedVideoCurrency.ToString();
+            thisItemContent.text = AdsManager.instance.rewardedVideoCurrency.ToString();
         }
         else
         {
-            var item = SingletonMB<ShopManager>.instance.GetItem(data.shopItemId);
+            var item = ShopManager.instance.GetItem(data.shopItemId);
             thisItemImage.sprite = item.sprite;
             priceStr = item.GetPriceString();
 

@@ -27,7 +27,7 @@ namespace TORDATRA.TelbetorStarterKit
         private GameObject _questionMark;
 		
 		public BossStageDatas _thisbossData;
-		private Action<BossStageDatas, Transform> _todoOnClick;
+		private Action<BossStageDatas, Transform> _onClick;
 
 		[SerializeField]
 		private Text _unlockSecretBossText;
@@ -79,12 +79,12 @@ namespace TORDATRA.TelbetorStarterKit
 				if (timeShaking < timeShakingMax && timeShaking >= 0)
 				{
 					
-					t.transform.localPosition = new Vector3(Mathf.Sin(Time.time * shakingSpeed) / shakingAmplitude, 0, 0);
+					t.localPosition = new Vector3(Mathf.Sin(Time.time * shakingSpeed) / shakingAmplitude, 0, 0);
 					timeShaking += Time.deltaTime;
 				}
-				else if(t.transform.localPosition != Vector3.zero)
+				else if(t.localPosition != Vector3.zero)
 				{
-					t.transform.localPosition = Vector3.zero;
+					t.localPosition = Vector3.zero;
 				}
 			}
 
@@ -133,7 +133,7 @@ namespace TORDATRA.TelbetorStarterKit
 			bool bossDiff = boss != _thisbossData;
 			if (_bossName != null)
 			{
-				_bossName.text = SingletonMB<LocalizationManager>.instance.GetLocalizedString(bossStage.bossNameKey);
+				_bossName.text = LocalizationManager.instance.GetLocalizedString(bossStage.bossNameKey);
 			}
 			
 			// first fetch of boss data
@@ -182,7 +182,7 @@ namespace TORDATRA.TelbetorStarterKit
 				}
 			}
 
-			_todoOnClick = onClick;
+			_onClick = onClick;
 
 			if (isBossOnTop && boss.bossPrefab != null)
 			{
@@ -216,9 +216,9 @@ namespace TORDATRA.TelbetorStarterKit
 				
 				if(bossInstantiated != null)
 				{
-					foreach (var xx in bossInstantiated.GetComponentsInChildren<Transform>())
+					foreach (var child in bossInstantiated.GetComponentsInChildren<Transform>())
 					{
-						xx.gameObject.layer = LayerMask.NameToLayer("Player");
+						child.gameObject.layer = LayerMask.NameToLayer("Player");
 					}
 					
 					bossInstantiated.transform.localPosition = Vector3.zero;
@@ -259,8 +259,8 @@ namespace TORDATRA.TelbetorStarterKit
 
 					if (_bossMask != null)
 					{
-						var rarity = SingletonMB<BossManager>.instance.GetRarityFromDifficulty(_thisbossData.bossdifficulty);
-						var rarityColor = SingletonMB<RarityManager>.instance.GetRarityColor(rarity);
+						var rarity = BossManager.instance.GetRarityFromDifficulty(_thisbossData.bossDifficulty);
+						var rarityColor = RarityManager.instance.GetRarityColor(rarity);
 						_bossMask.color = new Color(rarityColor.r, rarityColor.g, rarityColor.b, _bossMask.color.a);
 					}
 				}
@@ -306,15 +306,15 @@ namespace TORDATRA.TelbetorStarterKit
 
 			if (_unlockSecretBossText != null)
 			{
-				if (SingletonMB<BossManager>.instance.GetBossRarity(boss.stageBoss.id) == SkinRarity.Legendary
+				if (BossManager.instance.GetBossRarity(boss.stageBoss.id) == SkinRarity.Legendary
 					&& !boss.hasBeenBeaten)
 				{
-					var secretStage = SingletonMB<BossManager>.instance.GetBossSecretStageFromBoss(boss.stageBoss.id);
+					var secretStage = BossManager.instance.GetBossSecretStageFromBoss(boss.stageBoss.id);
 
 					if (secretStage == null)
 					{
 						Debug.LogError("Boss secret but not secret ? " +
-									   SingletonMB<LocalizationManager>.instance.GetLocalizedString(boss.stageBoss
+									   LocalizationManager.instance.GetLocalizedString(boss.stageBoss
 										   .bossNameKey));
 						return;
 					}
@@ -335,7 +335,7 @@ namespace TORDATRA.TelbetorStarterKit
 
 		public void OnClick()
 		{
-			_todoOnClick?.Invoke(_thisbossData, transform);
+			_onClick?.Invoke(_thisbossData, transform);
 		}
 	}
 }

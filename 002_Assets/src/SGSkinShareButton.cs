@@ -15,33 +15,31 @@ public class SGSkinShareButton : ShareButton
             switch (skin.Rarity)
             {
                 case SkinRarity.Common:
-                    rankString = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.BallzRushShop_CommonBall);
+                    rankString = LocalizationManager.instance.GetLocalizedString(LocalizationKey.BallzRushShop_CommonBall);
                     break;
                 case SkinRarity.Rare:
-                    rankString = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.BallzRushShop_RareBall);
+                    rankString = LocalizationManager.instance.GetLocalizedString(LocalizationKey.BallzRushShop_RareBall);
                     break;
                 case SkinRarity.Epic:
-                    rankString = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.BallzRushShop_EpicBall);
+                    rankString = LocalizationManager.instance.GetLocalizedString(LocalizationKey.BallzRushShop_EpicBall);
                     break;
                 case SkinRarity.Secret:
-                    rankString = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.BallzRushShop_SecretBall);
+                    rankString = LocalizationManager.instance.GetLocalizedString(LocalizationKey.BallzRushShop_SecretBall);
                     break;
                 case SkinRarity.Legendary:
-                    rankString = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.RARITY_LEGENDARY);
+                    rankString = LocalizationManager.instance.GetLocalizedString(LocalizationKey.RARITY_LEGENDARY);
                     break;
                 default:
-                    rankString = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.BallzRushShop_PremiumBall);
+                    rankString = LocalizationManager.instance.GetLocalizedString(LocalizationKey.BallzRushShop_PremiumBall);
                     break;
             }
         }
         
-        var vm = SingletonMB<ViralityManager>.instance;
-        var msg = string.Format(SingletonMB<LocalizationManager>.instance.GetLocalizedString(_shareLocalizationKey),
+        var vm = ViralityManager.instance;
+        return string.Format(LocalizationManager.instance.GetLocalizedString(_shareLocalizationKey),
             rankString,
-            skin != null ? SingletonMB<LocalizationManager>.instance.GetLocalizedString(skin.displayNameKey) : string.Empty,
+            skin != null ? LocalizationManager.instance.GetLocalizedString(skin.displayNameKey) : string.Empty,
             vm.nonWsTitle, vm.storeUrl);
-
-        return msg;
     }
 
     public void SetParameters(SGSkinData skinData)

@@ -7,7 +7,7 @@ namespace TORDATRA.TelbetorStarterKit
     {
         protected override void Share()
         {
-            SingletonMB<ViralityManager>.instance.Share(SingletonMB<StatsManager>.instance.bestScore);
+            ViralityManager.instance.Share(StatsManager.instance.bestScore);
         }
     }
 }

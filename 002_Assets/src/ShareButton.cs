@@ -18,13 +18,13 @@ namespace TORDATRA.TelbetorStarterKit
 
         protected virtual void Share()
         {
-            SingletonMB<ViralityManager>.instance.Share(GetText());
+            ViralityManager.instance.Share(GetText());
         }
 
         protected virtual string GetText()
         {
-            ViralityManager virality = SingletonMB<ViralityManager>.instance;
-            return string.Format(SingletonMB<LocalizationManager>.instance.GetLocalizedString(_shareLocalizationKey),
+            ViralityManager virality = ViralityManager.instance;
+            return string.Format(LocalizationManager.instance.GetLocalizedString(_shareLocalizationKey),
                 virality.nonWsTitle, virality.storeUrl);
         }
     }

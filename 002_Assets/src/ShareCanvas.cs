@@ -20,14 +20,14 @@ namespace CaldeLin
 
 		private void SayCheese()
 		{
-			_scoreDisplay.text = SingletonMB<StatsManager>.instance.currentScore.ToString();
+			_scoreDisplay.text = StatsManager.instance.currentScore.ToString();
 			StartCoroutine(DelayedScreenshot());
 		}
 
 		private IEnumerator DelayedScreenshot()
 		{
 			yield return new WaitForSecondsRealtime(_screenshotDelay);
-			SingletonMB<ViralityManager>.instance.CaptureScreenshot();
+			ViralityManager.instance.CaptureScreenshot();
 		}
 	}
 }

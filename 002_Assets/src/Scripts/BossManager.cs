@@ -3,7 +3,7 @@ using TORDATRA.TelbetorStarterKit;
 using System.Collections.Generic;
 using System.Linq;
 
-public class BossManager : SingletonMB < BossManager >
+public class BossManager : SingletonMB<BossManager>
 {
 
     private const string _keyBossFoughtPlayerPref = "BOSS_FOUGHT_";
@@ -83,11 +83,11 @@ public class BossManager : SingletonMB < BossManager >
             {
                 return -1;
             }
-            return _gunsToUnlock[currentBossIndex].bossCountToKill;
+            return _gunsToUnlock[currentBossGunIndex].bossCountToKill;
         }
     }
 
-    public static int currentBossIndex
+    public static int currentBossGunIndex
     {
         get
         {
@@ -107,8 +107,8 @@ public class BossManager : SingletonMB < BossManager >
         }
         if (onBossUnloked != null)
         {
-            BossStageDatas bossM = new BossStageDatas(boss, GetDifficultyFromBoss(boss.id), beaten, GetPrefabBossFromStage(boss));
-            onBossUnloked(bossM);
+            BossStageDatas bossData = new BossStageDatas(boss, GetDifficultyFromBoss(boss.id), beaten, GetPrefabBossFromStage(boss));
+            onBossUnloked(bossData);
         }
     }
 
@@ -162,7 +162,7 @@ public class BossManager : SingletonMB < BossManager >
     }
     public void DEBUG_SetAllBossesAsBeaten(bool beaten)
     {
-        var modes = MainProcess.instance.GetAllModes < SpinnyGunMode > ();
+        var modes = MainProcess.instance.GetAllModes<SpinnyGunMode>();
         foreach (SpinnyGunMode mode in modes)
         {
             StagePool[] pools = mode.GetBossPools();
@@ -170,7 +170,7 @@ public class BossManager : SingletonMB < BossManager >
             {
                 foreach (Stage stage in pool.stages)
                 {
-                    BossStage castedStage = stage as 	BossStage;
+                    BossStage castedStage = stage as BossStage;
                     if (castedStage != null)
                     {
                         SetBossAsFought(castedStage, beaten);
@@ -181,10 +181,9 @@ public class BossManager : SingletonMB < BossManager >
 
         foreach (var stage in bossSecretStages)
         {
-            BossStage castedStage = stage as BossStage;
-            if (castedStage != null)
+            if (stage != null)
             {
-                SetBossAsFought(castedStage, beaten);
+                SetBossAsFought(stage, beaten);
             }
         }
     }
@@ -222,7 +221,7 @@ public class BossManager : SingletonMB < BossManager >
     public List<BossStageDatas> GetListBossesAfterAnalyseBeaten()
     {
 
-        List<BossStageDatas> listBossesM = new List<BossStageDatas>();
+        List<BossStageDatas> bosses = new List<BossStageDatas>();
         List<SpinnyGunMode> modes = MainProcess.instance.GetAllModes<SpinnyGunMode>();
 
         _dictionnaryBossToDifficulty = new Dictionary<string, uint>();
@@ -238,21 +237,20 @@ public class BossManager : SingletonMB < BossManager >
                     BossStage castedStage = stage as BossStage;
                     if (castedStage != null)
                     {
-                        listBossesM.Add(AnalyseBoss(castedStage, pool.minStage));
+                        bosses.Add(AnalyseBoss(castedStage, pool.minStage));
                     }
                 }
             }
 			bossSecretStages.AddRange(mode.GetSecretBossPools());
             foreach (var stageSecret in mode.GetSecretBossPools())
             {
-                BossStage castedStage = stageSecret as BossStage;
-                if (castedStage != null)
+                if (stageSecret != null)
                 {
-                    listBossesM.Add(AnalyseBoss(castedStage, 100));
+                    bosses.Add(AnalyseBoss(stageSecret, 100));
                 }
 			}
         }
-        return listBossesM;
+        return bosses;
     }
 
     public BossSecretStage GetBossSecretStageFromBoss(string bossId)
@@ -270,7 +268,7 @@ public class BossManager : SingletonMB < BossManager >
 
     public SGSkinData GetCurrentUnlockableGun()
     {
-        int index = currentBossIndex;
+        int index = currentBossGunIndex;
         if (index >= _gunsToUnlock.Length)
         {
             return null;
@@ -283,14 +281,14 @@ public class BossManager : SingletonMB < BossManager >
         SGSkinData gunToUnlock = GetCurrentUnlockableGun();
         SkinManager.instance.UnlockSkin(gunToUnlock);
         SkinManager.instance.SetSelectedSkin(gunToUnlock);
-        int nextGunIndex = currentBossIndex + 1;
+        int nextGunIndex = currentBossGunIndex + 1;
         PlayerPrefs.SetInt(BOSS_GUN_INDEX, nextGunIndex);
         PlayerPrefs.Save();
     }
 
     public bool HasUnlockedAllGuns()
     {
-        return currentBossIndex == _gunsToUnlock.Length;
+        return currentBossGunIndex == _gunsToUnlock.Length;
     }
 
     public int ComputeCurrentProgression(int killedBossesCount)
@@ -300,7 +298,7 @@ public class BossManager : SingletonMB < BossManager >
             return -1;
         }
         int totalPreviousBossCount = 0;
-        for (int i = 0; i < currentBossIndex; i++)
+        for (int i = 0; i < currentBossGunIndex; i++)
         {
             totalPreviousBossCount += _gunsToUnlock[i].bossCountToKill;
         }

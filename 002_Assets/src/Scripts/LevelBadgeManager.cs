@@ -15,10 +15,6 @@ public class LevelBadgeManager : SingletonMB<LevelBadgeManager>
     [SerializeField]
     private LevelBadge[] _levelBadges;
 
-    public LevelBadgeManager()
-    {
-    }
-
     public LevelBadge GetBadgeFromLevel(int level)
     {
         for (int i = _levelBadges.Length-1; i >= 0; --i)

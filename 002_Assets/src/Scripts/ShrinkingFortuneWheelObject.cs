@@ -62,10 +62,6 @@ namespace TORDATRA.TelbetorStarterKit
 
         private bool _canSpin = true;
 
-        public ShrinkingFortuneWheelObject()
-        {
-        }
-
         public bool IsShrinked()
         {
             return _isShrinked;
@@ -155,8 +151,7 @@ namespace TORDATRA.TelbetorStarterKit
             float anglePadding = 90f;
             float currentWheelAngle = _wheel.localRotation.eulerAngles.z;
             int n = isClockwise ? index - (int)(currentWheelAngle / anglePadding) : index + (int)(currentWheelAngle / anglePadding);
-            int r = (n + pieCounts) % pieCounts;
-            return r;
+            return (n + pieCounts) % pieCounts;
         }
 
         protected IEnumerator SpinCoroutine(int index, Action onComplete)
@@ -243,8 +238,8 @@ namespace TORDATRA.TelbetorStarterKit
                         modifiedLocalIndex = modifiedLocalIndex - _activePieProperties.Count;
                     }
 
-                    int index2 = clockwise ?  modifiedLocalIndex - index : index - modifiedLocalIndex;
-                    float ratio = (index2 - 1) * initialAnglePadding / (_activePieProperties.Count - 1);
+                    int distanceFromRemoved = clockwise ?  modifiedLocalIndex - index : index - modifiedLocalIndex;
+                    float ratio = (distanceFromRemoved - 1) * initialAnglePadding / (_activePieProperties.Count - 1);
                     float finalAnglePadding = initialAnglePadding - ratio;
                     Quaternion pieCompensationRot = Quaternion.AngleAxis(finalAnglePadding, Vector3.forward);
                     
@@ -297,7 +292,7 @@ namespace TORDATRA.TelbetorStarterKit
 
             if (isClockwise)
             {
-                nextAngle = (_wheel.localEulerAngles.z + 360f - tipInterval * 0.5f) % 360;;
+                nextAngle = (_wheel.localEulerAngles.z + 360f - tipInterval * 0.5f) % 360;
             }
             else
             {

@@ -41,7 +41,7 @@ namespace TORDATRA.TelbetorStarterKit
 
         private void OnClicked()
         {
-            if (SingletonMB<SkinManager>.instance.CanRollGacha(_poolName))
+            if (SkinManager.instance.CanRollGacha(_poolName))
             {
                 OnPressed();
             }
@@ -49,7 +49,7 @@ namespace TORDATRA.TelbetorStarterKit
 
         protected void UpdateVisibility()
         {
-            bool isAvailable = SingletonMB<SkinManager>.instance.CanRollGacha(_poolName);
+            bool isAvailable = SkinManager.instance.CanRollGacha(_poolName);
             _button.interactable = isAvailable;
             OnVisibilityUpdated(isAvailable);
         }
@@ -63,7 +63,7 @@ namespace TORDATRA.TelbetorStarterKit
         /// </summary>
         protected virtual void OnPressed()
         {
-            SkinData unlockedSkin = SingletonMB<SkinManager>.instance.UnlockRandomSkin(_poolName);
+            SkinData unlockedSkin = SkinManager.instance.UnlockRandomSkin(_poolName);
             UpdateVisibility();
             if (unlockedSkin != null)
             {

@@ -21,7 +21,7 @@ namespace TORDATRA.TelbetorStarterKit
         /// </summary>
         public virtual void SetParameters(SkinData unlockedSkin)
         {
-            _skinterator = SingletonMB<SkinManager>.instance.RollGacha(unlockedSkin, _ticks, _rolledSkins);
+            _skinterator = SkinManager.instance.RollGacha(unlockedSkin, _ticks, _rolledSkins);
         }
 
         protected override void OnShow()
@@ -41,7 +41,7 @@ namespace TORDATRA.TelbetorStarterKit
             _titleTextUI.text = LocalizationManager.instance.GetLocalizedString(LocalizationKey.GACHA_WON_SOMETHING);
             _mainBtnText.text = LocalizationManager.instance.GetLocalizedString(LocalizationKey.BTN_CLAIM_AWESOME);
 
-            var sounds = SingletonMB<SoundManager>.instance;
+            var sounds = SoundManager.instance;
             for (int i = 0; i < ticks; ++i)
             {
                 skinIterator.MoveNext();
@@ -52,12 +52,12 @@ namespace TORDATRA.TelbetorStarterKit
 
             sounds.PlaySfx("unlock");
             SkinData unlockedSkin = skinIterator.Current;
-            SingletonMB<SkinManager>.instance.SetSelectedSkin(unlockedSkin);
+            SkinManager.instance.SetSelectedSkin(unlockedSkin);
 
             var rarity = unlockedSkin as IRarityClassifiable;
             if (rarity != null)
             {
-                var rarityManager = SingletonMB<RarityManager>.instance;
+                var rarityManager = RarityManager.instance;
                 _contentTextUI.text = LocalizationManager.instance.GetLocalizedString(rarityManager.GetRarityLocalizationKey(rarity.GetRarity()));
                 _contentTextUI.color = rarityManager.GetRarityColor(rarity.GetRarity());
             }

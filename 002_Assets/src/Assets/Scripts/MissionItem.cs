@@ -38,14 +38,14 @@ public class MissionItem : MonoBehaviour
             string description;
             if (complete == 1)
             {
-                string descriptionSingularKey = SingletonMB<LocalizationManager>.instance.GetLocalizedString((LocalizationKey)Enum.Parse(typeof(LocalizationKey), (objective + "Singular")));
-                if (descriptionSingularKey != null)
-                    description = descriptionSingularKey;
+                string singularDescription = LocalizationManager.instance.GetLocalizedString((LocalizationKey)Enum.Parse(typeof(LocalizationKey), (objective + "Singular")));
+                if (singularDescription != null)
+                    description = singularDescription;
                 else
-                    description = SingletonMB<LocalizationManager>.instance.GetLocalizedString(objective);
+                    description = LocalizationManager.instance.GetLocalizedString(objective);
             }
             else
-                description = SingletonMB<LocalizationManager>.instance.GetLocalizedString(objective);
+                description = LocalizationManager.instance.GetLocalizedString(objective);
             _objective.text = string.Format(description, complete);
 
             _fillBar.gameObject.SetActive(true);

@@ -42,7 +42,7 @@ public sealed class SGGachaButton : GachaButton<SGGachaPopup>
     protected override  void OnVisibilityUpdated(bool isAvailable)
     {
         // Make the gacha button transparent if it's not available.
-        _canvasGroup.alpha = (isAvailable == true) ? 1.0f : 0.5f;
+        _canvasGroup.alpha = isAvailable ? 1.0f : 0.5f;
     }
 
     protected override void OnPressed()
@@ -96,7 +96,7 @@ public sealed class SGGachaButton : GachaButton<SGGachaPopup>
         }
 
         // Set skin as discovered by overriding unlockskin
-        SingletonMB<SkinManager>.instance.UnlockSkin(_firstGatchaSkinPossibilities[rand], false);
+        SkinManager.instance.UnlockSkin(_firstGatchaSkinPossibilities[rand], false);
 
         PlayerPrefs.SetInt(INITIAL_GACHA_STEPS, 1);
 
@@ -124,7 +124,7 @@ public sealed class SGGachaButton : GachaButton<SGGachaPopup>
         }
 
         // Set skin as discovered by overriding unlockskin
-        SingletonMB<SkinManager>.instance.UnlockSkin(_secondGatchaSkinPossibilities[rand], false);
+        SkinManager.instance.UnlockSkin(_secondGatchaSkinPossibilities[rand], false);
 
         PlayerPrefs.SetInt(INITIAL_GACHA_STEPS, 2);
 
@@ -137,7 +137,7 @@ public sealed class SGGachaButton : GachaButton<SGGachaPopup>
     /// <returns></returns>
     private SkinData GetRegularGatchaSkin()
     {
-        return SingletonMB<SkinManager>.instance.UnlockRandomSkin(_poolName, false);
+        return SkinManager.instance.UnlockRandomSkin(_poolName, false);
     }
 
     #endregion

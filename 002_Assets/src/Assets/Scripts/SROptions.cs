@@ -15,13 +15,13 @@ public class SROptions
     [Category("Ads")]
     public void HeyzapMediationTestSuite()
     {
-        SingletonMB<AdsManager>.instance.ShowMediationTestSuite();
+        AdsManager.instance.ShowMediationTestSuite();
     }
 
     [Category("Debug")]
     public void DeleteSave()
     {
-        SingletonMB<ProgressionManager>.instance.ClearJSON();
+        ProgressionManager.instance.ClearJSON();
         PlayerPrefs.DeleteAll();
         Application.Quit();
     }
@@ -64,33 +64,33 @@ public class SROptions
     [Category("Debug")]
     public void Add100Xp()
     {
-        SingletonMB<ProgressionManager>.instance.Debug_IncrementXp(100);
+        ProgressionManager.instance.Debug_IncrementXp(100);
     }
 
     [Category("Debug")]
     public void Add1000Xp()
     {
-        SingletonMB<ProgressionManager>.instance.Debug_IncrementXp(1000);
+        ProgressionManager.instance.Debug_IncrementXp(1000);
     }
 
     [Category("Debug")]
     public void Add10Xp()
     {
-        SingletonMB<ProgressionManager>.instance.Debug_IncrementXp(10);
+        ProgressionManager.instance.Debug_IncrementXp(10);
     }
 
     [Category("Debug")]
     public void UnlimitedCurrency()
     {
-        SingletonMB<StatsManager>.instance.AddCurrency(999999, false);
+        StatsManager.instance.AddCurrency(999999, false);
     }
 
     [Category("Debug")]
     public void SetHighScoreTo8000()
     {
-        SingletonMB<StatsManager>.instance.SetScore(8000);
-        SingletonMB<ProgressionManager>.instance.SetAchievementProgression("Highscore", 8000);
-        SingletonMB<StatsManager>.instance.UpdateBestScore();
+        StatsManager.instance.SetScore(8000);
+        ProgressionManager.instance.SetAchievementProgression("Highscore", 8000);
+        StatsManager.instance.UpdateBestScore();
     }
 
     [Category("Debug")]
@@ -103,40 +103,40 @@ public class SROptions
     [Category("Debug")]
     public void SetDayOffsetMission()
     {
-        SingletonMB<ProgressionManager>.instance.IncrementMissionDayOffset();
+        ProgressionManager.instance.IncrementMissionDayOffset();
     }
 
     [Category("Debug")]
     public void IncrementAllAchievements()
     {
-        for (int i = 0; i < SingletonMB<ProgressionManager>.instance.Data.Achievements.Length; i++)
+        for (int i = 0; i < ProgressionManager.instance.Data.Achievements.Length; i++)
         {
-            SingletonMB<ProgressionManager>.instance.IncrementAchievement(SingletonMB<ProgressionManager>.instance.Data.Achievements[i], 999999);
+            ProgressionManager.instance.IncrementAchievement(ProgressionManager.instance.Data.Achievements[i], 999999);
         }
     }
 
     [Category("Debug")]
     public void SetBossesAsFought()
     {
-        SingletonMB<BossManager>.instance.DEBUG_SetAllBossesAsBeaten(true);
+        BossManager.instance.DEBUG_SetAllBossesAsBeaten(true);
     }
 
     [Category("Debug")]
     public void SetBossesAsNotFought()
     {
-        SingletonMB<BossManager>.instance.DEBUG_SetAllBossesAsBeaten(false);
+        BossManager.instance.DEBUG_SetAllBossesAsBeaten(false);
     }
 
     [Category("Debug")]
     public void SubscribePlayer()
     {
-        SingletonMB<ShopManager>.instance.Debug_GetSubscriptionItem().OnCheckSubscription(true);
+        ShopManager.instance.Debug_GetSubscriptionItem().OnCheckSubscription(true);
     }
 
     [Category("Debug")]
     public void UnsubscribePlayer()
     {
-        SingletonMB<ShopManager>.instance.Debug_GetSubscriptionItem().OnCheckSubscription(false);
+        ShopManager.instance.Debug_GetSubscriptionItem().OnCheckSubscription(false);
     }
 
 #if PACKAGE_MOBILE_NOTIFICATIONS

@@ -78,7 +78,7 @@ public class SGUnlimitedFortuneWheelButton : UnlimitedFortuneWheelButton
                 _badge.SetActive(true);
             }
 
-            _text.text = SingletonMB<LocalizationManager>.instance.GetLocalizedString(_readyKey);
+            _text.text = LocalizationManager.instance.GetLocalizedString(_readyKey);
             _text.color = _readyColor;
             _iconBG.color = new Color(1,1,1,0);
         }
@@ -107,7 +107,7 @@ public class SGUnlimitedFortuneWheelButton : UnlimitedFortuneWheelButton
         _shouldTimerCoroutineBeActive = !isFreeSpinAvailable;
         if (isFreeSpinAvailable)
         {
-            _text.text = SingletonMB<LocalizationManager>.instance.GetLocalizedString(_readyKey);
+            _text.text = LocalizationManager.instance.GetLocalizedString(_readyKey);
             _text.color = _readyColor;
             _iconBG.color = new Color(1,1,1,0);
 

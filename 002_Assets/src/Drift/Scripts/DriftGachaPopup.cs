@@ -35,14 +35,14 @@ public class DriftGachaPopup : GachaPopup
         _contentTextUI.text = string.Empty;
         _contentTextUI.canvasRenderer.SetAlpha(0);
 
-        _titleTextUI.text = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.GACHA_WON_SOMETHING);
-        _mainBtnText.text = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.BTN_CLAIM_AWESOME);
+        _titleTextUI.text = LocalizationManager.instance.GetLocalizedString(LocalizationKey.GACHA_WON_SOMETHING);
+        _mainBtnText.text = LocalizationManager.instance.GetLocalizedString(LocalizationKey.BTN_CLAIM_AWESOME);
 
         yield return new WaitForSecondsRealtime(0.15f);
 
         _image.color = Color.white;
 
-        var soundMgr = SingletonMB<SoundManager>.instance;
+        var soundMgr = SoundManager.instance;
         for (int i = 0; i < ticks; ++i)
         {
             var delay = Mathf.Lerp(0.005f, 0.4f, (float)i / ticks);
@@ -60,7 +60,7 @@ public class DriftGachaPopup : GachaPopup
 
         soundMgr.PlaySfx("unlock");
 
-        SingletonMB<SkinManager>.instance.SetSelectedSkin(skinIterator.Current);
+        SkinManager.instance.SetSelectedSkin(skinIterator.Current);
 
         IRarityClassifiable rare = skinIterator.Current as IRarityClassifiable;
 
@@ -73,21 +73,21 @@ public class DriftGachaPopup : GachaPopup
             switch (rarity)
             {
                 case SkinRarity.Rare:
-                    line = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.RARITY_RARE);
+                    line = LocalizationManager.instance.GetLocalizedString(LocalizationKey.RARITY_RARE);
                     break;
                 case SkinRarity.Epic:
-                    line = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.RARITY_EPIC);
+                    line = LocalizationManager.instance.GetLocalizedString(LocalizationKey.RARITY_EPIC);
                     break;
                 case SkinRarity.Legendary:
-                    line = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.RARITY_LEGENDARY);
+                    line = LocalizationManager.instance.GetLocalizedString(LocalizationKey.RARITY_LEGENDARY);
                     break;
                 default:
-                    line = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.RARITY_COMMON);
+                    line = LocalizationManager.instance.GetLocalizedString(LocalizationKey.RARITY_COMMON);
                     break;
             }
 
             _contentTextUI.text = line;
-            _contentTextUI.color = SingletonMB<RarityManager>.instance.GetRarityColor(rarity);
+            _contentTextUI.color = RarityManager.instance.GetRarityColor(rarity);
         }
         else
         {

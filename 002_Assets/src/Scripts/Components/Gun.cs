@@ -329,13 +329,13 @@ public class Gun : MonoBehaviour
         if (_currentGun.spreadAngle > 0)
         {
             var halfSpreadAngle = _currentGun.spreadAngle * 0.5f;
-            Bullet.Shell ogShell = new Bullet.Shell();
-            ogShell.pelletsCount = _currentGun.pellets;
+            Bullet.Shell shell = new Bullet.Shell();
+            shell.pelletsCount = _currentGun.pellets;
             for (int i = 0; i < _currentGun.pellets; i++)
             {
                 var randomAngle = UnityEngine.Random.Range(-halfSpreadAngle, halfSpreadAngle);
                 var randomRotation = Quaternion.AngleAxis(randomAngle, Vector3.forward) * upRotation;
-                spawnedBullet = LaunchBullet(bullet, muzzle.position, randomRotation, ogShell, ammoLogic);
+                spawnedBullet = LaunchBullet(bullet, muzzle.position, randomRotation, shell, ammoLogic);
             }
         }
         else
@@ -351,9 +351,6 @@ public class Gun : MonoBehaviour
 
         if (spinLogic == true)
             _rigidbody.AddTorque(_currentGun.fireForce, ForceMode2D.Impulse);
-
-        var positionAdd = muzzle.position;
-        positionAdd.z += 1;
 
         var muzzleParticles = _currentGun.muzzleParticles;
         if (muzzleParticles != null)
@@ -391,15 +388,15 @@ public class Gun : MonoBehaviour
 
         if (_currentGun.taptics != null)
         {
-            foreach (GunHaptic t in _currentGun.taptics)
+            foreach (GunHaptic haptic in _currentGun.taptics)
             {
-                if (t.delay > 0)
+                if (haptic.delay > 0)
                 {
-                    StartCoroutine(HapticFeedback(t.feedbackMode, t.delay));
+                    StartCoroutine(HapticFeedback(haptic.feedbackMode, haptic.delay));
                 }
                 else
                 {
-                    Vibration.Haptic(t.feedbackMode);
+                    Vibration.Haptic(haptic.feedbackMode);
                 }
             }
         }
@@ -433,11 +430,11 @@ public class Gun : MonoBehaviour
             {
                 return;
             }
-            this.routineSound = StartCoroutine(StartMusic(_currentGun.fireSoundStart, _currentGun.fireSoundLoop));
+            this.routineSound = StartCoroutine(PlayFireSoundLoop(_currentGun.fireSoundStart, _currentGun.fireSoundLoop));
         }
     }
 
-    IEnumerator StartMusic(AudioClip intro, AudioClip loop)
+    IEnumerator PlayFireSoundLoop(AudioClip intro, AudioClip loop)
     {
         SoundManager.instance.PlaySfx(intro, true);
         yield return new WaitForSeconds(intro.length);
@@ -544,8 +541,6 @@ public class Gun : MonoBehaviour
     {
         if (_currentGun != null)
         {
-            var tempInitialPosition = initialPos;
-            var tempInitialRotation = initialRot;
             float targetRotation = 0f;
             float weightRotation = 0f;
             float randomRot = 0f;
@@ -588,13 +583,13 @@ public class Gun : MonoBehaviour
                     numberOfTicks = 8f;
                 }
             }
-            var targetX = (tempInitialPosition.x - weightX * _currentGun.fireForce) * (UnityEngine.Random.Range(100 - randomX, 100 + randomX) / 100.0f);
-            var targetY = (tempInitialPosition.y - weightY * _currentGun.fireForce) * (UnityEngine.Random.Range(100 - randomY, 100 + randomY) / 100.0f);
-            targetRotation = (tempInitialRotation.z + weightRotation * _currentGun.fireForce) * (UnityEngine.Random.Range(100 - randomRot, 100 + randomRot) / 100.0f);
+            var targetX = (initialPos.x - weightX * _currentGun.fireForce) * (UnityEngine.Random.Range(100 - randomX, 100 + randomX) / 100.0f);
+            var targetY = (initialPos.y - weightY * _currentGun.fireForce) * (UnityEngine.Random.Range(100 - randomY, 100 + randomY) / 100.0f);
+            targetRotation = (initialRot.z + weightRotation * _currentGun.fireForce) * (UnityEngine.Random.Range(100 - randomRot, 100 + randomRot) / 100.0f);
             for (var i = 0; i < numberOfTicks; i++)
             {
-                transform.rotation = new Quaternion(tempInitialRotation.x, tempInitialRotation.y, Mathf.Lerp(transform.rotation.z, targetRotation, i / numberOfTicks), tempInitialRotation.w);
-                transform.position = new Vector3(Mathf.Lerp(transform.position.x, targetX, i / numberOfTicks), Mathf.Lerp(transform.position.y, targetY, i / numberOfTicks), tempInitialPosition.z);
+                transform.rotation = new Quaternion(initialRot.x, initialRot.y, Mathf.Lerp(transform.rotation.z, targetRotation, i / numberOfTicks), initialRot.w);
+                transform.position = new Vector3(Mathf.Lerp(transform.position.x, targetX, i / numberOfTicks), Mathf.Lerp(transform.position.y, targetY, i / numberOfTicks), initialPos.z);
                 yield return new WaitForEndOfFrame();
             }
             for (var i = 0; i < numberOfTicks; i++)

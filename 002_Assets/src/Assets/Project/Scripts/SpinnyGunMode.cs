@@ -1,4 +1,3 @@
-using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -24,7 +23,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>
     protected override void OnInitialize()
     {
         Bullet.onCollision += Bullet_onCollision;
-        Gun.onInGameFire += Gun_onFire;
+        Gun.onInGameFire += Gun_onInGameFire;
         MainProcess.onModeChanged += MainProcess_onModeChanged;
         Target.onHit += Target_onHit;
 
@@ -33,7 +32,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>
 
         spawnedTargets = new List<Target>();
 
-        GetPlayedGunsPref();
+        LoadPlayedGunsPref();
 
         _fortuneWheel = Instantiate(_fortuneWheel);
     }
@@ -103,10 +102,10 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>
 
     private void MainProcess_onModeChanged(Mode newMode, Mode previousMode)
     {
-        if (newMode != (Mode)this && previousMode == (Mode)this)
+        if (newMode != this && previousMode == this)
             _player.Clear();
 
-        if (newMode == (Mode)this)
+        if (newMode == this)
         {
             _streakshotInvulnerability = false;
         }
@@ -141,7 +140,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>
         }
     }
 
-    private void Gun_onFire(int bulletId)
+    private void Gun_onInGameFire(int firedBulletCount)
     {
         _expectedHitResults++;
         if (_player != null && _player.equippedGun != null && _player.equippedGun.useBullets)
@@ -450,7 +449,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>
 
         bool isBossStageHard = false;
         bool hasBeenOverrided = false;
-        Stage track = null;
+        Stage stage = null;
         if (_isBossStage)
         {
             var currentGun = SkinManager.instance.GetSelectedSkin("Gun") as SGSkinData;
@@ -471,7 +470,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>
                 {
                     hasBeenOverrided = true;
                     int index = UnityEngine.Random.Range(0, possibleBossAvailable.Count);
-                    track = possibleBossAvailable[index];
+                    stage = possibleBossAvailable[index];
                 }
             }
 
@@ -489,7 +488,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>
                 {
                     hasBeenOverrided = true;
                     int index = UnityEngine.Random.Range(0, possibleBoss.Count);
-                    track = possibleBoss[index];
+                    stage = possibleBoss[index];
                 }
             }
         }
@@ -527,7 +526,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>
 
                 set = _pickedBossStages;
 
-                List<StagePool> stagepoololol = new List<StagePool>();
+                List<StagePool> overridingBossPools = new List<StagePool>();
 
                 var gameOverCount = GameOverManager.GetNumberOfGameOvers();
 
@@ -540,15 +539,15 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>
                             var rand = UnityEngine.Random.Range(0, 100);
                             if(rand <= o.percentage)
                             {
-                                stagepoololol.Add(p);
+                                overridingBossPools.Add(p);
                             }
                         }
                     }
                 }
 
-                if(stagepoololol.Count > 0)
+                if(overridingBossPools.Count > 0)
                 {
-                    pool = stagepoololol[UnityEngine.Random.Range(0, stagepoololol.Count)];
+                    pool = overridingBossPools[UnityEngine.Random.Range(0, overridingBossPools.Count)];
                     isBossStageHard = true;
                 }
             }
@@ -561,7 +560,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>
 
             List<KeyValuePair<int, Stage>> readyToLoad = new List<KeyValuePair<int, Stage>>();
 
-            for (int i = 0; i < pool.stages.Count(); i++)
+            for (int i = 0; i < pool.stages.Length; i++)
             {
                 readyToLoad.Add(new KeyValuePair<int, Stage>(i, pool.stages[i]));
             }
@@ -599,30 +598,30 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>
 
 
                     readyToLoad.Clear();
-                    for (int i = 0; i < pool.stages.Count(); i++)
+                    for (int i = 0; i < pool.stages.Length; i++)
                     {
                         readyToLoad.Add(new KeyValuePair<int, Stage>(i, pool.stages[i]));
                     }
                 }
             }
 
-            track = readyToLoad[idlist].Value;
+            stage = readyToLoad[idlist].Value;
 
             if (isBossStageHard)
-                _pickedBossStagesOverriding.Add(track);
+                _pickedBossStagesOverriding.Add(stage);
             else
                 set.Add(index);
         }
 
-        _currentBoss = _isBossStage ? track as BossStage : null;
+        _currentBoss = _isBossStage ? stage as BossStage : null;
         if (_currentBoss != null)
             _currentBoss.UpdateBossInfo();
 
         _track.gameObject.SetActive(true);
-        if (track == null)
+        if (stage == null)
             UnityEngine.Debug.LogError("Error track " + hasBeenOverrided + " " + _currentBoss);
         else
-            _track.SpawnTargets(track, spawnedTargets);
+            _track.SpawnTargets(stage, spawnedTargets);
 
         _currentTargetCount = 0;
         for (int i = 0; i < spawnedTargets.Count; ++i)
@@ -709,7 +708,7 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>
 
         bestStage = _stageCount;
 
-        SetPlayedGunsPref();
+        SavePlayedGunsPref();
 
         ProgressionManager.instance.GameEnded();
 
@@ -869,13 +868,13 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>
         }
     }
 
-    private void SetPlayedGunsPref()
+    private void SavePlayedGunsPref()
     {
         string names = string.Join("|", _mission_playedWithGuns.ToArray());
         PlayerPrefs.SetString(_mission_playedGunsKey, names);
     }
 
-    private void GetPlayedGunsPref()
+    private void LoadPlayedGunsPref()
     {
         if (ProgressionManager.instance.IsDailyMission("PlayWithDifferentGuns"))
         {
@@ -891,7 +890,6 @@ public class SpinnyGunMode : GameMode<SpinnyGunMode>
     private int _stagePoolIndex, _bossPoolIndex;
     private int _streakCount;
     private bool _streakshotInvulnerability = false;
-    private int _currentGunCapacity;
 
     private int _expectedHitResults = 0;
 

@@ -87,13 +87,13 @@ public class Bullet : PoolableItem
             return;
         }
         var target = collider.GetComponent<Target>();
-        var hitType = target.Hit(_rigidBody);
+        var hitCounted = target.Hit(_rigidBody);
         _hasHit = true;
 
         // notify the collision if anyone is listening
         if (onCollision != null)
         {
-            var type = hitType ? (target.isAlly ? HitType.Ally : HitType.Target) : HitType.Missed;
+            var type = hitCounted ? (target.isAlly ? HitType.Ally : HitType.Target) : HitType.Missed;
 			
             HitTargetInfo hitTargetInfo = null;
             if (target != null)
@@ -112,14 +112,14 @@ public class Bullet : PoolableItem
             _shell = null;
 
 			//Display an impact animation on the target of shot
-			if (_impactEffect != null && hitType)
+			if (_impactEffect != null && hitCounted)
 			{
 				ImpactEffect effect = Instantiate(_impactEffect, target.transform.position,Quaternion.identity);
 				Vector3 dir = effect.transform.position - this.transform.position;
 				float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
 				effect.transform.rotation = Quaternion.Euler(0,0,angle-90);
 			}
-            if (_impactSound != null && hitType)
+            if (_impactSound != null && hitCounted)
                 PlaySoundimpact();
             SpecificImpactBehaviour(type, hitTargetInfo);
         }

@@ -17,8 +17,8 @@ public class AchievementNotice : Notice
         else
             descriptionKey = achievementData.Description;
 
-        string description = string.Format(SingletonMB<LocalizationManager>.instance.GetLocalizedString(descriptionKey), objective);
-        string displayedText = $"{SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.AchievementComplete)}\n{description}";
+        string description = string.Format(LocalizationManager.instance.GetLocalizedString(descriptionKey), objective);
+        string displayedText = $"{LocalizationManager.instance.GetLocalizedString(LocalizationKey.AchievementComplete)}\n{description}";
         _noticeView.EnqueueNotice(displayedText, this);
     }
 }

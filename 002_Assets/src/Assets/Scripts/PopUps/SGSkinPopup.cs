@@ -17,7 +17,7 @@ public class SGSkinPopup : Popup
     [SerializeField] private GameObject _shareButton = null;
     [SerializeField] private SGSkinShareButton _sgSkinShareButton = null;
 
-    public static List<GameObject> _listParticulesInstanciated = new List<GameObject>();
+    public static List<GameObject> _instantiatedParticles = new List<GameObject>();
 
     [Serializable]
     public class ParticulesPerRarity
@@ -45,8 +45,8 @@ public class SGSkinPopup : Popup
         _sgSkinShareButton.SetParameters(_skinToUnlock as SGSkinData);
         Canvas.ForceUpdateCanvases();
 
-        _titleTextUI.text = LocalizationManager.instance.GetLocalizedString(1028);
-        _mainBtnText.text = LocalizationManager.instance.GetLocalizedString(1029);
+        _titleTextUI.text = LocalizationManager.instance.GetLocalizedString(LocalizationKey.BallzRushShop_NewBall);
+        _mainBtnText.text = LocalizationManager.instance.GetLocalizedString(LocalizationKey.BallzRushShop_Use);
 
         _image.transform.parent.gameObject.SetActive(true);
 
@@ -62,11 +62,11 @@ public class SGSkinPopup : Popup
 
     protected virtual void ShowSkin(SkinData skin, bool withParticles = true)
     {
-        foreach (GameObject gameObject in _listParticulesInstanciated)
+        foreach (GameObject particles in _instantiatedParticles)
         {
-            DestroyImmediate(gameObject);
+            DestroyImmediate(particles);
         }
-        _listParticulesInstanciated.Clear();
+        _instantiatedParticles.Clear();
 
         var spinnySkin = skin as SGSkinData;
         _image.sprite = spinnySkin.sprite;
@@ -76,9 +76,7 @@ public class SGSkinPopup : Popup
         {
             var skinWithRarity = skin as IRarityClassifiable;
             var skinRarity = skinWithRarity.GetRarity();
-            var s = "Common";
-            s = LocalizationManager.instance.GetLocalizedString(RarityManager.instance.GetRarityLocalizationKey(skinRarity));
-            _contentTextUI.text = s;
+            _contentTextUI.text = LocalizationManager.instance.GetLocalizedString(RarityManager.instance.GetRarityLocalizationKey(skinRarity));
             _contentTextUI.color = RarityManager.instance.GetRarityColor(skinRarity);
             _gunBackground.color = _contentTextUI.color;
 
@@ -96,7 +94,7 @@ public class SGSkinPopup : Popup
                             g.transform.localPosition = Vector3.zero;
                         }
 
-                        _listParticulesInstanciated.Add(g);
+                        _instantiatedParticles.Add(g);
                         break;
                     }
                 }

@@ -100,7 +100,7 @@ namespace TORDATRA.TelbetorStarterKit
             wheel.localRotation = target;
             if (_spinAnimationEndAudioClip != null)
             {
-                SingletonMB<SoundManager>.instance.PlaySfx(_spinAnimationEndAudioClip, true, 1f, false, true);
+                SoundManager.instance.PlaySfx(_spinAnimationEndAudioClip, true, 1f, false, true);
             }
         }
     }

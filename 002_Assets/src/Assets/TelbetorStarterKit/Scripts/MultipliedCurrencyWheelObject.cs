@@ -147,14 +147,14 @@ namespace TORDATRA.TelbetorStarterKit
             isSmallSpinDone = isLargeSpinDone = false;
 
             _rewards = rewards;
-            var firstRewardIndex = (rewards[0] as MultipliableCurrencyWheelReward).firstMultiplierIndex;
+            var firstMultiplierIndex = (rewards[0] as MultipliableCurrencyWheelReward).firstMultiplierIndex;
 
             int maxMultiplier = 0;
             int maxCurrency = 0;
             int indexMaxCurrency = 0;
             int indexMaxMultiplier = 0;
 
-            for (int i = 0; i < firstRewardIndex; i++)
+            for (int i = 0; i < firstMultiplierIndex; i++)
             {
                 var reward = rewards[i] as MultipliableCurrencyWheelReward;
                 _currencyTexts[i].transform.SetParent(_currencies[i].transform);
@@ -168,16 +168,16 @@ namespace TORDATRA.TelbetorStarterKit
             }
 
             _currencyBgs[indexMaxCurrency].color = _maxValueColor;
-            float combinedAngle = indexMaxCurrency * 360f / firstRewardIndex;
+            float combinedAngle = indexMaxCurrency * 360f / firstMultiplierIndex;
 
             _smallWheelImg.transform.localRotation =
                 Quaternion.FromToRotation(RED_DIRECTION, Quaternion.Euler(0, 0, -combinedAngle) * Vector3.up);
 
-            var lentgh = rewards.Count - firstRewardIndex;
+            var multiplierCount = rewards.Count - firstMultiplierIndex;
 
-            for (int i = 0; i < lentgh; i++)
+            for (int i = 0; i < multiplierCount; i++)
             {
-                var reward = rewards[i + firstRewardIndex] as MultipliableCurrencyWheelReward;
+                var reward = rewards[i + firstMultiplierIndex] as MultipliableCurrencyWheelReward;
                 _multiplierTexts[i].transform.SetParent(_multipliers[i].transform);
                 _multiplierTexts[i].text = string.Format("X {0}", reward.multiplierAmount);
 
@@ -190,7 +190,7 @@ namespace TORDATRA.TelbetorStarterKit
             }
 
             _multiplierBgs[indexMaxMultiplier].color = _maxValueColor;
-            combinedAngle = indexMaxMultiplier * 360f / lentgh;
+            combinedAngle = indexMaxMultiplier * 360f / multiplierCount;
 
             _largeWheelImg.transform.localRotation =
                 Quaternion.FromToRotation(RED_DIRECTION, Quaternion.Euler(0, 0, -combinedAngle) * Vector3.up);
@@ -215,13 +215,13 @@ namespace TORDATRA.TelbetorStarterKit
 
             if (actualReward.multiplierAmount > 0)
             {
-                activeWheel = _largeWheelRotatingPart.transform;
+                activeWheel = _largeWheelRotatingPart;
                 isMultiplier = true;
                 isLargeSpinDone = true;
             }
             else
             {
-                activeWheel = _smallWheelRotatingPart.transform;
+                activeWheel = _smallWheelRotatingPart;
                 isMultiplier = false;
                 isSmallSpinDone = true;
             }
@@ -256,7 +256,7 @@ namespace TORDATRA.TelbetorStarterKit
                         if (_fakeTipAnimationCurve.Evaluate(t / _duration) > tipInterval)
                         {
                             tipInterval += initialTipInterval;
-                            SingletonMB<SoundManager>.instance.PlaySfx(_fakeTipAudioClip, true, 1f, false, true);
+                            SoundManager.instance.PlaySfx(_fakeTipAudioClip, true, 1f, false, true);
                         }
                     }
                 }

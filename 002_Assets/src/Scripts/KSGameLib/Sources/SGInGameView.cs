@@ -49,7 +49,7 @@ namespace SpinnyGun
         LocalizationKey _shotstreakLocalizationKey;
         [SerializeField]
         LocalizationKey _stageXLocalizationKey;
-        private bool activated = false;
+        private bool _isAmmoBarLow = false;
 
         protected override void OnInitialize ()
         {
@@ -62,11 +62,11 @@ namespace SpinnyGun
             Gun.onAmmoChanged += OnAmmoChanged;
             SpinnyGunMode.onStageChanged += OnStageChanged;
             messages = new string[] {
-                SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.MEAGRE),
-                SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.SMALL),
-                SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.LOW),
-                SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.SCARCE),
-                SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.NOT_MUCH)
+                LocalizationManager.instance.GetLocalizedString(LocalizationKey.MEAGRE),
+                LocalizationManager.instance.GetLocalizedString(LocalizationKey.SMALL),
+                LocalizationManager.instance.GetLocalizedString(LocalizationKey.LOW),
+                LocalizationManager.instance.GetLocalizedString(LocalizationKey.SCARCE),
+                LocalizationManager.instance.GetLocalizedString(LocalizationKey.NOT_MUCH)
             };
             _originalMessageTextPos = message.transform.localPosition;
             message.gameObject.SetActive(false);
@@ -78,8 +78,8 @@ namespace SpinnyGun
             _player = GameObject.FindGameObjectWithTag("Player").GetComponent<Gun>();
             var gunDatas = _player.GetComponentsInChildren<GunData>(true);
             int capacity = 0;
-            for (int _i = 0; _i < gunDatas.Length; _i++) {
-                var data = gunDatas[_i];
+            for (int i = 0; i < gunDatas.Length; i++) {
+                var data = gunDatas[i];
                 capacity = Mathf.Max(data.capacity, capacity);
             }
             _ammos = new List<Animator>(capacity);
@@ -133,7 +133,7 @@ namespace SpinnyGun
         void OnAmmoChanged(int ammo)
         {
             if (_player.equippedGun.useBullets) {
-                ammoBar.gameObject.SetActive(false);
+                ammoBar.SetActive(false);
                 for (int i=0; i < _ammos.Count; i++) {
                     var a = _ammos[i];
                     if (a.gameObject.activeInHierarchy) {
@@ -160,10 +160,10 @@ namespace SpinnyGun
                     message.gameObject.SetActive(true);
                 } else {
                     t.text = string.Format("+{0}", _mode.bossRewardScore);
-                    var spawnPosition = (RectTransform)t.transform.GetChild(0);
-                    var v2 = spawnPosition.anchoredPosition;
-                    v2.y += 100;
-                    spawnPosition.anchoredPosition = v2;
+                    var icon = (RectTransform)t.transform.GetChild(0);
+                    var iconPosition = icon.anchoredPosition;
+                    iconPosition.y += 100;
+                    icon.anchoredPosition = iconPosition;
                 }
                 PlaceNotif(t.rectTransform, pos);
             }
@@ -194,9 +194,9 @@ namespace SpinnyGun
             PlaceNotif(t.rectTransform, pos);
 
             if (streak > 1) {
-                message.text = string.Format(SingletonMB<LocalizationManager>.instance.GetLocalizedString(_shotstreakLocalizationKey), streak);
+                message.text = string.Format(LocalizationManager.instance.GetLocalizedString(_shotstreakLocalizationKey), streak);
 				if (streak >= _mode.fieverModeEnterCap) {
-					var amount = Mathf.Lerp(0, 1, Mathf.Clamp01((float)(streak - (_mode.fieverModeEnterCap - 1)) / (float)(4+_mode.fieverModeEnterCap)));
+					var amount = Mathf.Clamp01((float)(streak - (_mode.fieverModeEnterCap - 1)) / (float)(4+_mode.fieverModeEnterCap));
 					message.color = Color.Lerp(originalFeverColor, feverColor, amount);
 					_shouldShake = true;
 					_shakeAmount = Mathf.Lerp(0, 1, (float)(streak - (_mode.fieverModeEnterCap - 1)) / 4) * 12;
@@ -245,11 +245,11 @@ namespace SpinnyGun
         IEnumerator MoveScoreAdd (CanvasGroup cg)
         {
 			float duration = 1.75f;
-            RectTransform transform = cg.transform as RectTransform;
-			var src = transform.anchoredPosition;
+            RectTransform rectTransform = cg.transform as RectTransform;
+			var src = rectTransform.anchoredPosition;
 			var dst = src + new Vector2(0, 100);
 			for (float t = 0; t <= duration && gameObject.activeInHierarchy; t+=Time.deltaTime) {
-				transform.anchoredPosition = Vector2.Lerp(src, dst, t/duration);
+				rectTransform.anchoredPosition = Vector2.Lerp(src, dst, t/duration);
                 cg.alpha = Mathf.Lerp(1f, 0f, t/duration);
                 yield return null;
             }
@@ -261,14 +261,14 @@ namespace SpinnyGun
             if (!isOpen) {
                 Open();
             }
-            var r = stage % _mode.bossStageInterval;
+            var coloredStageCircles = stage % _mode.bossStageInterval;
             if (_bossStageFlag) {
                  _bossStageFlag = false;
             }
             if (isBoss) {
                 StartCoroutine(BossViewTransition());
             } else {
-                StartCoroutine(StageTransition(stage, r));
+                StartCoroutine(StageTransition(stage, coloredStageCircles));
             }
         }
 
@@ -278,7 +278,7 @@ namespace SpinnyGun
             if (stageNumber > 2 && coloredStageCircles == 1) {
                 yield return new WaitForSeconds(1.8f);
             }
-            stage.text = string.Format(SingletonMB<LocalizationManager>.instance.GetLocalizedString(_stageXLocalizationKey), stageNumber);
+            stage.text = string.Format(LocalizationManager.instance.GetLocalizedString(_stageXLocalizationKey), stageNumber);
             
 			stage.gameObject.SetActive(true);
             bestScoreGameObject.SetActive(true);
@@ -336,7 +336,7 @@ namespace SpinnyGun
             float totalDuration = 0.3f;
             if (_player.equippedGun.useBullets) {
                 ammoContainer.gameObject.SetActive(true);
-                ammoBar.gameObject.SetActive(false);
+                ammoBar.SetActive(false);
 
                 for (int i=0; i < _player.capacity; i++) {
                     yield return new WaitForSeconds(totalDuration / _player.capacity);
@@ -350,7 +350,7 @@ namespace SpinnyGun
             } else {
                 ammoContainer.gameObject.SetActive(false);
                 if (_player.capacity > 0) {
-                    ammoBar.gameObject.SetActive(true);
+                    ammoBar.SetActive(true);
                     SetAmmoBar(0);
                     int numbersteps = 30;
                     for (int i=0; i < _player.capacity; ) {
@@ -370,7 +370,7 @@ namespace SpinnyGun
             if (animNoMoreAmmoBar != null && animNoMoreAmmoBar.isActiveAndEnabled)
              {
                 bool newValue = value <= valueAnimNoMoreAmmoBar;
-                if (newValue != activated)
+                if (newValue != _isAmmoBarLow)
                  {
                     if (newValue)
                      {
@@ -380,21 +380,21 @@ namespace SpinnyGun
                      {
                         animNoMoreAmmoBar.SetTrigger("Normal");
                      }
-                     activated = newValue;
+                     _isAmmoBarLow = newValue;
                  }
              }
         }
         
         void OnApplicationPause(bool pause)
         {
-            if (!pause && !SingletonMB<GameOverManager>.instance.isDisplayingSaveMe && !SGBossView.hackFlagNoPauseInterstitial) {
+            if (!pause && !GameOverManager.instance.isDisplayingSaveMe && !SGBossView.hackFlagNoPauseInterstitial) {
                 PopupView.ShowPopup<SGPausePopup>();
             }
         }
 
         public override void OnBackButton()
         {
-            if (!SingletonMB<GameOverManager>.instance.isDisplayingSaveMe) {
+            if (!GameOverManager.instance.isDisplayingSaveMe) {
                 PopupView.ShowPopup<SGPausePopup>();
             }
         }

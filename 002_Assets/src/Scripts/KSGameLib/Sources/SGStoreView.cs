@@ -44,20 +44,20 @@ public sealed class SGStoreView : StoreView {
 	protected override void OnPopulateWithItems()
 	{
 		foreach (SkinContainer cont in _containers) {
-			SkinItemView target = null;
-			var datas = SingletonMB<SkinManager>.instance.GetSkins(cont.poolName);
+			SkinItemView defaultItemView = null;
+			var datas = SkinManager.instance.GetSkins(cont.poolName);
 			foreach (var sdata in datas) {
 				if (sdata is IRarityClassifiable && ((IRarityClassifiable) sdata).GetRarity() != cont.rarity) {
 					continue;
 				}
 				var itemView = Instantiate(_skinItemPrefab);
 				itemView.transform.SetParent(cont.parent, false);
-				if (SingletonMB<SkinManager>.instance.IsDefault(sdata)) {
-					target = itemView;
+				if (SkinManager.instance.IsDefault(sdata)) {
+					defaultItemView = itemView;
 				}
 				itemView.Init(sdata);
 			}
-			if (target != null) target.transform.SetAsFirstSibling();
+			if (defaultItemView != null) defaultItemView.transform.SetAsFirstSibling();
 		}
 	}
 
@@ -69,7 +69,7 @@ public sealed class SGStoreView : StoreView {
 		_itemSelection.SetAsFirstSibling();
 		
 		var sgskin = item.data as SGSkinData;
-		_weaponName.text = SingletonMB<LocalizationManager>.instance.GetLocalizedString(sgskin.displayNameKey);
+		_weaponName.text = LocalizationManager.instance.GetLocalizedString(sgskin.displayNameKey);
 		_ammoCount.text = string.Format("Ammo: {0}", sgskin.gunData.capacity);
 		_powerAmount.text = string.Format("Power: {0}", sgskin.fireRate);
 	}

@@ -74,8 +74,8 @@ public sealed class SGXpView : View
 
 		if(SGLevelPopup.isPlayerUnlockingASkin) return;
 
-		int levelsBeforeNextUnlockableSkin = SingletonMB<ProgressionManager>.instance.GetLevelsBeforeNextUnlockableSkin();
-		var nextSkin 									 = SingletonMB<ProgressionManager>.instance.GetNextUnlockableSkin();
+		int levelsBeforeNextUnlockableSkin = ProgressionManager.instance.GetLevelsBeforeNextUnlockableSkin();
+		var nextSkin 									 = ProgressionManager.instance.GetNextUnlockableSkin();
 		var popup 										 = PopupView.GetPopup<SGLevelPopup>();
 
 		if(!MainProcess.instance.GetMode<SpinnyGunMode>().isPlaying)
@@ -95,7 +95,7 @@ public sealed class SGXpView : View
 			StartCoroutine(_xpBar.XpIncrementedCoroutine(_xpAnimationDuration, newXpAmount));
 	}
 
-	void OnAchievementsClaimed(TORDATRA.TelbetorStarterKit.ProgressionReward reward)
+	void OnAchievementsClaimed(ProgressionReward reward)
 	{
 		_xpAnimation.SpawnAndMove(reward.XpReward, this.transform.position, false);
 	}
@@ -112,7 +112,7 @@ public sealed class SGXpView : View
 
 		if(!MainProcess.instance.GetMode<SpinnyGunMode>().isPlaying)
 		{
-			SingletonMB<TORDATRA.TelbetorStarterKit.SkinManager>.instance.SetSelectedSkin(skin);
+			SkinManager.instance.SetSelectedSkin(skin);
 			var skinPopup = PopupView.GetPopup<SGSkinPopup>();
 			skinPopup.SetParameters(skin);
 			PopupView.QueuePopup(skinPopup);

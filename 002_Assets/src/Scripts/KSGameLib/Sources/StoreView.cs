@@ -40,7 +40,7 @@ namespace TORDATRA.TelbetorStarterKit
 
         private void OnItemPressed(SkinItemView item)
         {
-            SingletonMB<SkinManager>.instance.SetSelectedSkin(item.data);
+            SkinManager.instance.SetSelectedSkin(item.data);
             OnSkinSelected(item);
         }
     }

@@ -30,9 +30,9 @@ public class UISpawnAndMoveAnimation : MonoBehaviour
 
     public void SpawnAndMove(int amount, Vector3 initialPosition, bool useCamera = false)
     {
-        var smallAmount = amount <= _capNbrSpawnedObjects ? amount : _capNbrSpawnedObjects;
+        var count = amount <= _capNbrSpawnedObjects ? amount : _capNbrSpawnedObjects;
         
-        for(int i = 0; i < smallAmount; i++)
+        for(int i = 0; i < count; i++)
         {
             var spawn = Spawn(initialPosition, useCamera);
             StartCoroutine(Move(spawn, _destination));

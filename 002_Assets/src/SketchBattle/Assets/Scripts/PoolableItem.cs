@@ -41,7 +41,6 @@ public abstract class PoolableItem : MonoBehaviour
     /// <returns> Instantiated item </returns>
     public static PoolableItem InstantiateNewPoolableItem(PoolableItem itemToInstantiate, Vector3 position = default(Vector3), Quaternion rotation = default(Quaternion))
     {
-        var pooledItem = Instantiate(itemToInstantiate, position, rotation);
-        return pooledItem;
+        return Instantiate(itemToInstantiate, position, rotation);
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TORDATRA.TelbetorStarterKit;
 using UnityEngine;
-using Random = UnityEngine.Random;
 
 /// <summary>
 /// Pooling system used for performances (to avoid any garbage collection)
@@ -58,9 +57,9 @@ public class PoolingManager<T>
         if (_instantiatedItems.Count > 0 && _usedPrefab != null && _usedPrefab != itemPrefabToInstantiate)
         {
             // Because we can't instantiate different models using the same class, this way will instantiate new models if not the base one we want
-            foreach (var instantiatedItem1 in _instantiatedItems)
+            foreach (var item in _instantiatedItems)
             {
-                GameObject.Destroy(instantiatedItem1.gameObject);
+                GameObject.Destroy(item.gameObject);
             }
 
             _instantiatedItems.Clear();
@@ -69,15 +68,15 @@ public class PoolingManager<T>
         _usedPrefab = itemPrefabToInstantiate;
         
         // Check if an item is available and re-use it
-        foreach (var instantiatedItem1 in _instantiatedItems)
+        foreach (var item in _instantiatedItems)
         {
-            if (instantiatedItem1.IsUsable())
+            if (item.IsUsable())
             {
-                instantiatedItem = instantiatedItem1;
+                instantiatedItem = item;
                 instantiatedItem.transform.position = position;
                 
                 // Reset all trails
-                var trails = instantiatedItem1.GetComponentsInChildren<TrailRenderer>();
+                var trails = item.GetComponentsInChildren<TrailRenderer>();
                 if (trails != default)
                 {
                     foreach (var trail in trails)
@@ -90,11 +89,11 @@ public class PoolingManager<T>
                 instantiatedItem.gameObject.layer = itemPrefabToInstantiate.gameObject.layer;
                 
                 // Apply the prefab layer to all children
-                var childrens = instantiatedItem.GetComponentsInChildren<Transform>();
+                var children = instantiatedItem.GetComponentsInChildren<Transform>();
 
-                foreach (var children in childrens)
+                foreach (var child in children)
                 {
-                    children.gameObject.layer = itemPrefabToInstantiate.gameObject.layer;
+                    child.gameObject.layer = itemPrefabToInstantiate.gameObject.layer;
                 }
 
                 if (!instantiatedItem.gameObject.activeSelf)

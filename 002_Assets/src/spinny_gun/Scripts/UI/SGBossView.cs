@@ -124,7 +124,7 @@ public class SGBossView : View
         
     }
 
-    void SpinnyGunMode_onGameOver(bool a)
+    void SpinnyGunMode_onGameOver(bool isNewBestScore)
     {
         _bossFlag = false;
         _isGameOver = true;
@@ -195,7 +195,7 @@ public class SGBossView : View
         }
         _lastLifeIndex = hp - 1;
 
-        bossName.transform.localScale = Vector3.one * 1.0f;
+        bossName.transform.localScale = Vector3.one;
 
         if (textBossHard != null)
         {
@@ -322,7 +322,7 @@ public class SGBossView : View
 
         yield return HandleFortuneWheel();
 
-        while (_xpBar.isXpincrementedCoroutineActive())
+        while (_xpBar.IsXpIncrementedCoroutineActive())
         {
             yield return null;
         }

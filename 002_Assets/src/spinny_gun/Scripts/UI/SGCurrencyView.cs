@@ -192,15 +192,11 @@ public sealed class SGCurrencyView : View
 
     RectTransform SpawnCoin(Vector3 targetPosition, bool useCamera = false)
     {
-        RectTransform coin = Instantiate(_coinPrefab, transform) as RectTransform;
+        RectTransform coin = Instantiate(_coinPrefab, transform);
         Vector3 relPosition = targetPosition;
         if (useCamera)
         {
             relPosition -= _cameraPosition;
-        }
-        else
-        {
-            relPosition -= Vector3.zero;
         }
 
         coin.anchoredPosition = relPosition * _worldToCanvas;

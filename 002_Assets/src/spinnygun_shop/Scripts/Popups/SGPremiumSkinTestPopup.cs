@@ -38,23 +38,23 @@ public class SGPremiumSkinTestPopup : Popup
 
         // ButtonPressable is not used to avoid having effect
         EventTrigger trigger = _fireButton.gameObject.AddComponent<EventTrigger>();
-        EventTrigger.Entry entry = new EventTrigger.Entry();
-        entry.eventID = EventTriggerType.PointerUp;
-        entry.callback.AddListener((e) =>
+        EventTrigger.Entry pointerUpEntry = new EventTrigger.Entry();
+        pointerUpEntry.eventID = EventTriggerType.PointerUp;
+        pointerUpEntry.callback.AddListener((e) =>
         {
             if (onFireStop != null)
                 onFireStop();
         });
-        trigger.triggers.Add(entry);
+        trigger.triggers.Add(pointerUpEntry);
 
-        EventTrigger.Entry entry2 = new EventTrigger.Entry();
-        entry2.eventID = EventTriggerType.PointerDown;
-        entry2.callback.AddListener((e) =>
+        EventTrigger.Entry pointerDownEntry = new EventTrigger.Entry();
+        pointerDownEntry.eventID = EventTriggerType.PointerDown;
+        pointerDownEntry.callback.AddListener((e) =>
         {
             if (onFire != null)
                 onFire();
         });
-        trigger.triggers.Add(entry2);
+        trigger.triggers.Add(pointerDownEntry);
     }
 
     protected override void OnShow()
@@ -81,7 +81,7 @@ public class SGPremiumSkinTestPopup : Popup
     private IEnumerator DelayedCallback(float delay)
     {
         yield return new WaitForSeconds(delay);
-        onShow(_fireButton.GetComponent<RectTransform>().transform.position);
+        onShow(_fireButton.transform.position);
     }
 
     public override void OnMainButtonPressed()
@@ -128,7 +128,7 @@ public class SGPremiumSkinTestPopup : Popup
             return;
         }
 
-        bool isBeingProcessed = !_selectedItem.Buy((result) =>
+        bool failedToStart = !_selectedItem.Buy((result) =>
         {
             if (result)
             {
@@ -140,7 +140,7 @@ public class SGPremiumSkinTestPopup : Popup
             }
         }, true);
 
-        if (isBeingProcessed)
+        if (failedToStart)
         {
             StartCoroutine(DelayedQueuePopup());
         }
@@ -168,7 +168,7 @@ public class SGPremiumSkinTestPopup : Popup
             return;
         }
 
-        bool isBeingProcessed = !_selectedItem.WatchVideoToUnlock((result) =>
+        bool failedToStart = !_selectedItem.WatchVideoToUnlock((result) =>
         {
             if (!result)
             {
@@ -190,7 +190,7 @@ public class SGPremiumSkinTestPopup : Popup
             }
         });
 
-        if (isBeingProcessed)
+        if (failedToStart)
         {
             AdsManager.instance.ShowVideoErrorPopup();
             PopupView.QueuePopup(this);

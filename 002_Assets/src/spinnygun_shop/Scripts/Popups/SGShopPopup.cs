@@ -9,7 +9,7 @@ public class SGShopPopup : Popup
     [SerializeField] private GameObject prefabIAPItem = null;
     [SerializeField] private Sprite _backgroundImage = null;
 
-    private ShopItemsContainer shopItems;
+    private ShopItemsContainer _shopItemsContainer;
 
     [SerializeField] private GameObject _shopSpecificGameObject = default;
 
@@ -27,7 +27,7 @@ public class SGShopPopup : Popup
         if (_isInitialized)
             return;
 
-        shopItems = _shopSpecificGameObject.GetComponent<ShopItemsContainer>();
+        _shopItemsContainer = _shopSpecificGameObject.GetComponent<ShopItemsContainer>();
 
         foreach (var item in _items)
         {
@@ -36,10 +36,10 @@ public class SGShopPopup : Popup
                 continue;
             }
 
-            var itemGO = Instantiate(prefabIAPItem, shopItems.containerItems);
+            var itemGO = Instantiate(prefabIAPItem, _shopItemsContainer.containerItems);
             var itemView = itemGO.GetComponent<SGShopItemView>();
             itemView.SetData(item, OnClickedItem, _backgroundImage);
-            shopItems.items.Add(itemView);
+            _shopItemsContainer.items.Add(itemView);
 
             if (item.type == ShopItemType.NoAds)
             {

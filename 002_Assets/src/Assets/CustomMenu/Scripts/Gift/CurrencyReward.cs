@@ -9,7 +9,7 @@ namespace TORDATRA.TelbetorStarterKit
 
         public override void GiveReward(int step)
         {
-            SingletonMB<StatsManager>.instance.AddCurrency(amount);
+            StatsManager.instance.AddCurrency(amount);
             CurrencyPopup popup = PopupView.GetPopup<CurrencyPopup>();
             popup.SetAmount(amount);
             PopupView.QueuePopup(popup);

@@ -110,10 +110,7 @@ public class SGShrinkingFortuneWheel : ShrinkingFortuneWheel
                 }
             }
 
-            if ((rewards[i] as SGSkinFortuneWheelReward) != null)
-            {
-                return otherWeights / _skinProbabilityOnSecondSpin;
-            }
+            return otherWeights / _skinProbabilityOnSecondSpin;
         }
 
         return rewards[i].weight;

@@ -13,7 +13,7 @@ namespace TORDATRA.TelbetorStarterKit
         [SerializeField, Tooltip("Interval in minutes before a free spin is available (smaller than 0 is none).")]
         private int _freeSpinInterval;
 
-        private global::TimestampPref _nextFreeSpin = new global::TimestampPref("nextFreeSpin");
+        private TimestampPref _nextFreeSpin = new TimestampPref("nextFreeSpin");
         private TogglePref _rewardedAdTicket = new TogglePref("fortuneWheelContainerRewardedAd", false);
 
         private bool _isFreeSpinAvailable;

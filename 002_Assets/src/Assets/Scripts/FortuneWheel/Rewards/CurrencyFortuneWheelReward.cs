@@ -12,7 +12,7 @@ namespace TORDATRA.TelbetorStarterKit
         public override void Claim()
         {
             base.Claim();
-            SingletonMB<StatsManager>.instance.AddCurrency(_amount, false);
+            StatsManager.instance.AddCurrency(_amount, false);
         }
     }
 }

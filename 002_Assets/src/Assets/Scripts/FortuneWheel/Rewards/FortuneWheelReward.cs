@@ -13,7 +13,7 @@ namespace TORDATRA.TelbetorStarterKit
         {
             if (_claimedRewardAudioClip != null)
             {
-                SingletonMB<SoundManager>.instance.PlaySfx(_claimedRewardAudioClip, true, 1f, false, true);
+                SoundManager.instance.PlaySfx(_claimedRewardAudioClip, true, 1f, false, true);
             }
         }
     }

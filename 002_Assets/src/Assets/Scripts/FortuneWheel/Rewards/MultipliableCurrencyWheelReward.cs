@@ -19,7 +19,7 @@ namespace TORDATRA.TelbetorStarterKit
         public override void Claim()
         {
             base.Claim();
-            SingletonMB<StatsManager>.instance.AddCurrency(totalAmount, false);
+            StatsManager.instance.AddCurrency(totalAmount, false);
         }
     }
 }

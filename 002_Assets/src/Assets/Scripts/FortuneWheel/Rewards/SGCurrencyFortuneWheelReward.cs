@@ -13,7 +13,7 @@ public class SGCurrencyFortuneWheelReward : CurrencyFortuneWheelReward
 
     public override void Claim()
     {
-        MainProcess.instance.StartCoroutine(DelayedClaimed(0.6f));
+        MainProcess.instance.StartCoroutine(DelayedClaim(0.6f));
 
         UIAnimationsManager.AnimationParameters parameters = new UIAnimationsManager.AnimationParameters(
             _amount,
@@ -21,10 +21,10 @@ public class SGCurrencyFortuneWheelReward : CurrencyFortuneWheelReward
             destination,
             prefabToSpawn);
 
-        SingletonMB<UIAnimationsManager>.instance.SpawnAndMove(parameters, false);
+        UIAnimationsManager.instance.SpawnAndMove(parameters, false);
     }
 
-    IEnumerator<int> DelayedClaimed(float duration)
+    IEnumerator<int> DelayedClaim(float duration)
     {
         float t = 0f;
 

@@ -13,7 +13,7 @@ public class SGMultipliableCurrencyWheelReward : MultipliableCurrencyWheelReward
 
     public override void Claim()
     {
-        MainProcess.instance.StartCoroutine(DelayedClaimed(0.9f));
+        MainProcess.instance.StartCoroutine(DelayedClaim(0.9f));
 
         UIAnimationsManager.AnimationParameters parameters = new UIAnimationsManager.AnimationParameters(
             totalAmount,
@@ -21,10 +21,10 @@ public class SGMultipliableCurrencyWheelReward : MultipliableCurrencyWheelReward
             destination,
             prefabToSpawn);
 
-        SingletonMB<UIAnimationsManager>.instance.SpawnAndMove(parameters, false);
+        UIAnimationsManager.instance.SpawnAndMove(parameters, false);
     }
 
-    IEnumerator<int> DelayedClaimed(float duration)
+    IEnumerator<int> DelayedClaim(float duration)
     {
         float t = 0f;
 

@@ -6,7 +6,7 @@ public class SGSkinFortuneWheelReward : SkinFortuneWheelReward
     public override void Claim()
     {
         base.Claim();
-        SingletonMB<SkinManager>.instance.SetSelectedSkin(_skin);
+        SkinManager.instance.SetSelectedSkin(_skin);
 
         SGSkinPopup skinPopup = PopupView.GetPopup<SGSkinPopup>();
         skinPopup.SetParameters(_skin);

@@ -12,7 +12,7 @@ public class SGXpFortuneWheelReward : XpFortuneWheelReward
 
     public override void Claim()
     {
-        MainProcess.instance.StartCoroutine(DelayedClaimed(0.6f));
+        MainProcess.instance.StartCoroutine(DelayedClaim(0.6f));
 
         UIAnimationsManager.AnimationParameters parameters = new UIAnimationsManager.AnimationParameters(
             _amount,
@@ -20,10 +20,10 @@ public class SGXpFortuneWheelReward : XpFortuneWheelReward
             destination,
             prefabToSpawn);
 
-        SingletonMB<UIAnimationsManager>.instance.SpawnAndMove(parameters, false);
+        UIAnimationsManager.instance.SpawnAndMove(parameters, false);
     }
 
-    IEnumerator<int> DelayedClaimed(float duration)
+    IEnumerator<int> DelayedClaim(float duration)
     {
         float t = 0f;
 

@@ -13,7 +13,7 @@ namespace TORDATRA.TelbetorStarterKit
         public override void Claim()
         {
             base.Claim();
-            SingletonMB<SkinManager>.instance.UnlockSkin(_skin, true);
+            SkinManager.instance.UnlockSkin(_skin, true);
         }
     }
 }

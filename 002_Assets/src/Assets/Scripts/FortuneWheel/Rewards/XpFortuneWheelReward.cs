@@ -12,7 +12,7 @@ namespace TORDATRA.TelbetorStarterKit
         public override void Claim()
         {
             base.Claim();
-            SingletonMB<ProgressionManager>.instance.AddXp(_amount);
+            ProgressionManager.instance.AddXp(_amount);
         }
     }
 }

@@ -540,9 +540,7 @@ public class Target : MonoBehaviour {
     }
 
     protected void InvokeOnHitEvent() {
-        if (onHit != null) {
-            onHit?.Invoke(this);
-        }
+        onHit?.Invoke(this);
     }
 
     public void SetTrack(Track track, int initialPoint, float initialT, float targetSpeed, Gun player) {

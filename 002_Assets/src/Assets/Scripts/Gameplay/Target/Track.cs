@@ -1,5 +1,3 @@
-#pragma warning disable CS0219 // Variable is assigned but its value is never used
-
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -66,11 +66,11 @@ public class BowGunData : GunData
         _isPremiumPopupOpen = false;
     }
 
-    void OnEnterFieverMode(int _currentFieverCount)
+    void OnEnterFieverMode(int feverLevel)
     {
         if (!_isAdaptedToFieverMode)
         {
-            if (_currentFieverCount >= 4)
+            if (feverLevel >= 4)
             {
                 _bowArrow.sprite = _feverModeArrowSprite;
                 _isAdaptedToFieverMode = true;
@@ -79,7 +79,7 @@ public class BowGunData : GunData
         }
     }
 
-    void OnExitFieverMode(int _currentFieverCount)
+    void OnExitFieverMode(int feverLevel)
     {
         if (_isAdaptedToFieverMode)
         {

@@ -79,7 +79,7 @@ public class CanonGunData : GunData
         }
         _t = 0;
 
-        for (; _t < duration ; )
+        while (_t < duration)
         {  
             _t += Time.deltaTime;
             yield return null;

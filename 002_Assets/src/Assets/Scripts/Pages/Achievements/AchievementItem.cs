@@ -24,7 +24,7 @@ public class AchievementItem : MonoBehaviour
     {
         if (objective == 1 && Enum.TryParse(description + "Singular", out LocalizationKey singular))
             description = singular;
-        _description.text = string.Format(SingletonMB<LocalizationManager>.instance.GetLocalizedString(description), objective);
+        _description.text = string.Format(LocalizationManager.instance.GetLocalizedString(description), objective);
 
         int current = isSkipped ? objective : Mathf.Min(progression, objective);
         _fillBar.SetFill(current, objective);

@@ -67,21 +67,21 @@ public class AchievementsPage : Page
 
         _inProgressButton.onClick.AddListener(SwitchToInProgressTab);
         _completedButton.onClick.AddListener(SwitchToCompletedTab);
-        _inProgressButton.onClick.AddListener(() => SingletonMB<SoundManager>.instance.PlaySfx("button"));
-        _completedButton.onClick.AddListener(() => SingletonMB<SoundManager>.instance.PlaySfx("button"));
+        _inProgressButton.onClick.AddListener(() => SoundManager.instance.PlaySfx("button"));
+        _completedButton.onClick.AddListener(() => SoundManager.instance.PlaySfx("button"));
 
         _claimButton.onClick.AddListener(OnClaim);
 
         _inProgressTabText = _inProgressButton.GetComponentInChildren<Text>();
         _completedTabText = _completedButton.GetComponentInChildren<Text>();
 
-        SingletonMB<AdsManager>.instance.FetchRewardedVideo();
+        AdsManager.instance.FetchRewardedVideo();
     }
 
     protected virtual void InitAchievements()
     {
-        for (int i = 0; i < SingletonMB<ProgressionManager>.instance.Data.Achievements.Length; i++)
-            _totalNumberOfAchievements += SingletonMB<ProgressionManager>.instance.Data.Achievements[i].Levels.Length;
+        for (int i = 0; i < ProgressionManager.instance.Data.Achievements.Length; i++)
+            _totalNumberOfAchievements += ProgressionManager.instance.Data.Achievements[i].Levels.Length;
 
         _achievementItems = new AchievementItem[_totalNumberOfAchievements];
 
@@ -95,14 +95,14 @@ public class AchievementsPage : Page
         _inProgressContainer.localPosition = new Vector3(_inProgressContainer.localPosition.x, 0, _inProgressContainer.localPosition.z);
         _completedContainer.localPosition = new Vector3(_completedContainer.localPosition.x, 0, _completedContainer.localPosition.z);
 
-        bool isCompleteTabActive = _movingSections.localPosition.x >= 0;
-        AdaptTabsButtons(isCompleteTabActive);
+        bool isInProgressTabActive = _movingSections.localPosition.x >= 0;
+        AdaptTabsButtons(isInProgressTabActive);
 
         ReorderAchievementsByCompletion();
 
         _totalAchievementText.text = $"{_currentlyDoneAchievements}/{_totalNumberOfAchievements}";
 
-        if (SingletonMB<ProgressionManager>.instance.HasClaimableAchievements())
+        if (ProgressionManager.instance.HasClaimableAchievements())
         {
             _claimButtonCanvas.interactable = true;
             _claimButtonCanvas.alpha = 1f;
@@ -113,7 +113,7 @@ public class AchievementsPage : Page
             _claimButtonCanvas.alpha = 0.5f;
         }
 
-        if (_inProgressContainer.transform.childCount == 0)
+        if (_inProgressContainer.childCount == 0)
         {
             _allAchievementsCompleted.SetActive(true);
         }
@@ -131,16 +131,16 @@ public class AchievementsPage : Page
         List<SortAchievementStruct> inProgressAchievements = new List<SortAchievementStruct>();
         _currentlyDoneAchievements = 0;
 
-        for (int i = 0; i < SingletonMB<ProgressionManager>.instance.Data.Achievements.Length; i++)
+        for (int i = 0; i < ProgressionManager.instance.Data.Achievements.Length; i++)
         {
-            AchievementData achievementData = SingletonMB<ProgressionManager>.instance.Data.Achievements[i];
-            int progression = SingletonMB<ProgressionManager>.instance.GetAchievementProgression(achievementData);
+            AchievementData achievementData = ProgressionManager.instance.Data.Achievements[i];
+            int progression = ProgressionManager.instance.GetAchievementProgression(achievementData);
 
             for (int j = 0; j < achievementData.Levels.Length; j++)
             {
-                if (progression >= achievementData.Levels[j].Objective || SingletonMB<ProgressionManager>.instance.GetAchievementSkipped(achievementData, j))
+                if (progression >= achievementData.Levels[j].Objective || ProgressionManager.instance.GetAchievementSkipped(achievementData, j))
                 {
-                    if (SingletonMB<ProgressionManager>.instance.GetAchievementClaimed(achievementData, j))
+                    if (ProgressionManager.instance.GetAchievementClaimed(achievementData, j))
                     {
                         globalCompleted.Add(new SortAchievementStruct(achievementData, j, 100));
                         _currentlyDoneAchievements++;
@@ -159,15 +159,15 @@ public class AchievementsPage : Page
         int itemsArrayIndex = 0;
         for (int i = 0; i < globalCompleted.Count; i++)
         {
-            LocalizationKey description = SingletonMB<ProgressionManager>.instance.GetAchievementDescription(globalCompleted[i].data);
-            int progression = SingletonMB<ProgressionManager>.instance.GetAchievementProgression(globalCompleted[i].data);
-            int objective = SingletonMB<ProgressionManager>.instance.GetAchievementObjective(globalCompleted[i].data, globalCompleted[i].level);
-            bool isClaimed = SingletonMB<ProgressionManager>.instance.GetAchievementClaimed(globalCompleted[i].data, globalCompleted[i].level);
-            int degreeReward = SingletonMB<ProgressionManager>.instance.GetAchievementReward(globalCompleted[i].data, globalCompleted[i].level);
-            int xpReward = SingletonMB<ProgressionManager>.instance.GetAchievementXPReward(globalCompleted[i].data, globalCompleted[i].level);
-            bool isSkippable = SingletonMB<ProgressionManager>.instance.GetAchievementSkipped(globalCompleted[i].data, globalCompleted[i].level);
+            LocalizationKey description = ProgressionManager.instance.GetAchievementDescription(globalCompleted[i].data);
+            int progression = ProgressionManager.instance.GetAchievementProgression(globalCompleted[i].data);
+            int objective = ProgressionManager.instance.GetAchievementObjective(globalCompleted[i].data, globalCompleted[i].level);
+            bool isClaimed = ProgressionManager.instance.GetAchievementClaimed(globalCompleted[i].data, globalCompleted[i].level);
+            int degreeReward = ProgressionManager.instance.GetAchievementReward(globalCompleted[i].data, globalCompleted[i].level);
+            int xpReward = ProgressionManager.instance.GetAchievementXPReward(globalCompleted[i].data, globalCompleted[i].level);
+            bool isSkipped = ProgressionManager.instance.GetAchievementSkipped(globalCompleted[i].data, globalCompleted[i].level);
 
-            _achievementItems[itemsArrayIndex].Set(description, progression, objective, isClaimed, degreeReward, xpReward, isSkippable);
+            _achievementItems[itemsArrayIndex].Set(description, progression, objective, isClaimed, degreeReward, xpReward, isSkipped);
 
             if (_achievementItems[itemsArrayIndex].transform.parent != _completedContainer)
                 _achievementItems[itemsArrayIndex].transform.SetParent(_completedContainer);
@@ -178,21 +178,21 @@ public class AchievementsPage : Page
 
         for (int i = 0; i < inProgressAchievements.Count; i++)
         {
-            LocalizationKey description = SingletonMB<ProgressionManager>.instance.GetAchievementDescription(inProgressAchievements[i].data);
-            int progression = SingletonMB<ProgressionManager>.instance.GetAchievementProgression(inProgressAchievements[i].data);
-            int objective = SingletonMB<ProgressionManager>.instance.GetAchievementObjective(inProgressAchievements[i].data, inProgressAchievements[i].level);
-            bool isClaimed = SingletonMB<ProgressionManager>.instance.GetAchievementClaimed(inProgressAchievements[i].data, inProgressAchievements[i].level);
-            int degreeReward = SingletonMB<ProgressionManager>.instance.GetAchievementReward(inProgressAchievements[i].data, inProgressAchievements[i].level);
-            int xpReward = SingletonMB<ProgressionManager>.instance.GetAchievementXPReward(inProgressAchievements[i].data, inProgressAchievements[i].level);
-            bool isSkippable = SingletonMB<ProgressionManager>.instance.GetAchievementSkipped(inProgressAchievements[i].data, inProgressAchievements[i].level);
+            LocalizationKey description = ProgressionManager.instance.GetAchievementDescription(inProgressAchievements[i].data);
+            int progression = ProgressionManager.instance.GetAchievementProgression(inProgressAchievements[i].data);
+            int objective = ProgressionManager.instance.GetAchievementObjective(inProgressAchievements[i].data, inProgressAchievements[i].level);
+            bool isClaimed = ProgressionManager.instance.GetAchievementClaimed(inProgressAchievements[i].data, inProgressAchievements[i].level);
+            int degreeReward = ProgressionManager.instance.GetAchievementReward(inProgressAchievements[i].data, inProgressAchievements[i].level);
+            int xpReward = ProgressionManager.instance.GetAchievementXPReward(inProgressAchievements[i].data, inProgressAchievements[i].level);
+            bool isSkipped = ProgressionManager.instance.GetAchievementSkipped(inProgressAchievements[i].data, inProgressAchievements[i].level);
 
-            _achievementItems[itemsArrayIndex].Set(description, progression, objective, isClaimed, degreeReward, xpReward, isSkippable);
+            _achievementItems[itemsArrayIndex].Set(description, progression, objective, isClaimed, degreeReward, xpReward, isSkipped);
 
-            int k_delegate = itemsArrayIndex;
-            int j_delegate = i;
+            int itemIndex = itemsArrayIndex;
+            int achievementIndex = i;
             _achievementItems[itemsArrayIndex].skipButton().onClick.RemoveAllListeners();
-            _achievementItems[itemsArrayIndex].skipButton().onClick.AddListener(() => { OnSkipItem(_achievementItems[k_delegate], inProgressAchievements[j_delegate].data, inProgressAchievements[j_delegate].level); });
-            _achievementItems[itemsArrayIndex].skipButton().onClick.AddListener(() => SingletonMB<SoundManager>.instance.PlaySfx(_soundName));
+            _achievementItems[itemsArrayIndex].skipButton().onClick.AddListener(() => { OnSkipItem(_achievementItems[itemIndex], inProgressAchievements[achievementIndex].data, inProgressAchievements[achievementIndex].level); });
+            _achievementItems[itemsArrayIndex].skipButton().onClick.AddListener(() => SoundManager.instance.PlaySfx(_soundName));
 
             if (_achievementItems[itemsArrayIndex].transform.parent != _inProgressContainer)
                 _achievementItems[itemsArrayIndex].transform.SetParent(_inProgressContainer);
@@ -216,7 +216,7 @@ public class AchievementsPage : Page
         if (a.level < b.level)
             return -1;
         else if (a.level == b.level)
-            return string.Compare(SingletonMB<LocalizationManager>.instance.GetLocalizedString(a.data.Description), SingletonMB<LocalizationManager>.instance.GetLocalizedString(b.data.Description));
+            return string.Compare(LocalizationManager.instance.GetLocalizedString(a.data.Description), LocalizationManager.instance.GetLocalizedString(b.data.Description));
         return 1;
     }
 
@@ -250,16 +250,16 @@ public class AchievementsPage : Page
         }
     }
 
-    protected virtual IEnumerator MoveTab(bool goToCompleted)
+    protected virtual IEnumerator MoveTab(bool goToInProgress)
     {
         Vector2 viewportPosition = _movingSections.localPosition;
         float viewportTarget = viewportPosition.x < 0 ? 0 : -_movingSections.rect.width;
-        if (viewportTarget == 0 && !goToCompleted)
+        if (viewportTarget == 0 && !goToInProgress)
             yield break;
-        else if (viewportTarget < 0 && goToCompleted)
+        else if (viewportTarget < 0 && goToInProgress)
             yield break;
 
-        AdaptTabsButtons(goToCompleted);
+        AdaptTabsButtons(goToInProgress);
 
         for (float t = 0; t < 1 - Mathf.Epsilon; t += Time.unscaledDeltaTime / 0.3f)
         {
@@ -274,34 +274,34 @@ public class AchievementsPage : Page
 
     protected virtual void OnClaim()
     {
-        SingletonMB<ProgressionManager>.instance.ClaimAllAchievements();
+        ProgressionManager.instance.ClaimAllAchievements();
         OnFocused();
     }
 
     protected void OnSkipItem(AchievementItem achievementItem, AchievementData data, int level)
     {
-        if (!SingletonMB<AdsManager>.instance.ShowRewardedVideo(result =>
+        if (!AdsManager.instance.ShowRewardedVideo(result =>
         {
             if (result)
             {
-                SingletonMB<ProgressionManager>.instance.SkipAchievement(data, level);
+                ProgressionManager.instance.SkipAchievement(data, level);
 
-                LocalizationKey description = SingletonMB<ProgressionManager>.instance.GetAchievementDescription(data);
-                int progression = SingletonMB<ProgressionManager>.instance.GetAchievementProgression(data);
-                int objective = SingletonMB<ProgressionManager>.instance.GetAchievementObjective(data, level);
-                bool isClaimed = SingletonMB<ProgressionManager>.instance.GetAchievementClaimed(data, level);
-                int degreeReward = SingletonMB<ProgressionManager>.instance.GetAchievementReward(data, level);
-                int xpReward = SingletonMB<ProgressionManager>.instance.GetAchievementXPReward(data, level);
-                bool isSkippable = SingletonMB<ProgressionManager>.instance.GetAchievementSkipped(data, level);
+                LocalizationKey description = ProgressionManager.instance.GetAchievementDescription(data);
+                int progression = ProgressionManager.instance.GetAchievementProgression(data);
+                int objective = ProgressionManager.instance.GetAchievementObjective(data, level);
+                bool isClaimed = ProgressionManager.instance.GetAchievementClaimed(data, level);
+                int degreeReward = ProgressionManager.instance.GetAchievementReward(data, level);
+                int xpReward = ProgressionManager.instance.GetAchievementXPReward(data, level);
+                bool isSkipped = ProgressionManager.instance.GetAchievementSkipped(data, level);
 
-                achievementItem.Set(description, objective, objective, isClaimed, degreeReward, xpReward, isSkippable);
+                achievementItem.Set(description, objective, objective, isClaimed, degreeReward, xpReward, isSkipped);
 
                 _claimButtonCanvas.interactable = true;
                 _claimButtonCanvas.alpha = 1;
             }
         }))
         {
-            SingletonMB<AdsManager>.instance.ShowVideoErrorPopup();
+            AdsManager.instance.ShowVideoErrorPopup();
         }
     }
     #endregion

@@ -18,8 +18,6 @@ public class MissionPage : Page
     protected MissionItem[] _missionItems;
     #endregion
 
-    private AchievementData[] _missionAchievementDatas;
-
     private int _dayID;
 
     private bool _isFocused;
@@ -29,23 +27,23 @@ public class MissionPage : Page
     {
         base.OnInitialize();
         MainProcess.onModeChanged += OnModeChanged;
-        _missionItems = new MissionItem[SingletonMB<ProgressionManager>.instance.MissionsPerDay];
+        _missionItems = new MissionItem[ProgressionManager.instance.MissionsPerDay];
         for (int i = 0; i < _missionItems.Length; i++)
         {
             _missionItems[i] = Instantiate(_missionItemPrefab, _missionsLayout);
-            int indice = i;
+            int index = i;
             _missionItems[i].skipButton().onClick.AddListener(() =>
             {
-                OnSkipItem(indice);
+                OnSkipItem(index);
             });
         }
 
         _claimButton.onClick.AddListener(OnClaimButton);
         _newMissionsButton.onClick.AddListener(OnNewMissionsButton);
 
-        _dayID = SingletonMB<ProgressionManager>.instance.GetDailyMissionID();
+        _dayID = ProgressionManager.instance.GetDailyMissionID();
 
-        SingletonMB<AdsManager>.instance.FetchRewardedVideo();
+        AdsManager.instance.FetchRewardedVideo();
     }
 
     protected virtual void OnModeChanged(Mode newMode, Mode previousMode)
@@ -65,7 +63,7 @@ public class MissionPage : Page
 
     private void CheckIfAllMissionCompleted()
     {
-        if (SingletonMB<ProgressionManager>.instance.HasClaimableMissions() || SingletonMB<ProgressionManager>.instance.GetNotClaimedMissionsNumber() != 0)
+        if (ProgressionManager.instance.HasClaimableMissions() || ProgressionManager.instance.GetNotClaimedMissionsNumber() != 0)
         {
             _claimButton.gameObject.SetActive(true);
             _newMissionsButton.gameObject.SetActive(false);
@@ -84,17 +82,17 @@ public class MissionPage : Page
             yield break;
         }
 
-        TimeSpan remainingTime = SingletonMB<ProgressionManager>.instance.GetTimeBeforeNextDailyMission();
+        TimeSpan remainingTime = ProgressionManager.instance.GetTimeBeforeNextDailyMission();
 
-        int dayID = SingletonMB<ProgressionManager>.instance.GetDailyMissionID();
+        int dayID = ProgressionManager.instance.GetDailyMissionID();
 
         if (_dayID != dayID)
         {
             _dayID = dayID;
-            if (SingletonMB<ProgressionManager>.instance.HasClaimableMissions())
+            if (ProgressionManager.instance.HasClaimableMissions())
             {
-                SingletonMB<ProgressionManager>.instance.ClaimAllMissions();
-                SingletonMB<ProgressionManager>.instance.ClaimMissionGlobalReward();
+                ProgressionManager.instance.ClaimAllMissions();
+                ProgressionManager.instance.ClaimMissionGlobalReward();
             }
             Refresh();
             CheckIfAllMissionCompleted();
@@ -111,18 +109,18 @@ public class MissionPage : Page
 
     private void OnSkipItem(int dailyMissionNumber)
     {
-        if (!SingletonMB<AdsManager>.instance.ShowRewardedVideo(result =>
+        if (!AdsManager.instance.ShowRewardedVideo(result =>
         {
             if (result)
             {
-                AchievementData[] dailyMissions = SingletonMB<ProgressionManager>.instance.GetCachedDailyMissions();
-                SingletonMB<ProgressionManager>.instance.SkipMission((MissionData)dailyMissions[dailyMissionNumber]);
-                _missionItems[dailyMissionNumber].Set((LocalizationKey)(-1), 0, 0, true, false, 0);
+                AchievementData[] dailyMissions = ProgressionManager.instance.GetCachedDailyMissions();
+                ProgressionManager.instance.SkipMission((MissionData)dailyMissions[dailyMissionNumber]);
+                _missionItems[dailyMissionNumber].Set(LocalizationKey.None, 0, 0, true, false, 0);
                 Refresh();
             }
         }))
         {
-            SingletonMB<AdsManager>.instance.ShowVideoErrorPopup();
+            AdsManager.instance.ShowVideoErrorPopup();
         }
     }
 
@@ -133,19 +131,19 @@ public class MissionPage : Page
     protected virtual void Refresh()
     {
         int missionCompleted = 0;
-        SingletonMB<ProgressionManager>.instance.CheckMissionDay();
-        AchievementData[] _missionAchievementDatas = SingletonMB<ProgressionManager>.instance.GetCachedDailyMissions();
+        ProgressionManager.instance.CheckMissionDay();
+        AchievementData[] dailyMissions = ProgressionManager.instance.GetCachedDailyMissions();
 
         for (int i = 0; i < _missionItems.Length; i++)
         {
-            MissionData data = (MissionData)_missionAchievementDatas[i];
+            MissionData data = (MissionData)dailyMissions[i];
 
             LocalizationKey description = data.Description;
-            int progression = SingletonMB<ProgressionManager>.instance.GetMissionProgression(data);
-            int objective = SingletonMB<ProgressionManager>.instance.GetMissionObjective(data);
-            bool isClaimed = SingletonMB<ProgressionManager>.instance.GetMissionClaimed(data);
+            int progression = ProgressionManager.instance.GetMissionProgression(data);
+            int objective = ProgressionManager.instance.GetMissionObjective(data);
+            bool isClaimed = ProgressionManager.instance.GetMissionClaimed(data);
             bool isSkippable = data.Skippable;
-            int degreeReward = SingletonMB<ProgressionManager>.instance.GetMissionReward(data);
+            int degreeReward = ProgressionManager.instance.GetMissionReward(data);
             
             _missionItems[i].Set(description, progression, objective, isClaimed, isSkippable, degreeReward);
 
@@ -153,22 +151,22 @@ public class MissionPage : Page
                 missionCompleted++;
         }
 
-        int bonusReward = SingletonMB<ProgressionManager>.instance.GetGlobalMissionReward().CurrencyReward;
-        bool isGlobalClaimed = SingletonMB<ProgressionManager>.instance.GetMissionGlobalClaim();
+        int bonusReward = ProgressionManager.instance.GetGlobalMissionReward().CurrencyReward;
+        bool isGlobalClaimed = ProgressionManager.instance.GetMissionGlobalClaim();
 
         _bonusMission.Set(missionCompleted, _missionItems.Length, isGlobalClaimed, bonusReward);
     }
 
     private void OnClaimButton()
     {
-        if (!SingletonMB<ProgressionManager>.instance.HasClaimableMissions())
+        if (!ProgressionManager.instance.HasClaimableMissions())
         {
             return;
         }
 
-        if (!SingletonMB<ProgressionManager>.instance.ClaimAllMissions())
+        if (!ProgressionManager.instance.ClaimAllMissions())
         {
-            SingletonMB<ProgressionManager>.instance.ClaimMissionGlobalReward();
+            ProgressionManager.instance.ClaimMissionGlobalReward();
         }
 
         Refresh();
@@ -178,17 +176,17 @@ public class MissionPage : Page
 
     private void OnNewMissionsButton()
     {
-        if (!SingletonMB<AdsManager>.instance.ShowRewardedVideo(result =>
+        if (!AdsManager.instance.ShowRewardedVideo(result =>
         {
             if (result)
             {
-                SingletonMB<ProgressionManager>.instance.IncrementMissionDayOffset();
+                ProgressionManager.instance.IncrementMissionDayOffset();
                 Refresh();
                 CheckIfAllMissionCompleted();
             }
         }))
         {
-            SingletonMB<AdsManager>.instance.ShowVideoErrorPopup();
+            AdsManager.instance.ShowVideoErrorPopup();
         }
     }
 

@@ -9,7 +9,7 @@ public class SGAchievementsPage : AchievementsPage
 
     protected override void OnClaim()
     {
-        var reward = SingletonMB<ProgressionManager>.instance.ClaimAllAchievements();
+        var reward = ProgressionManager.instance.ClaimAllAchievements();
         if (onClaim != null)
         {
             onClaim(reward);

@@ -85,7 +85,7 @@ namespace TORDATRA.TelbetorStarterKit
 
         private void UpdateUnlockableItem()
         {
-            var item = SingletonMB<BossManager>.instance.GetCurrentUnlockableGun();
+            var item = BossManager.instance.GetCurrentUnlockableGun();
             if (item != null)
             {
                 _unlockableGun.sprite = item.sprite;
@@ -97,7 +97,7 @@ namespace TORDATRA.TelbetorStarterKit
             _inProgressImage.fillAmount = 1;
             _claimCanvas.interactable = false;
 
-            if (SingletonMB<BossManager>.instance.HasUnlockedAllGuns())
+            if (BossManager.instance.HasUnlockedAllGuns())
             {
                 _claimCanvas.gameObject.SetActive(false);
                 _completedBar.SetActive(true);
@@ -112,17 +112,16 @@ namespace TORDATRA.TelbetorStarterKit
                 _completedBar.SetActive(false);
             }
 
-            var bossMgr = SingletonMB<BossManager>.instance;
+            var bossMgr = BossManager.instance;
             var target = bossMgr.currentBossCountToUnlock;
-            var currentBossIndex = BossManager.currentBossIndex;
-            var numberBosseCurrent = bossMgr.ComputeCurrentProgression(numberBossesFought);
+            var currentProgression = bossMgr.ComputeCurrentProgression(numberBossesFought);
 
-            numberBosseCurrent = Mathf.Min(numberBosseCurrent, target);
-            _inProgresText.text = string.Format(_textProgressionUnlocking, numberBosseCurrent, target);
+            currentProgression = Mathf.Min(currentProgression, target);
+            _inProgresText.text = string.Format(_textProgressionUnlocking, currentProgression, target);
 
-            if (numberBosseCurrent < target)
+            if (currentProgression < target)
             {
-                _inProgressImage.fillAmount = (float) numberBosseCurrent / target;
+                _inProgressImage.fillAmount = (float) currentProgression / target;
             }
             else
             {
@@ -131,7 +130,7 @@ namespace TORDATRA.TelbetorStarterKit
 
             _claimCanvas.alpha = _claimCanvas.interactable ? 1f : 0.5f;
 
-            _isRewardAvailable = _claimCanvas.interactable ? true : false;
+            _isRewardAvailable = _claimCanvas.interactable;
 
             if(onUnlockProgress != null)
                 onUnlockProgress();
@@ -139,9 +138,9 @@ namespace TORDATRA.TelbetorStarterKit
 
         public void OnClickClaim()
         {
-            SkinData skin = SingletonMB<BossManager>.instance.GetCurrentUnlockableGun();
+            SkinData skin = BossManager.instance.GetCurrentUnlockableGun();
 
-            SingletonMB<BossManager>.instance.UnlockCurrentGun();
+            BossManager.instance.UnlockCurrentGun();
             InitUnlockingProgress(numberFoughtBosses);
             SGSkinPopup popup = PopupView.GetPopup<SGSkinPopup>();
             popup.SetParameters(skin);
@@ -188,15 +187,15 @@ namespace TORDATRA.TelbetorStarterKit
                 Debug.LogError("No boss");
                 return;
             }
-            foreach(SGSimpleBossDisplayer itemDadani in _bossDatasDisplayers)
+            foreach(SGSimpleBossDisplayer displayer in _bossDatasDisplayers)
             {
-                if (itemDadani._thisbossData.stageBoss.id == boss.stageBoss.id && itemDadani._thisbossData.hasBeenBeaten != boss.hasBeenBeaten)
+                if (displayer._thisbossData.stageBoss.id == boss.stageBoss.id && displayer._thisbossData.hasBeenBeaten != boss.hasBeenBeaten)
                 {
                     numberFoughtBosses++;
                     InitUnlockingProgress(numberFoughtBosses);
 
-                    UpdateItem(boss, itemDadani);
-                    itemDadani.OnClick();
+                    UpdateItem(boss, displayer);
+                    displayer.OnClick();
                     break;
                 }
             }
@@ -227,23 +226,23 @@ namespace TORDATRA.TelbetorStarterKit
         {
             numberFoughtBosses = 0;
             _bossDatasDisplayers = new List<SGSimpleBossDisplayer>();
-            List<BossStageDatas> _bosses = SingletonMB<BossManager>.instance.GetListBossesAfterAnalyseBeaten();
+            List<BossStageDatas> bosses = BossManager.instance.GetListBossesAfterAnalyseBeaten();
             //Define colors
             foreach (var container in _bossContainers)
             {
-                container.GetComponentInChildren<LocalizedText>().color = SingletonMB<RarityManager>.instance.GetRarityColor(container.bossRarity);
+                container.GetComponentInChildren<LocalizedText>().color = RarityManager.instance.GetRarityColor(container.bossRarity);
             }
 
             SGSimpleBossDisplayer minBossBeaten = null;
-            foreach (var bossDatas in _bosses)
+            foreach (var bossDatas in bosses)
             {
                 if (bossDatas != null)
                 {
                     foreach (var container in _bossContainers)
                     {
-                        if (SingletonMB<BossManager>.instance.GetBossDifficultyLevel(container.bossRarity) == bossDatas.bossdifficulty)
+                        if (BossManager.instance.GetBossDifficultyLevel(container.bossRarity) == bossDatas.bossDifficulty)
                         {
-                            GameObject bossChoice = Instantiate(_bossTemplate, container._bossContainer.transform);
+                            GameObject bossChoice = Instantiate(_bossTemplate, container._bossContainer);
                             SGSimpleBossDisplayer displayer = bossChoice.GetComponent<SGSimpleBossDisplayer>();
                             if (displayer != null)
                             {
@@ -251,7 +250,7 @@ namespace TORDATRA.TelbetorStarterKit
                                 displayer.SetBoss(bossDatas, OnItemSelected);
                                 if(bossDatas.hasBeenBeaten)
                                 {
-                                    if(minBossBeaten == null || minBossBeaten._thisbossData.bossdifficulty > displayer._thisbossData.bossdifficulty)
+                                    if(minBossBeaten == null || minBossBeaten._thisbossData.bossDifficulty > displayer._thisbossData.bossDifficulty)
                                     {
                                         minBossBeaten = displayer;
                                     }
@@ -271,22 +270,22 @@ namespace TORDATRA.TelbetorStarterKit
 
             if(numberFoughtBosses == 0)
             {
-                BossRarityContainer temp = null;
+                BossRarityContainer easiestContainer = null;
                 foreach (var container in _bossContainers)
                 {
-                    if (temp == null || temp._bossContainer.transform.childCount == 0)
+                    if (easiestContainer == null || easiestContainer._bossContainer.childCount == 0)
                     {
-                        temp = container;
+                        easiestContainer = container;
                     }
                     else
                     {
-                        if (SingletonMB<BossManager>.instance.GetBossDifficultyLevel(temp.bossRarity) > SingletonMB<BossManager>.instance.GetBossDifficultyLevel(container.bossRarity) && container._bossContainer.transform.childCount > 0)
+                        if (BossManager.instance.GetBossDifficultyLevel(easiestContainer.bossRarity) > BossManager.instance.GetBossDifficultyLevel(container.bossRarity) && container._bossContainer.childCount > 0)
                         {
-                            temp = container;
+                            easiestContainer = container;
                         }
                     }      
                 }
-                firstBoss = temp._bossContainer.GetChild(0).GetComponent<SGSimpleBossDisplayer>();
+                firstBoss = easiestContainer._bossContainer.GetChild(0).GetComponent<SGSimpleBossDisplayer>();
             }
             else if(minBossBeaten != null)
             {

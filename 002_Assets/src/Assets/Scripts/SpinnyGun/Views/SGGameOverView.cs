@@ -60,13 +60,13 @@ namespace SpinnyGun
             GameMode<SpinnyGunMode>.onGameOver += SpinnyGunMode_onGameOver;
             GameMode<SpinnyGunMode>.onPlay += Close;
             SpinnyGunMode.onBeforeSaveMeTimer += OnBeforeSaveMeTimer;
-            MainProcess.onModeChanged += MainProcess_onStateChanged;
+            MainProcess.onModeChanged += MainProcess_onModeChanged;
 
             _mode = MainProcess.instance.GetMode<SpinnyGunMode>();
 
             // Setup buttons
             replayBtn.onClick.AddListener(() => { _mode.Clear(true); });
-            replayBtn.onClick.AddListener(() => { SingletonMB<SoundManager>.instance.PlaySfx("button"); });
+            replayBtn.onClick.AddListener(() => { SoundManager.instance.PlaySfx("button"); });
 
             // Find variables
             _player = GameObject.FindGameObjectWithTag("Player").GetComponent<Gun>();
@@ -100,7 +100,7 @@ namespace SpinnyGun
             GameMode<SpinnyGunMode>.onGameOver -= SpinnyGunMode_onGameOver;
             GameMode<SpinnyGunMode>.onPlay -= Close;
             SpinnyGunMode.onBeforeSaveMeTimer -= OnBeforeSaveMeTimer;
-            MainProcess.onModeChanged -= MainProcess_onStateChanged;
+            MainProcess.onModeChanged -= MainProcess_onModeChanged;
         }
 
         private void SpinnyGunMode_onGameOver(bool isNewBestScore)
@@ -160,9 +160,9 @@ namespace SpinnyGun
             Open(); // Show self
         }
 
-        private void MainProcess_onStateChanged(Mode newState, Mode previousState)
+        private void MainProcess_onModeChanged(Mode newMode, Mode previousMode)
         {
-            if (newState.id != (int) SpinnyGunMode.ID.IN_GAME)
+            if (newMode.id != (int) SpinnyGunMode.ID.IN_GAME)
             {
                 Close();
             }
@@ -229,7 +229,7 @@ namespace SpinnyGun
             RectTransform bannerTransform = banner.transform as RectTransform;
             Vector2 bannerPosition = bannerTransform.anchoredPosition;
             bannerPosition.x = (_viewController.viewportWidth +
-                                (banner.transform as RectTransform).sizeDelta.x) * 0.5f;
+                                bannerTransform.sizeDelta.x) * 0.5f;
             bannerTransform.anchoredPosition = bannerPosition;
             banner.gameObject.SetActive(true);
             float bannerSrc = bannerPosition.x;

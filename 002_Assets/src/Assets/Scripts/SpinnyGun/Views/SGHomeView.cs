@@ -12,17 +12,16 @@ namespace SpinnyGun
         public Text bestStage;
 
         private SpinnyGunMode _mode;
-        private MainProcess _process;
         
         protected override void OnInitialize()
         {
-            MainProcess.onModeChanged += MainProcess_onStateChanged;
+            MainProcess.onModeChanged += MainProcess_onModeChanged;
             _mode = MainProcess.instance.GetMode<SpinnyGunMode>();
         }
 
-        private void MainProcess_onStateChanged(Mode newState, Mode previousState)
+        private void MainProcess_onModeChanged(Mode newMode, Mode previousMode)
         {
-            if (newState.id == (int) SpinnyGunMode.ID.HOME) // If we are in menu mode
+            if (newMode.id == (int) SpinnyGunMode.ID.HOME) // If we are in menu mode
             {
                 Open();
             }
@@ -34,12 +33,12 @@ namespace SpinnyGun
 
         protected override void OnOpen()
         {
-            if ((_mode.bestStage) > 0)
+            if (_mode.bestStage > 0)
             {
                 bestScore.transform.parent.gameObject.SetActive(true);
             }
             bestScore.text = string.Format("Best: {0}", StatsManager.instance.bestScore);
-            bestStage.text = string.Format("Stage {0}", (_mode.bestStage));
+            bestStage.text = string.Format("Stage {0}", _mode.bestStage);
         }
     }
 }

@@ -30,14 +30,14 @@ public class SGPremiumGunItem : SkinItem
     /// <returns>False if no video could be played (the callback is then not invoked).</returns>
     public bool WatchVideoToUnlock(Action<bool> callback)
     {
-        return SingletonMB<AdsManager>.instance.ShowRewardedVideo(watched =>
+        return AdsManager.instance.ShowRewardedVideo(watched =>
         {
             if (watched)
             {
                 PlayerPrefs.SetInt(VIDEO_PROGRESSION_PREFIX + shopId, GetCurrentVideoProgression() + 1);
                 if (GetRemainingVideoAmount() == 0)
                 {
-                    SingletonMB<SkinManager>.instance.UnlockSkin(skin, true);
+                    SkinManager.instance.UnlockSkin(skin, true);
                 }
             }
 

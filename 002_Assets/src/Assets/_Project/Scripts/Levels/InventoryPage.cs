@@ -49,12 +49,12 @@ namespace TORDATRA.TelbetorStarterKit
 
             SkinManager.onSkinUnlocked += OnSkinUnlocked;
             SkinManager.onSkinSelected += OnSelectedSkinChanged;
-            OnSelectedSkinChanged(SingletonMB<SkinManager>.instance.GetSelectedSkin(_category), _category);
+            OnSelectedSkinChanged(SkinManager.instance.GetSelectedSkin(_category), _category);
         }
 
         protected virtual void Start()
         {
-            SkinData selectedSkin = SingletonMB<SkinManager>.instance.GetSelectedSkin(_category);
+            SkinData selectedSkin = SkinManager.instance.GetSelectedSkin(_category);
             foreach (SkinItemView item in GetComponentsInChildren<SkinItemView>(true))
             {
                 if (item.data == selectedSkin)
@@ -93,7 +93,7 @@ namespace TORDATRA.TelbetorStarterKit
 
         private void OnItemPressed(SkinItemView item)
         {
-            SingletonMB<SkinManager>.instance.SetSelectedSkin(item.data);
+            SkinManager.instance.SetSelectedSkin(item.data);
         }
 
         private void OnSelectedSkinChanged(SkinData skin, string skinCategory)

@@ -44,7 +44,6 @@ public sealed class SGInventoryPage : InventoryPage
 
     private const string _gunGatchaPoolName = "Default";
 
-    private Canvas _canvas;
     private Gun _player;
     private SkinItemView _previousSelectedItem;
     private SkinItemView _selectedItem;
@@ -134,7 +133,7 @@ public sealed class SGInventoryPage : InventoryPage
     {
         foreach (SkinContainer container in _containers)
         {
-            SkinItemView skinSelectedItem = null;
+            SkinItemView defaultSkinItem = null;
             List<SkinData> skins = new List<SkinData>(SkinManager.instance.GetSkins(container.poolName));
             skins.Sort((SkinData x, SkinData y) =>
             {
@@ -148,30 +147,28 @@ public sealed class SGInventoryPage : InventoryPage
                     continue;
                 }
                 
-                SkinItemView skinItem = null;
-                
-                skinItem = Instantiate(_skinItemPrefab);
+                SkinItemView skinItem = Instantiate(_skinItemPrefab);
                 
                 skinItem.transform.SetParent(container.parent, false);
 
                 if (SkinManager.instance.IsDefault(skin))
                 {
-                    skinSelectedItem = skinItem;
+                    defaultSkinItem = skinItem;
                 }
                 
                 skinItem.Init(skin);
             }
 
-			if(skinSelectedItem != null)
+			if(defaultSkinItem != null)
 			{
-				skinSelectedItem.transform.SetAsFirstSibling();
+				defaultSkinItem.transform.SetAsFirstSibling();
 			}
         }
 
         _premiumContainer.parent.parent.GetComponentInChildren<LocalizedText>().color = RarityManager.instance.GetRarityColor(_premiumContainer.rarity);
-        foreach (string it in _premiumGunShopIds)
+        foreach (string shopId in _premiumGunShopIds)
         {
-            SkinItem skin = ShopManager.instance.GetItem<SkinItem>(it);
+            SkinItem skin = ShopManager.instance.GetItem<SkinItem>(shopId);
             if (skin as SGVipItem != null)
             {
                 SGPremiumItemView skinItem = Instantiate(_premiumItemView);
@@ -221,7 +218,7 @@ public sealed class SGInventoryPage : InventoryPage
         }
     }
 
-    private void UpdateRewardButtonAnimator(int a)
+    private void UpdateRewardButtonAnimator(int currency)
     {
         if (_rewardedButtonBumpAnimator.isActiveAndEnabled)
         {

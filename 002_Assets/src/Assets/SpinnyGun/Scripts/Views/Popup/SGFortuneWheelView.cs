@@ -17,7 +17,7 @@ public class SGFortuneWheelView : View
 
     private SpinnyGunMode _mode;
     private FortuneWheelReward _lastReward;
-    private bool _spinFlag;
+    private bool _isFirstSpinDone;
 
     public static event Action<int> onClaim;
     
@@ -44,7 +44,7 @@ public class SGFortuneWheelView : View
         videoButton.gameObject.SetActive(false);
         claimButtonAnimator.SetBool("ShouldBeat", false);
         claimButton.gameObject.SetActive(false);
-        _spinFlag = false;
+        _isFirstSpinDone = false;
         _viewController.Open<SGCurrencyView>();
     }
     
@@ -85,7 +85,7 @@ public class SGFortuneWheelView : View
 
         claimButton.gameObject.SetActive(true);
 
-        if (_spinFlag)
+        if (_isFirstSpinDone)
         {
             foreach (var fx in bigWheelCoinsFx)
             {
@@ -102,12 +102,12 @@ public class SGFortuneWheelView : View
             }
         }
 
-        if (!_spinFlag)
+        if (!_isFirstSpinDone)
         {
             videoButton.gameObject.SetActive(true);
         }
 
-        _spinFlag = true;
+        _isFirstSpinDone = true;
     }
 
     private void OnVideoComplete(bool result)

@@ -29,7 +29,7 @@ public class PlayerXPBar : MonoBehaviour
 	private int _currentBarLevel;
 	private int _xpAmount;
 
-	public bool isXpincrementedCoroutineActive(){ return _isXpIncrementedCoroutineActive; }
+	public bool IsXpIncrementedCoroutineActive(){ return _isXpIncrementedCoroutineActive; }
 
 	private void Start()
 	{
@@ -54,7 +54,7 @@ public class PlayerXPBar : MonoBehaviour
 			return 0f;
 		}
 
-		return (float)((float)(xp - levelXp) / (float)ProgressionManager.instance.Data.PlayerLevels[level-1].XP);
+		return (float)(xp - levelXp) / ProgressionManager.instance.Data.PlayerLevels[level-1].XP;
 	
 	}
 	public void Refresh()
@@ -202,12 +202,12 @@ public class PlayerXPBar : MonoBehaviour
 
 	private void RefreshBadge(int level)
 	{
-		LevelBadgeManager.LevelBadge[] LevelBadge = LevelBadgeManager.instance.GetLevelBadges();
-		for (int i = LevelBadge.Length - 1; i >= 0; i--)
+		LevelBadgeManager.LevelBadge[] badges = LevelBadgeManager.instance.GetLevelBadges();
+		for (int i = badges.Length - 1; i >= 0; i--)
 		{
-			if (level >= LevelBadge[i].levelToUnlock)
+			if (level >= badges[i].levelToUnlock)
 			{
-				_badge.sprite = LevelBadge[i].badge;
+				_badge.sprite = badges[i].badge;
 				return;
 			}
 		}

@@ -56,8 +56,8 @@ public class SGMissionPage : MissionPage
         AchievementData achievement = ProgressionManager.instance.GetMission("UnlockGuns");
         int achievementLevel = ProgressionManager.instance.GetMissionLevel(achievement);
 
-        int skinUnlockcount = achievement.Levels[achievementLevel].Objective - ProgressionManager.instance.GetMissionProgression(achievement);
-        if (SkinManager.instance.GetLockedSkinsCount("Default") < skinUnlockcount)
+        int skinsLeftToUnlock = achievement.Levels[achievementLevel].Objective - ProgressionManager.instance.GetMissionProgression(achievement);
+        if (SkinManager.instance.GetLockedSkinsCount("Default") < skinsLeftToUnlock)
         {
             ProgressionManager.instance.SetMissionEnable("UnlockGuns", false);
         }

@@ -16,7 +16,7 @@ namespace TORDATRA.TelbetorStarterKit
         public DailyGiftReward[] dailyGiftRewards;
 
         /// <summary>UTC time from which the next reward is due; unset until the first claim.</summary>
-        private global::TimestampPref _nextReward = new global::TimestampPref("dailyGiftNextReward");
+        private TimestampPref _nextReward = new TimestampPref("dailyGiftNextReward");
         private TogglePref _hasReward = new TogglePref("dailyGiftHasReward", false);
         private TogglePref _firstSession = new TogglePref("dailyGiftFirstSession", true);
 

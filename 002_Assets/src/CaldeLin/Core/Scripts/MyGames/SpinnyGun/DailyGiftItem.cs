@@ -23,7 +23,7 @@ namespace TORDATRA.TelbetorStarterKit
 
         public virtual void SetParameters(int day, DailyGiftReward reward, bool isToday)
         {
-            _dayText.text = string.Format(SingletonMB<LocalizationManager>.instance.GetLocalizedString(_formatLocalizationId), day);
+            _dayText.text = string.Format(LocalizationManager.instance.GetLocalizedString(_formatLocalizationId), day);
 
             CurrencyReward currencyReward = reward as CurrencyReward;
             if (currencyReward != null)

@@ -48,7 +48,7 @@ public class SGDailyGiftButton : DailyGiftButton<SGDailyGiftPopup>
                 _dailyGift.RegularUpdateDailyGift();
             }
 
-            _text.text = SingletonMB<LocalizationManager>.instance.GetLocalizedString(_readyKey);
+            _text.text = LocalizationManager.instance.GetLocalizedString(_readyKey);
             _text.color = _readyColor;
             _icon.color = _readyColor;
             _pastille.SetActive(true);
@@ -81,10 +81,10 @@ public class SGDailyGiftButton : DailyGiftButton<SGDailyGiftPopup>
         
         _hasCheckedNumberOfDailySession = true;
 
-        int currentSince = (int)(System.DateTime.UtcNow - EPOCH).TotalSeconds;
-        int nextServerValue = PlayerPrefs.GetInt(NEXT_FIRST_DAILY_SESSION, 0);
+        int nowSeconds = (int)(System.DateTime.UtcNow - EPOCH).TotalSeconds;
+        int nextFirstDailySession = PlayerPrefs.GetInt(NEXT_FIRST_DAILY_SESSION, 0);
 
-        if (currentSince >= nextServerValue)
+        if (nowSeconds >= nextFirstDailySession)
         {
             System.DateTime date = System.DateTime.Now;
             System.DateTime tomorrowNineAMLocalTime = new System.DateTime(date.Year, date.Month, date.Day, 9, 0, 0).AddDays(1);
@@ -94,9 +94,9 @@ public class SGDailyGiftButton : DailyGiftButton<SGDailyGiftPopup>
         }
         else
         {
-            bool vipPpopupHasBeenDisplayed = (!(PlayerPrefs.GetInt(VIP_OFFER_POPUP_FLAG, 0) == 0));
+            bool vipPopupHasBeenDisplayed = PlayerPrefs.GetInt(VIP_OFFER_POPUP_FLAG, 0) != 0;
 
-            if (vipPpopupHasBeenDisplayed)
+            if (vipPopupHasBeenDisplayed)
             {
                 return;
             }

@@ -56,7 +56,7 @@ public class SGDailyGiftItem : DailyGiftItem
 
         if (_dayText != null)
         {
-            var format = SingletonMB<LocalizationManager>.instance.GetLocalizedString(_formatLocalizationId);
+            var format = LocalizationManager.instance.GetLocalizedString(_formatLocalizationId);
 
             _dayText.text = string.Format(format, day);
         }
@@ -72,14 +72,12 @@ public class SGDailyGiftItem : DailyGiftItem
             }
         }
 
-        SGSecretGiftReward secretGunReward = null;
-
         if (_currencyText != null)
         {
-            if ((secretGunReward = reward as SGSecretGiftReward) != null)
+            if (secretReward != null)
             {
-                _currencyText.text = "+ " + secretGunReward.amount.ToString();
-                _currencyReward = secretGunReward.amount;
+                _currencyText.text = "+ " + secretReward.amount.ToString();
+                _currencyReward = secretReward.amount;
             }
         }
 

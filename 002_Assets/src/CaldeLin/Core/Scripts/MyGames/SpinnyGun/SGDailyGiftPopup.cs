@@ -30,7 +30,7 @@ public class SGDailyGiftPopup : DailyGiftPopup
 
         for (int i = 0; i < _items.Length; ++i)
         {
-            _items[i] = Instantiate(_dailyGiftItemPrefab, _verticalLayoutGroup) as DailyGiftItem;
+            _items[i] = Instantiate(_dailyGiftItemPrefab, _verticalLayoutGroup);
 
             _items[i].SetParameters(i + 1, _dailyGift.dailyGiftRewards[i], _dailyGift.GetCurrentRewardStep() + 1, _dailyGift.GetTimeSpanUntilNextReward());
         }
@@ -67,7 +67,7 @@ public class SGDailyGiftPopup : DailyGiftPopup
         }
 
         var formatedTimeSpan = string.Format("{0:00}:{1:00}:{2:00}", dailyGiftTimeSpan.Hours, dailyGiftTimeSpan.Minutes, dailyGiftTimeSpan.Seconds);
-        _contentTextUI.text = string.Format(SingletonMB<LocalizationManager>.instance.GetLocalizedString(_notReadyDescriptionText), formatedTimeSpan);
+        _contentTextUI.text = string.Format(LocalizationManager.instance.GetLocalizedString(_notReadyDescriptionText), formatedTimeSpan);
 
         yield return new WaitForSeconds(1.0f);
         StartCoroutine(UpdateTextCoroutine());
@@ -75,32 +75,32 @@ public class SGDailyGiftPopup : DailyGiftPopup
 
     void AdaptUI()
     {
-        _titleTextUI.text = SingletonMB<LocalizationManager>.instance.GetLocalizedString(_titleTextId);
+        _titleTextUI.text = LocalizationManager.instance.GetLocalizedString(_titleTextId);
         if (_dailyGift.HasReward())
         {
-            _contentTextUI.text = SingletonMB<LocalizationManager>.instance.GetLocalizedString(_descriptionTextId);
+            _contentTextUI.text = LocalizationManager.instance.GetLocalizedString(_descriptionTextId);
         }
         else
         {
             TimeSpan dailyGiftTimeSpan = _dailyGift.GetTimeSpanUntilNextReward();
 
             var formatedTimeSpan = string.Format("{0:00}:{1:00}:{2:00}", dailyGiftTimeSpan.Hours, dailyGiftTimeSpan.Minutes, dailyGiftTimeSpan.Seconds);
-            _contentTextUI.text = string.Format(SingletonMB<LocalizationManager>.instance.GetLocalizedString(_notReadyDescriptionText), formatedTimeSpan);
+            _contentTextUI.text = string.Format(LocalizationManager.instance.GetLocalizedString(_notReadyDescriptionText), formatedTimeSpan);
         }
 
         if (_dailyGift.HasReward())
         {
-            _mainBtnText.text = SingletonMB<LocalizationManager>.instance.GetLocalizedString(_buttonTextId);
+            _mainBtnText.text = LocalizationManager.instance.GetLocalizedString(_buttonTextId);
         }
         else
         {
-            _mainBtnText.text = SingletonMB<LocalizationManager>.instance.GetLocalizedString(_closeButtonTextId);
+            _mainBtnText.text = LocalizationManager.instance.GetLocalizedString(_closeButtonTextId);
         }
     }
 
     public override void OnMainButtonPressed()
     {
-        if (_mainBtnText.text == SingletonMB<LocalizationManager>.instance.GetLocalizedString(_buttonTextId))
+        if (_mainBtnText.text == LocalizationManager.instance.GetLocalizedString(_buttonTextId))
         {
             _dailyGift.GiveReward();
             if (onReward != null && _items != null)

@@ -67,10 +67,10 @@ public class SGLevelPopup : Popup
 
     void SetCommonParameters(bool temporaryDisplay = false)
     {
-        _mainBtnText.text = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.CONTINUE);
-        _titleTextUI.text = SingletonMB<LocalizationManager>.instance.GetLocalizedString(_levelUpTitle);
-        _levelText.text = SingletonMB<ProgressionManager>.instance.GetLevelTitle();
-        _levelNumber.text = SingletonMB<ProgressionManager>.instance.GetLevel().ToString();
+        _mainBtnText.text = LocalizationManager.instance.GetLocalizedString(LocalizationKey.CONTINUE);
+        _titleTextUI.text = LocalizationManager.instance.GetLocalizedString(_levelUpTitle);
+        _levelText.text = ProgressionManager.instance.GetLevelTitle();
+        _levelNumber.text = ProgressionManager.instance.GetLevel().ToString();
         _temporaryDisplay = temporaryDisplay;
     }
 
@@ -95,9 +95,9 @@ public class SGLevelPopup : Popup
 
     void RefreshBadge()
     {
-        int levelNext = SingletonMB<ProgressionManager>.instance.GetLevel();
+        int levelNext = ProgressionManager.instance.GetLevel();
 
-        LevelBadgeManager.LevelBadge[] badges = SingletonMB<LevelBadgeManager>.instance.GetLevelBadges();
+        LevelBadgeManager.LevelBadge[] badges = LevelBadgeManager.instance.GetLevelBadges();
 
         for (int i = badges.Length - 1; i >= 0; --i)
         {

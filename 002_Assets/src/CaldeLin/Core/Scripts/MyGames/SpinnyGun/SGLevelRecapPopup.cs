@@ -21,15 +21,15 @@ public class SGLevelRecapPopup : Popup
     {
         base.OnShow();
 
-        _titleTextUI.text = SingletonMB<LocalizationManager>.instance.GetLocalizedString(_levelRecapTitle);
-        _mainBtnText.text = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.CONTINUE);
+        _titleTextUI.text = LocalizationManager.instance.GetLocalizedString(_levelRecapTitle);
+        _mainBtnText.text = LocalizationManager.instance.GetLocalizedString(LocalizationKey.CONTINUE);
 
         var haveItem = InstantiateItems();
 
         if (!haveItem)
         {
             _itemsParent.gameObject.SetActive(false);
-            _contentTextUI.text = SingletonMB<LocalizationManager>.instance.GetLocalizedString(_allSkinsUnlockTitle);
+            _contentTextUI.text = LocalizationManager.instance.GetLocalizedString(_allSkinsUnlockTitle);
         }
         else
         {
@@ -41,27 +41,27 @@ public class SGLevelRecapPopup : Popup
 
     private bool InstantiateItems()
     {
-        int currentLevel = SingletonMB<ProgressionManager>.instance.GetLevel();
+        int currentLevel = ProgressionManager.instance.GetLevel();
 
         bool haveItem = false;
 
-        for (int i = 0; i < SingletonMB<ProgressionManager>.instance.skinsToUnlock.Length; i++)
+        for (int i = 0; i < ProgressionManager.instance.skinsToUnlock.Length; i++)
         {
-            int tempLevel = SingletonMB<ProgressionManager>.instance.skinsToUnlock[i].levelToUnlock;
+            int levelToUnlock = ProgressionManager.instance.skinsToUnlock[i].levelToUnlock;
 
-            if (currentLevel < tempLevel && !SingletonMB<ProgressionManager>.instance.skinsToUnlock[i].skin.isUnlocked)
+            if (currentLevel < levelToUnlock && !ProgressionManager.instance.skinsToUnlock[i].skin.isUnlocked)
             {
                 haveItem = true;
 
-                var badge = SingletonMB<LevelBadgeManager>.instance.GetBadgeFromLevel(tempLevel);
+                var badge = LevelBadgeManager.instance.GetBadgeFromLevel(levelToUnlock);
 
-                var gunSprite = (SingletonMB<ProgressionManager>.instance.skinsToUnlock[i].skin as SGSkinData).sprite;
+                var gunSprite = (ProgressionManager.instance.skinsToUnlock[i].skin as SGSkinData).sprite;
 
                 var item = Instantiate(_sgLevelRecapItem, _itemsParent);
 
-                var color = SingletonMB<RarityManager>.instance.GetRarityColor((SingletonMB<ProgressionManager>.instance.skinsToUnlock[i].skin as SGSkinData).Rarity);
+                var color = RarityManager.instance.GetRarityColor((ProgressionManager.instance.skinsToUnlock[i].skin as SGSkinData).Rarity);
 
-                item.SetParameters(tempLevel, badge.badge, gunSprite, color);
+                item.SetParameters(levelToUnlock, badge.badge, gunSprite, color);
             }
         }
 

@@ -27,8 +27,8 @@ public class SGPausePopup : Popup
             sgMode.Pause();
         }
 
-        _titleTextUI.text = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.PAUSE);
-        _mainBtnText.text = SingletonMB<LocalizationManager>.instance.GetLocalizedString(LocalizationKey.CONTINUE);
+        _titleTextUI.text = LocalizationManager.instance.GetLocalizedString(LocalizationKey.PAUSE);
+        _mainBtnText.text = LocalizationManager.instance.GetLocalizedString(LocalizationKey.CONTINUE);
 
         base.SetUIElementsActive(true, false, true, false);
         _pauseBtns.SetActive(true);
