@@ -130,13 +130,13 @@ public class SROptions
     [Category("Debug")]
     public void SubscribePlayer()
     {
-        ShopManager.instance.Debug_GetSubscriptionItem().OnCheckSubscription(true);
+        SingletonMB<ShopManager>.instance.Debug_GetSubscriptionItem().OnCheckSubscription(true);
     }
 
     [Category("Debug")]
     public void UnsubscribePlayer()
     {
-        ShopManager.instance.Debug_GetSubscriptionItem().OnCheckSubscription(false);
+        SingletonMB<ShopManager>.instance.Debug_GetSubscriptionItem().OnCheckSubscription(false);
     }
 
 #if PACKAGE_MOBILE_NOTIFICATIONS

@@ -17,7 +17,7 @@ namespace TORDATRA.TelbetorStarterKit {
 
 
         protected override void OnBought() {
-            StatsManager.instance.AddCurrency(amount, shouldPreventUpdateDisplay);
+            SingletonMB<StatsManager>.instance.AddCurrency(amount, shouldPreventUpdateDisplay);
         }
     }
 }

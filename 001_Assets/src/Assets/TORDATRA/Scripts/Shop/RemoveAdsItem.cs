@@ -12,7 +12,7 @@ namespace TORDATRA.TelbetorStarterKit {
 
 
         protected override void OnBought() {
-            AdsManager.instance.DisableAds(true);
+            SingletonMB<AdsManager>.instance.DisableAds(true);
         }
     }
 }

@@ -30,7 +30,7 @@ namespace TORDATRA.TelbetorStarterKit {
         /// <param name="callback">Callback invoked with true if the Buy succeed, false otherwise.</param>
         /// <param name="showIapPopup"> If true, shows a popup to the player when the Buy is better, also display a loading popup if needed.</param>
         public virtual bool Buy(System.Action<bool> callback = null, bool showIapPopup = true) {
-            return InApp.IapManager.instance.Buy(iapId, (result, id, error) => {
+            return SingletonMB<InApp.IapManager>.instance.Buy(iapId, (result, id, error) => {
                 if (result) {
                     OnBought();
                 }
@@ -72,7 +72,7 @@ namespace TORDATRA.TelbetorStarterKit {
         /// </summary>
         /// <returns>The price as a string with the localized currency.</returns>
         public string GetPriceString() {
-            if (InApp.IapManager.instance.TryGetProduct(iapId, out var product)) {
+            if (SingletonMB<InApp.IapManager>.instance.TryGetProduct(iapId, out var product)) {
                 string priceValue = product.price;
                 
                 return string.IsNullOrEmpty(priceValue) ? GetDefaultPrice() : priceValue;

@@ -23,9 +23,9 @@ namespace TORDATRA.TelbetorStarterKit {
 
             CheckSubscriptions();
             
-            InApp.IapManager.instance.onRestored += OnRestored;
-            InApp.IapManager.instance.onPurchased += OnPurchased;
-            InApp.IapManager.instance.onProductsLoaded += OnProductsLoaded;
+            SingletonMB<InApp.IapManager>.instance.onRestored += OnRestored;
+            SingletonMB<InApp.IapManager>.instance.onPurchased += OnPurchased;
+            SingletonMB<InApp.IapManager>.instance.onProductsLoaded += OnProductsLoaded;
         }
         
 
@@ -56,7 +56,7 @@ namespace TORDATRA.TelbetorStarterKit {
 
         private void CheckSubscriptions() {
             foreach (var item in _subscriptionItems) {
-                item.OnCheckSubscription(InApp.IapManager.instance.IsSubscriptionValid(item.iapId));
+                item.OnCheckSubscription(SingletonMB<InApp.IapManager>.instance.IsSubscriptionValid(item.iapId));
             }
         }
 
@@ -67,7 +67,7 @@ namespace TORDATRA.TelbetorStarterKit {
                     continue;
                 }
 
-                _subscriptionItems[i].OnCheckSubscription(InApp.IapManager.instance.IsSubscriptionValid(id));
+                _subscriptionItems[i].OnCheckSubscription(SingletonMB<InApp.IapManager>.instance.IsSubscriptionValid(id));
                 break;
             }
         }
@@ -103,14 +103,14 @@ namespace TORDATRA.TelbetorStarterKit {
             // On iOS restore is always called with a dialog popping up to sign in, we track it here to check
             // subscriptions only once.
             if (Application.platform == RuntimePlatform.IPhonePlayer) {
-                InApp.IapManager.instance.RestorePurchases(null, (result, message) => {
+                SingletonMB<InApp.IapManager>.instance.RestorePurchases(null, (result, message) => {
                     CheckSubscriptions();
                 }, false);
             } else {
                 CheckSubscriptions();
             }
             
-            InApp.IapManager.instance.LoadProducts();
+            SingletonMB<InApp.IapManager>.instance.LoadProducts();
         }
 
         public ShopItem Debug_GetSubscriptionItem()

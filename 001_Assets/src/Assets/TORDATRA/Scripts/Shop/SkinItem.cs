@@ -12,7 +12,7 @@ namespace TORDATRA.TelbetorStarterKit {
 
 
         protected override void OnBought() {
-            SkinManager.instance.UnlockSkin(skin, true);
+            SingletonMB<SkinManager>.instance.UnlockSkin(skin, true);
         }
     }
 }

@@ -18,7 +18,7 @@ public class SGPremiumItemView : SkinItemView
     {
         GetComponent<Button>().onClick.AddListener(OnPressed);
         // The price shown is the store's once its products are loaded.
-        _iapManager = IapManager.instance;
+        _iapManager = SingletonMB<IapManager>.instance;
         _iapManager.onProductsLoaded += RefreshLockStatus;
     }
 
