@@ -80,7 +80,7 @@ public class FeverModeEffects : MonoBehaviour
             _trackRail = FindObjectOfType<Track>().gameObject.GetComponentInChildren<SpriteRenderer>();
             _originalRailColor = _trackRail.color;
         }
-        float t = Mathf.Lerp(0f, 1f, Mathf.Clamp01((fieverLevel - (_spinnyGunMode.fieverModeEnterCap - 1)) / 4f));
+        float t = Mathf.Clamp01((fieverLevel - (_spinnyGunMode.fieverModeEnterCap - 1)) / 4f);
         _trackRail.color = Color.Lerp(_originalRailColor, _finalRailColor, t);
     }
 
