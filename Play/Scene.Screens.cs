@@ -143,6 +143,7 @@ namespace SpinnyGun.Play
             over.getCoinsBtn = CoinsVideoButton("GetCoins", row, coin);
             over.freeRewardBtn = CoinsVideoButton("FreeReward", row, coin);
             over.removeAdsBtn = SceneKit.Button("RemoveAds", row).gameObject;
+            over.removeAdsBtn.AddComponent<SubscriptionButton>().subscriptionShopItemId = RemoveAdsId;
             SceneKit.Button("HomeButton", row, over, "OnBackButton");
             over.premiumBtn = SceneKit.Button("PremiumButton", t, over, "OnPremiumButtonClicked").gameObject.AddComponent<Animator>();
             over._crossPromoSquare = SceneKit.Add<CrossPromoSquare>("CrossPromo", t);

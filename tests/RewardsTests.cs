@@ -108,16 +108,26 @@ namespace SpinnyGun.Tests
         }
 
         [Fact]
-        public void TheCoinsVideoPays()
+        public void RemoveAdsAsksTheStoreAndTheCoinsVideoPays()
         {
             using var player = new Player();
             player.Play();
             player.EmptyTheGun();
-            for (int over = 1; !player.Do("wait 6", "show").Contains("GetCoins") && over < 10; over++)
+            void PlayUntilAGameOverOffers(string button)
             {
-                player.Do("press Replay", "wait 1.2");
-                player.EmptyTheGun();
+                for (int over = 1; !player.Do("wait 6", "show").Contains(button) && over < 10; over++)
+                {
+                    player.Do("press Replay", "wait 1.2");
+                    player.EmptyTheGun();
+                }
             }
+            PlayUntilAGameOverOffers("RemoveAds");
+            string refused = player.Do("press RemoveAds", "wait 1", "show");
+            Assert.Contains("[Store] 'remove_ads' not purchased", refused);
+            Assert.Contains("The purchase could not be completed.", refused);
+
+            player.Do("press MainButton", "wait 1");
+            PlayUntilAGameOverOffers("GetCoins");
             int coins = StatsManager.instance.currency;
             player.Do("press GetCoins", "wait 2");
             Assert.Equal(coins + AdsManager.instance.rewardedVideoCurrency, StatsManager.instance.currency);
